@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ImapX;
+using Email_Client;
+
+namespace MailLib
+{
+    public class Mail
+    {
+        private ImapClient client;
+        private SmtpClient smtp;
+
+        public bool Init()
+        {
+            client = new ImapClient("imap.gmail.com", true, true);
+
+            if (client.Connect() && client.Login("store@mailbox.example", "YOUR_PASSWORD"))
+                return true;
+            else return false;
+        }
+
+        public bool CreateUser(string un, string pass, string ipa)
+        {
+            bool rval = false;
+            if (client == null)
+                Init();
+
+            client.Folders.Add(un);
+
+            MailMessage msg = new MailMessage("store@mailbox.example", "store@mailbox.example", "user -" + un + "-/" + pass + "\\", ipa+"__+__");
+            smtp = new SmtpClient("smtp.gmail.com");
+            smtp.SmtpServer = "smtp.gmail.com";
+
+            smtp.SmtpPort = 25;
+            smtp.Password = "YOUR_PASSWORD";
+            smtp.UserName = "store@mailbox.example";
+            ImapX.Folder f = client.Folders[un];
+            smtp.SendMail(msg);
+
+            ImapX.Message[] msgs = client.Folders.Inbox.Search("ALL");
+            for (int n = 0; n < msgs.Length; n++)
+            {
+                if (msgs[n].Subject.Contains("user -" + un + "-"))
+                {
+                   msgs[n].MoveTo(f);
+                }
+            }
+
+
+
+            msgs = client.Folders[un].Search("ALL");
+            int s_odd = -1;
+
+            double miss = 12355312;
+            DateTime now = DateTime.Now;
+            for (int n = 0; n < msgs.Length; n++)
+            {
+                if (msgs[n].Subject.Contains("user -" + un + "-"))
+                {
+                    TimeSpan ts = now.Subtract(msgs[n].Date.Value);
+                    if (ts.Days<3&&ts.TotalSeconds < miss)
+                    {
+                        miss = ts.TotalSeconds;
+                        s_odd = n;
+                    }
+                }
+            }
+
+            if (msgs.Length > 1)
+            {
+               for (int n = 0; n < msgs.Length; n++)
+                   if (n != s_odd)
+                       msgs[n].Remove();
+            }
+
+            rval = true;
+            return rval;
+
+        }
+
+       public bool UserExists(string un)
+        {
+            if (client == null)
+                Init();
+            ImapX.Folder f=client.Folders[un];
+            if (f == null)
+                return false;
+
+            if (f.Name.Equals(un))
+                return true;
+            else
+                return false;
+
+        }
+
+        public bool ReadUser(string un, out string pass, out string ipa)
+        {
+            bool rval = false;
+            if (client == null)
+                Init();
+            pass = "";
+            ipa = "";
+            ImapX.Message[] msgs = client.Folders[un].Search("ALL");
+            DateTime now = DateTime.Now;
+            for (int n = 0; n < msgs.Length; n++)
+            {
+                if (msgs[n].Subject.Contains("user -" + un + "-"))
+                {
+                    pass = msgs[n].Subject.Substring(1+msgs[n].Subject.IndexOf("/"));
+                    pass = pass.Remove(pass.IndexOf("\\"));
+
+                    ipa = msgs[n].Body.Text.Substring(0, msgs[n].Body.Text.IndexOf("__+__"));
+                    return true;
+                }
+            }
+
+            return rval;
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using LucumaGeocode;
+
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Android.Preferences;
+using MailDll;
+using Path = System.IO.Path;
+using Stream = System.IO.Stream;
+using Android.Media;
+
+namespace MapFinWeb
+{
+    /// <summary>
+    /// Draws the vehicle marker at the GPS fix, rotated by the map's pbearing, over the main map
+    /// view.
+    /// </summary>
+    public class PosView
+    {
+        public ALTABEX mMap;
+        int MyWidth;
+        int MyHeight;
+        public float bearing;
+        public Bitmap bMapSoy;
+        private Paint bitmapPaint;
+        private Bitmap bMapCompass;
+        private Bitmap rotatedBmp;
+
+
+        public PosView(Context context, ALTABEX mMap)
+        {
+            bearing = 0;
+            this.mMap = mMap;
+            IWindowManager winMan = context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
+            Display display = winMan.DefaultDisplay;
+            MyWidth = display.Width;
+            MyHeight = display.Height;
+            BitmapFactory.Options Options = new BitmapFactory.Options();
+            Stream strMap = context.Assets.Open("rcar48.png");
+            bMapCompass = BitmapFactory.DecodeStream(strMap, null, Options);
+            BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapCompass);
+            // The alpha is applied to the drawable, while Draw paints the bitmap itself with
+            // bitmapPaint, which sets its own alpha of 190.
+            bitmapDrawable.SetAlpha(100);
+            bMapCompass = bitmapDrawable.Bitmap;
+            bitmapPaint = new Paint();
+           }
+
+        public void Draw(Canvas canvas)
+        {
+            bearing = 2 + mMap.bearing;
+            // Only pbearing is used; the value assigned from bearing on the line above is always
+            // overwritten here.
+            bearing = (float)(mMap.pbearing);
+
+            rotatedBmp = bMapCompass;
+
+            if (mMap.mapView.gpsLocation != null)
+            {
+                // The marker is skipped while a pinch zoom is in progress, so it is not drawn at a
+                // zoom that is about to change.
+                if (!mMap.mapView.mScaleDetector.IsInProgress)
+                {
+                    Point gpsMyXY = mMap.mapView.tileManager.lonLatToPixelXY(mMap.mapView.gpsLocation.Longitude, mMap.mapView.gpsLocation.Latitude);
+                    PointD seekPTR = mMap.mapView.calcRatio(mMap.mapView.seekLocation.x, mMap.mapView.seekLocation.y);
+                    // World size in pixels at the current zoom, 256 per tile; at zoom 3 this is
+                    // 2^3 * 256 = 2048.
+                    int tilesOnZoomLevel = (int)Math.Pow(2, mMap.mapView.tileManager.getZoom()) * 256;
+                    Point CXY = new Point((int)(seekPTR.x * tilesOnZoomLevel), (int)(seekPTR.y * tilesOnZoomLevel));
+                    // Top-left world pixel of the view, with seekLocation centred on it, so
+                    // subtracting it turns world pixels into canvas pixels.
+                    Point bluepoint = new Point((int)(CXY.X - mMap.mapView.viewWidth / 2), (int)(CXY.Y - mMap.mapView.viewHeight / 2));
+                    canvas.Save();
+                    // The pivot is the marker centre; the "0 *" terms add nothing and the pivot
+                    // stays on the GPS point.
+                    canvas.Rotate((float)bearing, (float)gpsMyXY.X - bluepoint.X + (float)0 * bMapCompass.Width, (float)gpsMyXY.Y - bluepoint.Y + (float)0 * bMapCompass.Height);
+                    bitmapPaint.Alpha = 190;
+                    // The bitmap is offset by half its size so that its centre sits on the pivot
+                    // used by the rotation.
+                    canvas.DrawBitmap(rotatedBmp, gpsMyXY.X - bluepoint.X - bMapCompass.Width / 2, gpsMyXY.Y - bluepoint.Y - bMapCompass.Height / 2, bitmapPaint);
+                    canvas.Restore();
+                }
+            }
+        }
+    }
+
+ 
+}
