@@ -18,7 +18,6 @@ namespace MapFinWeb
     using System.Threading;
     using System.Linq.Expressions;
     using Android.Graphics.Drawables;
-    using Android.Provider;
     using Android.Util;
     using GMap.NET;
     using GoogleMapsApi;
@@ -32,7 +31,7 @@ namespace MapFinWeb
     /// and the trip, route and geocoding state they share. Children are placed in 1280-wide
     /// reference coordinates, and OnLayout rescales them once.
     /// </summary>
-    public class ALTABEX : AbsoluteLayout
+    public class ALTABEX : AbsoluteLayout, TextToSpeech.IOnInitListener
     {
         public bool ProVersion = false;
 
@@ -198,7 +197,7 @@ namespace MapFinWeb
         public WayPtPanel wpanel;
 
 
-        public POIProviderB poiData;
+        public POIProvider poiData;
         private bool scaledal = false;
         public TrackViewC trkvB;
         public bool SpecialPos = false;
@@ -921,7 +920,7 @@ namespace MapFinWeb
             POIOverlay poioD = new POIOverlay(mapViewD.tileManager, this, context, poiMarker, false);
             mapViewD.overlays.Add(poioD);
 
-            poiData = new POIProviderB(this.context);
+            poiData = new POIProvider(this.context);
 
             this.zSlide = new ZView(this.context, this.mapView, this);
             System.IO.Stream stzs = ((Context)this.context).Assets.Open("ZSlider.png");
@@ -1063,6 +1062,14 @@ namespace MapFinWeb
             AbsoluteLayout.LayoutParams lpInfoMP = new AbsoluteLayout.LayoutParams(420, 330, 810, 68);
             mpanel.Visibility = ViewStates.Invisible;
             this.AddView(mpanel, lpInfoMP);
+
+            this.sp = new ShareView(this.context, this);
+            this.sp.SetImageBitmap(BitmapFactory.DecodeStream(((Context)this.context).Assets.Open("Share48.png")));
+            this.AddView(this.sp, new AbsoluteLayout.LayoutParams(48, 48, 874, 0));
+
+            spanel = new SharePanel(context, this);
+            spanel.Visibility = ViewStates.Invisible;
+            this.AddView(spanel, new AbsoluteLayout.LayoutParams(450, 370, 810, 68));
 
 
 

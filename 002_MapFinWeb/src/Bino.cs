@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Runtime;
 using Android.OS;
-using Android.Content.PM;
 using Android.Util;
 using Android.Graphics;
 using Android.Database;

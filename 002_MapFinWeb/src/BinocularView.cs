@@ -8,17 +8,14 @@ using Android.Views;
 using Android.Widget;
 using Android.Hardware;
 using Android.OS;
-using Android.Views.Animations;
 using Android.Locations;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Lucuma;
 using Lucuma.Libs;
 using System.Linq;
-using Android.Webkit;
 using System.Net.Mail;
 using System.Net.Security;
-using Javax.Net.Ssl;
 
 
 

@@ -1,4 +1,3 @@
-using Java.Sql;
 using Android.Database;
 using Android.Content;
 using Android.Database.Sqlite;

@@ -7,16 +7,10 @@ using System.Linq;
 
 using GMap.NET;
 using GMap.NET.MapProviders;
-using GMap.NET.Projections;
 
 using GoogleMapsApi;
-using GoogleMapsApi.Entities;
-using GoogleMapsApi.Entities.Directions;
 using GoogleMapsApi.Entities.Directions.Response;
 using GoogleMapsApi.Entities.Directions.Request;
-using GoogleMapsApi.Entities.Geocoding;
-using GoogleMapsApi.Entities.Geocoding.Request;
-using GoogleMapsApi.Entities.Geocoding.Response;
 using GoogleMapsApi.Engine;
 
 namespace MapFinWeb

@@ -12,7 +12,6 @@ using SharpKml.Engine;
 
 using System.IO;
 using System.Xml;
-using Java.Util.Zip;
 
 namespace MapFinWeb
 {
@@ -71,7 +70,7 @@ namespace MapFinWeb
 			}
 			// Colons in the short time become spaces in the file name, while start and end go into
 			// the name unchanged.
-			string filename = dtime.Date.ToLongDateString()+" - "+dtime.ToShortTimeString().Replace(":"," ")+" Trip - "+TripNo.ToString()+" From "+start+" To "+end+".kml";
+			string filename = dtime.ToString("d MMMM yyyy", System.Globalization.CultureInfo.InvariantCulture)+" - "+dtime.ToShortTimeString().Replace(":"," ")+" Trip - "+TripNo.ToString()+" From "+start+" To "+end+".kml";
 			
 			System.IO.StreamWriter file = new System.IO.StreamWriter (Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+filename);
 			kmlFile.Save(file.BaseStream);

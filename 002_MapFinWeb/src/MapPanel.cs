@@ -12,18 +12,15 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics.Drawables;
-using Android.Views.Animations;
 using Android.Database.Sqlite;
 using Android.Database;
 using Java.Net;
 using Java.IO;
 
 using MailLib;
-using Map_Intent_w_Snippet;
 using MapFinWeb;
 
 using GMap.NET;
-using GMap.NET.ObjectModel;
 using GMap.NET.MapProviders;
 
 namespace MapFinWeb

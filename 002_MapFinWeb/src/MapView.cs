@@ -14,19 +14,13 @@ using System.Collections.Generic;
 using Android.Locations;
 using System.Timers;
 using GMap.NET;
-using GMap.NET.Projections;
-using GMap.NET.Internals;
-using GMap.NET.Drawing;
 using GMap.NET.MapProviders;
-using GMap.NET.Tools;
 using Android.Views;
 using Android.Database.Sqlite;
 using Android.Hardware;
 using Android.Text;
-using Android.Text.Style;
 using System.Linq;
 using System.ComponentModel;
-using CtpGglGeo;
 
 
 namespace MapFinWeb

@@ -1,17 +1,12 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Media;
 using Android.Net;
 using Android.OS;
-using Android.Telephony;
 using Android.Util;
-using Android.Util.Xml;
 using Android.Views;
-using Android.Views.Animations;
 using Android.Widget;
 using Java.Net;
 
-using Org.Xmlpull.V1;
 using Android.Hardware;
 
 using Android.Text;
@@ -21,7 +16,6 @@ using Android.Database;
 using Android.Database.Sqlite;
 
 using Android.Graphics.Drawables;
-using Android.Animation;
 using Android.Content.Res;
 using System.Runtime;
 

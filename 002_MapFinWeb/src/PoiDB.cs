@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Widget;
 using Android.Database;
-using MapFinDB;
 
 namespace MapFinWeb
 {

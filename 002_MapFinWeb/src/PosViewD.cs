@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using LucumaGeocode;
 
 using Android.App;
 using Android.Content;
@@ -11,11 +10,8 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Preferences;
-using MailDll;
 using Path = System.IO.Path;
 using Stream = System.IO.Stream;
-using Android.Media;
 
 namespace MapFinWeb
 {

@@ -306,7 +306,7 @@ namespace MapFinWeb
 						// exception from these calls is caught below and reported as a generic
 						// error message.
 						mMap.mail.Init();
-						mMap.mail.CreateUser(UN, PW, sAddress);
+						b = !mMap.mail.UserExists(UN) && mMap.mail.CreateUser(UN, PW, sAddress);
 						if (!b)
 						Toast.MakeText(mMap.Context, "Sorry - Username already exists!", ToastLength.Long).Show();
 						else

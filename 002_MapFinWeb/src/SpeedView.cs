@@ -7,17 +7,14 @@ using Android.Views;
 using Android.Widget;
 using Android.Hardware;
 using Android.OS;
-using Android.Views.Animations;
 using System.IO;
 using Android.Locations;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Lucuma;
 using Lucuma.Libs;
-using Android.Webkit;
 using System.Net.Mail;
 using System.Net.Security;
-using Javax.Net.Ssl;
 
 
 

@@ -16,21 +16,13 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-using Android.Content.PM;
 
 
 using Android.Locations;
 
-using Google.Marshaling;
-using System.Json;
 using GMap.NET;
 using GMap.NET.MapProviders;
-using Googlemaps;
 using Android.Util;
-using GMap.NET.Projections;
-using LucumaGeocodeLib;
-using CtpGglGeoLib;
-using SharpKml;
 using SharpKml.Base;
 using SharpKml.Dom;
 

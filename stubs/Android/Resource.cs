@@ -1,0 +1,12 @@
+// Stand-in for the Android host: Android.Resource, the ids of the platform's own resources.
+namespace Android
+{
+    public sealed partial class Resource
+    {
+        public sealed class Layout
+        {
+            /// <summary>The platform's layout of a spinner item: one text view.</summary>
+            public const int SimpleSpinnerItem = 17367048;
+        }
+    }
+}
