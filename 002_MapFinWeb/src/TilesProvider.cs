@@ -183,8 +183,15 @@ namespace MapFinWeb
                     values.Put("image", image);
                     lock (db)
                     {
-                        // Insert gives -1 when the tile is already stored.
-                        inserted = db.Insert("tiles", null, values) != -1;
+                        // The other map view may have stored the same tile already.
+                        ICursor c = db.RawQuery("SELECT x FROM tiles WHERE x = ? AND y = ? AND z = ? AND s = 0",
+                            new String[] { task.getX().ToString(), task.getY().ToString(), (17 - task.getZ()).ToString() });
+                        bool stored = c.MoveToFirst();
+                        c.Close();
+                        if (!stored)
+                        {
+                            inserted = db.Insert("tiles", null, values) != -1;
+                        }
                     }
                 }
                 catch

@@ -109,8 +109,8 @@ namespace MapFinWeb
                     int dd1 = Convert.ToInt16(dt.Substring(0, dt.IndexOf(" ")));
                     // The month name lies between the first space and the year. In the example the
                     // start is 3 and the length is 9 - 1 - 2 - 1 = 5, which gives "March". This
-                    // assumes the year begins with "20".
-                    string mon1 = dt.Substring(dt.IndexOf(" ") + 1, dt.IndexOf("20") - 1 - dt.IndexOf(" ") - 1);
+                    // assumes the year begins with "20"; as below, a day of "20" is skipped.
+                    string mon1 = dt.Substring(dt.IndexOf(" ") + 1, dt.Substring(2).IndexOf("20") + 2 - 1 - dt.IndexOf(" ") - 1);
                     // If no English month name matches exactly, the month stays at 1 (January).
                     int mm1 = 1;
                     int j;
