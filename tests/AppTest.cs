@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Android.App;
 using GMap.NET;
 using MapFinWeb;
@@ -34,11 +35,18 @@ namespace Tests
             return App;
         }
 
+        /// <summary>Stops the timers and lets a tick that fired before finish, so it can't count a later fix.</summary>
         protected void StopTimers()
         {
-            App._TripTimer.Dispose();
-            App._GeoTimer.Dispose();
-            App.mapView._sTimer.Dispose();
+            foreach (Timer timer in new[] { App._TripTimer, App._GeoTimer, App.mapView._sTimer })
+            {
+                var stopped = new ManualResetEvent(false);
+                if (timer.Dispose(stopped))
+                    stopped.WaitOne();
+            }
+            Host.Wait(50);
+            while (App.MyTripTimerTask.Running || App.MyGeoTimerTask.Running || App.mapView.MysTimerTask.Running)
+                Host.Wait(10);
         }
 
         /// <summary>A GPS fix; speed in km/h.</summary>

@@ -49,8 +49,8 @@ namespace MapFinWeb
 			{
 				new DBColumn(K_ID, DBColumn.DataType.REAL, new DBFieldFlags(false, true, false)),
 				new DBColumn(K_NAME, DBColumn.DataType.TEXT, null),
-				new DBColumn(K_LON, DBColumn.DataType.TEXT, null),
-				new DBColumn(K_LAT, DBColumn.DataType.TEXT, null),
+				new DBColumn(K_LON, DBColumn.DataType.REAL, null),
+				new DBColumn(K_LAT, DBColumn.DataType.REAL, null),
 				new DBColumn(K_VISIBLE, DBColumn.DataType.TEXT, null),
 				new DBColumn(K_ALIN, DBColumn.DataType.TEXT, null),
 				new DBColumn(K_ALOUT, DBColumn.DataType.TEXT, null),
