@@ -34,6 +34,10 @@ namespace MapFinWeb
         public long InsertedTiles = 0;
 
         protected Dictionary<String, Tile> tiles = new Dictionary<String, Tile>();
+        /// <summary>
+        /// Downloaded tiles with their zoom, waiting to join tiles under tilesLock.
+        /// </summary>
+        protected Queue<KeyValuePair<int, Tile>> arrived = new Queue<KeyValuePair<int, Tile>>();
         protected Rect region = new Rect(0, 0, -1, -1);
         protected int zoom = -1;
         private ALTABEX mMap = null;
@@ -59,7 +63,26 @@ namespace MapFinWeb
         /// </summary>
         public Dictionary<String, Tile> getTiles()
         {
+            takeArrived();
             return tiles;
+        }
+
+        /// <summary>
+        /// Moves the downloaded tiles still in the region into tiles. The caller holds tilesLock.
+        /// </summary>
+        private void takeArrived()
+        {
+            lock (arrived)
+            {
+                while (arrived.Count > 0)
+                {
+                    KeyValuePair<int, Tile> t = arrived.Dequeue();
+                    if (inRegion(t.Value.x, t.Value.y, t.Key))
+                    {
+                        tiles[t.Value.x + ":" + t.Value.y] = t.Value;
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -75,6 +98,7 @@ namespace MapFinWeb
                 {
                     tiles.Clear();
                 }
+                takeArrived();
                 zoom = zoomZ;
                 region = new Rect(rect.Left, rect.Top, rect.Right, rect.Bottom);
                 List<String> keys = new List<String>(tiles.Keys);
@@ -136,8 +160,8 @@ namespace MapFinWeb
             {
                 return;
             }
-            // Requests are made outside tilesLock: the web provider holds its own lock while it
-            // hands a finished download to handleDownload, which takes tilesLock.
+            // Requests are made outside tilesLock, though a view drawing under it may zoom and so
+            // call this; handleDownload therefore never waits for tilesLock.
             int mapSize = 1 << zoomZ;
             for (int x = Math.Max(rect.Left, 0); x <= Math.Min(rect.Right, mapSize - 1); x++)
             {
@@ -199,16 +223,15 @@ namespace MapFinWeb
                 }
             }
 
-            lock (tilesLock)
+            if (inserted)
             {
-                if (inserted)
-                {
-                    InsertedTiles++;
-                }
-                if (inRegion(task.getX(), task.getY(), task.getZ()))
-                {
-                    tiles[task.getX() + ":" + task.getY()] = new Tile(task.getX(), task.getY(), BitmapFactory.DecodeByteArray(image, 0, image.Length));
-                }
+                System.Threading.Interlocked.Increment(ref InsertedTiles);
+            }
+            // The tile is handed over without waiting for tilesLock: a view drawing under that lock
+            // may be asking the web provider, whose lock this thread holds, for more tiles.
+            lock (arrived)
+            {
+                arrived.Enqueue(new KeyValuePair<int, Tile>(task.getZ(), new Tile(task.getX(), task.getY(), BitmapFactory.DecodeByteArray(image, 0, image.Length))));
             }
 
             if (newTileHandler != null)
@@ -235,6 +258,10 @@ namespace MapFinWeb
             lock (tilesLock)
             {
                 tiles.Clear();
+                lock (arrived)
+                {
+                    arrived.Clear();
+                }
             }
             webProvider.cancelDownloads();
         }
