@@ -24,15 +24,7 @@ namespace Android.App
 
     public class Activity : ContextWrapper
     {
-        View contentView;
-
         public Activity() : base(null) { }
-
-        /// <summary>The root of the window's view tree, set by SetContentView.</summary>
-        internal View ContentView
-        {
-            get { return contentView; }
-        }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 
@@ -56,7 +48,6 @@ namespace Android.App
         {
             if (@params != null)
                 view.LayoutParameters = @params;
-            contentView = view;
             Host.Current.SetRoot(view);
         }
 

@@ -26,8 +26,6 @@ namespace Android.Graphics
         public int Width { get; }
         public int Height { get; }
 
-        public Config GetConfig() { return config; }
-
         public static Bitmap CreateBitmap(int width, int height, Config config) { return new Bitmap(width, height, config); }
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)

@@ -37,8 +37,6 @@ namespace Android.Database
 {
     public interface ICursor
     {
-        int Count { get; }
-
         bool MoveToFirst();
 
         bool MoveToNext();
@@ -286,8 +284,6 @@ namespace Android.Database.Sqlite
             int position = -1;
 
             public RowsCursor(List<object[]> rows) { this.rows = rows; }
-
-            public int Count { get { return rows.Count; } }
 
             public bool MoveToFirst()
             {

@@ -48,7 +48,6 @@ namespace Android.App
         long now = 1000;
         Thread uiThread = Thread.CurrentThread;
         volatile bool layoutRequested = true, drawRequested = true;
-        Activity activity;
         View root;
         Canvas lastFrame;
         readonly AssetManager assets = new AssetManager();
@@ -147,7 +146,6 @@ namespace Android.App
             Current = host;
             Activity a = (Activity)Activator.CreateInstance(activityType);
             a.AttachBaseContext(new DeviceContext());
-            host.activity = a;
             a.PerformCreate(null);
             a.PerformStart();
             a.PerformResume();
@@ -160,21 +158,10 @@ namespace Android.App
             return Launch(typeof(T));
         }
 
-        public Activity Activity
-        {
-            get { return activity; }
-        }
-
         /// <summary>The root view (what the activity gave SetContentView).</summary>
         public View Root
         {
             get { return root; }
-        }
-
-        /// <summary>The device's clock, in milliseconds of uptime.</summary>
-        public long Now
-        {
-            get { return now; }
         }
 
         /// <summary>The last frame drawn: its Calls hold what was drawn.</summary>
@@ -270,16 +257,6 @@ namespace Android.App
                 if (left > TimeSpan.Zero)
                     Thread.Sleep(left < TimeSpan.FromMilliseconds(20) ? left : TimeSpan.FromMilliseconds(20));
             }
-        }
-
-        /// <summary>Hands one touch event to the root: the action (with the pointer index in bits 8-15
-        /// for PointerDown and PointerUp), the gesture's down time, the event time, and x, y of each
-        /// pointer (ids 0, 1, ...). The clock first moves to the event time; afterwards the UI thread
-        /// runs what the event caused and draws. Gives whether the root took it.</summary>
-        public bool Touch(MotionEventActions action, long downTime, long eventTime, params float[] xy)
-        {
-            AdvanceTo(eventTime);
-            return Touch(Event(downTime, action, xy));
         }
 
         bool Touch(MotionEvent e)

@@ -64,7 +64,6 @@ namespace Android.OS
 
     public enum ParcelableWriteFlags
     {
-        None = 0,
     }
 
     public interface IParcelable

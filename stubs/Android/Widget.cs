@@ -222,11 +222,6 @@ namespace Android.Widget
             Invalidate();
         }
 
-        internal Color TextColor
-        {
-            get { return textColor; }
-        }
-
         public Typeface Typeface
         {
             get { return typeface; }

@@ -21,8 +21,6 @@ namespace Java.IO
     public class EOFException : IOException
     {
         public EOFException() { }
-
-        public EOFException(string message) : base(message) { }
     }
 
     /// <summary>A path name, normalized as Java does (no repeated or trailing separators).</summary>

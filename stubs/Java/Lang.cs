@@ -15,7 +15,6 @@ namespace Java.Lang
         public static implicit operator Object(int v) { return new Object(v); }
         public static implicit operator Object(string v) { return v == null ? null : new Object(v); }
         public static explicit operator int(Object o) { return (int)o.value; }
-        public static explicit operator string(Object o) { return o == null ? null : o.value as string ?? o.ToString(); }
 
         /// <summary>The boxed .NET value, or null for a Java-bound object.</summary>
         public object Value { get { return value; } }
