@@ -62,6 +62,8 @@ namespace Tests
             if (App != null)
                 StopTimers();
             Tiles.Stop();
+            foreach (string dir in new[] { Storage, Storage + ".appdata", Storage + ".mail" })
+                try { Directory.Delete(dir, true); } catch (IOException) { }
         }
     }
 }
