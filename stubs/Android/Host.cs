@@ -290,28 +290,27 @@ namespace Android.App
         /// <summary>A finger down and up (50 ms) at x,y; then the double-tap timeout passes, so a single tap is confirmed.</summary>
         public void Tap(float x, float y)
         {
-            long down = now;
-            Touch(Event(down, MotionEventActions.Down, x, y));
-            At(down + 50);
-            Touch(Event(down, MotionEventActions.Up, x, y));
-            At(down + 50 + GestureDetector.DoubleTapTimeout + 50);
+            DownUp(x, y);
+            At(now + GestureDetector.DoubleTapTimeout + 50);
             Frame();
         }
 
         /// <summary>Two taps at x,y, the second 150 ms after the first.</summary>
         public void DoubleTap(float x, float y)
         {
+            long first = now;
+            DownUp(x, y);
+            At(first + 150);
+            Tap(x, y);
+        }
+
+        /// <summary>A finger down at x,y and up 50 ms later.</summary>
+        void DownUp(float x, float y)
+        {
             long down = now;
             Touch(Event(down, MotionEventActions.Down, x, y));
             At(down + 50);
             Touch(Event(down, MotionEventActions.Up, x, y));
-            At(down + 150);
-            long down2 = now;
-            Touch(Event(down2, MotionEventActions.Down, x, y));
-            At(down2 + 50);
-            Touch(Event(down2, MotionEventActions.Up, x, y));
-            At(down2 + 50 + GestureDetector.DoubleTapTimeout + 50);
-            Frame();
         }
 
         /// <summary>A finger held still at x,y for a second, then lifted.</summary>
