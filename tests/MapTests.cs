@@ -24,6 +24,8 @@ namespace Tests
 
         /// <summary>Paths of the tile requests, seen by a relay in front of the test's tile server.</summary>
         protected readonly ConcurrentQueue<string> Requested = new ConcurrentQueue<string>();
+        /// <summary>Tile answers wait while this is reset.</summary>
+        protected readonly ManualResetEventSlim Gate = new ManualResetEventSlim(true);
         readonly HttpListener relay = new HttpListener();
         static readonly HttpClient Http = new HttpClient();
 
@@ -53,6 +55,7 @@ namespace Tests
             Requested.Enqueue(c.Request.Url.AbsolutePath);
             try
             {
+                await Task.Run(() => Gate.Wait());
                 HttpResponseMessage r = await Http.GetAsync(target + c.Request.Url.PathAndQuery);
                 byte[] body = await r.Content.ReadAsByteArrayAsync();
                 c.Response.StatusCode = (int)r.StatusCode;
@@ -176,6 +179,51 @@ namespace Tests
             Until(() => Requested.Contains("/OpenStreetMap/0/0/0.png") && Rows(WorldDb) == 1);
             Host.Frame();
             Assert.True(TileDrawn(0, 0));
+        }
+
+        // J3: the online source used before an offline map is loaded again: web tiles cached in world.sqlitedb.
+        [Fact]
+        public void GoingBackOnlineAfterAnOfflineMapFetchesTheOnlineTilesAgain()
+        {
+            MakeMapDb(System.IO.Path.Combine(MapsDir, "Alps.sqlitedb"));
+            Launch();
+            Until(() => Rows(WorldDb) == 1);
+            Host.Tap(MapIconX, IconY);
+            Assert.True(Host.Choose(SourceX, KindY, "Offline"));
+            Assert.True(Host.Choose(SourceX, SourceY, "Alps"));
+            Requested.Clear();
+            Assert.True(Host.Choose(SourceX, KindY, "Online"));
+            Host.Choose(SourceX, SourceY, "ArcGIS Imagery World 2D Map");
+
+            Assert.Equal("Online Map: ArcGIS Imagery World 2D Map Loaded", App.mpanel.tIns.Text);
+            Assert.False(App.mapView.tileProvider.OfflineMode);
+            Until(() => Requested.Contains("/ArcGIS_Imagery_World_2D_Map/0/0/0.png") && Rows(WorldDb) == 1);
+        }
+
+        // J3: a source chosen while the last one's tiles arrive: those are neither stored nor drawn as the new source's.
+        [Fact]
+        public void SwitchingSourcesWhileTilesArriveKeepsOnlyTheNewSourcesTiles()
+        {
+            Launch();
+            SliderTo(10);
+            Host.Tap(MapIconX, IconY);
+            Gate.Reset();
+            Assert.True(Host.Choose(SourceX, SourceY, "Bing Map"));
+            Android.Database.Sqlite.SQLiteDatabase bing = App.tilesDB;
+            Thread yandex = new Thread(() => Host.Choose(SourceX, SourceY, "Yandex Map"));
+            // Bing tiles that have arrived wait to be stored while Yandex is chosen.
+            lock (bing)
+            {
+                Gate.Set();
+                Thread.Sleep(300);
+                yandex.Start();
+                Thread.Sleep(300);
+            }
+            yandex.Join();
+
+            Rect r = App.mapView.tileManager.getVisibleRegion();
+            var cells = Enumerable.Range(r.Left, r.Right - r.Left + 1).SelectMany(x => Enumerable.Range(r.Top, r.Bottom - r.Top + 1).Select(y => (x, y))).ToList();
+            Until(() => cells.All(c => Requested.Contains($"/YandexMap/10/{c.x}/{c.y}.png")) && Rows(WorldDb, "z = 7") == cells.Count);
         }
 
         // J3 (and J2's offline read): an offline map's tiles are drawn with no web source.

@@ -128,7 +128,7 @@ namespace Tests
     // The place search's rules: the merge of its three sources and the order by distance.
     public class SearchRuleTests : SearchPanelTest
     {
-        [Fact] // every source adds each match to all seven lists; the list holds each place once, nearest first
+        [Fact] // every source adds each match to all seven lists; the list holds each result once, nearest first
         public void MergeTakesThreeSourcesAndOrdersByDistance()
         {
             Launch();
@@ -142,11 +142,10 @@ namespace Tests
                 Assert.Equal(b.zName1.Count, n);
             Assert.Equal(20, b.zPhone.Count(s => s.Length > 0));
 
-            int unique = b.Name1.Distinct().Count();
-            Assert.Equal(41, unique);
-            Assert.Equal(b.Name1.Take(unique), b.Name1.Distinct());
-            for (int i = 1; i < unique; i++)
-                Assert.True(b.Dist[i] > b.Dist[i - 1]);
+            // a place found by several sources lies at one distance: those ties keep their order, with their phone and web
+            int[] order = Enumerable.Range(0, b.zDist.Count).OrderBy(i => b.zDist[i]).ToArray();
+            Assert.Equal(41, b.Name1.Distinct().Count());
+            Assert.Equal(order.Select(i => b.zName1[i] + b.zPhone[i] + b.zWeb[i]), b.Name1.Select((n, i) => n + b.Phone[i] + b.Web[i]));
             Assert.Equal("Kailash Hotel and Restaurant", b.Name1[0]);
             Assert.Equal(0.254, b.Dist[0], 3);
         }

@@ -96,7 +96,7 @@ namespace Tests
 
     public class WayPointJobTests : WayPointTest
     {
-        // J7: fixes move the marker and, while following, the map; the GPS icon toggles following; a disabled provider is reported.
+        // J7: fixes move the marker and, while following, the map; the GPS icon toggles following, and a press while the provider is disabled is not counted; a disabled provider is reported.
         [Fact]
         public void GpsFixesMoveMarkerAndFollowedMap()
         {
@@ -123,6 +123,10 @@ namespace Tests
             Host.GpsEnabled(false);
             Assert.Equal("GPS Signal Unavailable", Host.Recorded("toast").Last());
             Assert.Equal(0, App.mapView.LocStatus);
+            Host.Tap(1198, 24);
+            Host.GpsEnabled(true);
+            Host.Tap(1198, 24);
+            Assert.Equal("GPS Tracking ON", Host.Recorded("toast").Last());
         }
 
         // J8: a double tap opens the waypoint panel with the address looked up; Save refuses an empty name and stores a name; a double tap on the waypoint edits it.
@@ -195,7 +199,7 @@ namespace Tests
             Assert.Equal("Om Petroleum", App.poiData.getAllPoints(false).Single().name);
         }
 
-        // J10: Navigate To draws the route; fixes update the progress texts step by step until the destination is reached; the free version speaks and draws no instruction.
+        // J10: Navigate To draws the route; fixes update the progress texts step by step until the destination is reached, and not while far off the route; the free version speaks and draws no instruction.
         [Fact]
         public void NavigateToWayPointFollowsRouteToArrival()
         {
@@ -209,6 +213,11 @@ namespace Tests
             Assert.Equal(840, path[path.Length - 2], 2f);
             Assert.Equal(270, path[path.Length - 1], 2f);
             double corner = App.DestLat - 0.0004;
+
+            Fix(23.05, 72.40);
+            Fix(23.05, 72.40);
+            Assert.NotNull(App.drs);
+            Assert.NotEqual("Destination Reached!", App.TInfoStr);
 
             Fix(Lat0 - 0.0135, Lon0);
             Assert.Equal("1.5 km of 400 m", App.TrackStr2);
@@ -274,7 +283,7 @@ namespace Tests
             Assert.Equal((int)(352 * App.TrackStepP / 100) * 1.1041666, bar.Values[2] - bar.Values[0], 1.0);
         }
 
-        // J16: waypoints stay in the app's database across launches, and WayPoints.dat is rewritten after each change.
+        // J16: waypoints stay in the app's database and on the maps across launches, and WayPoints.dat is rewritten after each change.
         [Fact]
         public void WayPointsKeptInDatabaseAndExportedAfterEveryChange()
         {
@@ -285,7 +294,10 @@ namespace Tests
             TapOn("Save");
             Assert.Equal(new[] { "Dhaba True" }, Exported());
 
-            Launch();
+            LaunchAtFix();
+            Host.DoubleTap(645, 465);
+            Assert.Equal("Edit WayPoint", App.wpanel.txInfo.Text);
+            TapOn("Save");
             Host.Tap(1072, 24);
             GeoItemPV row = Rows().Single();
             Assert.Equal("Dhaba", row.Name1);

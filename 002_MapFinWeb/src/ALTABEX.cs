@@ -581,9 +581,8 @@ namespace MapFinWeb
      
                     
                     // The step is complete once the nearest segment is the step's last one and the
-                    // position is within 150 of its end point, in the units Distance.distance
-                    // returns.
-                    if (((i1 + 1) == cc - 1) && (Distance.distance(mapView.gpsLocation.Latitude, mapView.gpsLocation.Longitude, drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep).PolyLine.Points.ElementAt(cc - 1).Latitude / 1000000.0, drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep).PolyLine.Points.ElementAt(cc - 1).Longitude / 1000000.0) < 150))
+                    // position is within 150 m of its end point; Distance.distance returns km.
+                    if (((i1 + 1) == cc - 1) && (Distance.distance(mapView.gpsLocation.Latitude, mapView.gpsLocation.Longitude, drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep).PolyLine.Points.ElementAt(cc - 1).Latitude / 1000000.0, drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep).PolyLine.Points.ElementAt(cc - 1).Longitude / 1000000.0) < 0.150))
                     {
                         // The last step is never made active. Reaching the step before it counts
                         // as arrival, which clears both overlays and drops drs, so later updates
@@ -921,6 +920,12 @@ namespace MapFinWeb
             mapViewD.overlays.Add(poioD);
 
             poiData = new POIProvider(this.context);
+            List<POI> stored = poiData.getAllPoints(false);
+            for (int i = 0; i < stored.Count; i++)
+            {
+                poio.addPoint(stored[i]);
+                poioD.addPoint(stored[i]);
+            }
 
             this.zSlide = new ZView(this.context, this.mapView, this);
             System.IO.Stream stzs = ((Context)this.context).Assets.Open("ZSlider.png");

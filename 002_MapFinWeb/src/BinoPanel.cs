@@ -705,18 +705,17 @@ namespace MapFinWeb
                                                    else { zPhone.Add(""); zWeb.Add(""); }
                                                }
                                            // This is a selection sort into the output lists. Each
-                                           // pass picks the smallest distance greater than the one
-                                           // picked in the previous pass (index zT). The first
-                                           // pass takes the overall minimum. For example,
-                                           // distances 300, 100, 200 are output as 100, 200, 300.
+                                           // pass picks the smallest distance after the one picked
+                                           // in the previous pass (index zT); equal distances follow
+                                           // in list order. The first pass takes the overall
+                                           // minimum. For example, distances 300, 100, 200 are
+                                           // output as 100, 200, 300.
                                            int zT = 0;
                                            int zTRememberIndexDistance = 0;
                                            for (int j = 0; j < zDist.Count; j++)
                                            {
                                                // Each pass starts from 2012522, so a candidate must
-                                               // be below this value to be picked. If no distance
-                                               // qualifies, the previous index is kept, and that
-                                               // entry is added again.
+                                               // be below this value to be picked.
                                                double tempzdD = 2012522;
                                                for (int i = 0; i < zDist.Count; i++)
                                                {
@@ -729,7 +728,7 @@ namespace MapFinWeb
                                                        }
                                                    }
                                                    else
-                                                       if (zDist[i] < tempzdD && zDist[i] > zDist[zT])
+                                                       if (zDist[i] < tempzdD && (zDist[i] > zDist[zT] || (zDist[i] == zDist[zT] && i > zT)))
                                                        {
                                                            zTRememberIndexDistance = i;
                                                            tempzdD = zDist[i];

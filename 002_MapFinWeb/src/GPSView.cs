@@ -45,16 +45,9 @@ namespace MapFinWeb
             MotionEventActions action = e.Action;
             if (action == MotionEventActions.Down)
             {
-                // The local Status flips on every press, even when the location source is
-                // unavailable, so it can drift from mv.Status.
-                if (Status == 0)
-                {
-                    Status = 1;
-                }
-                else
-                {
-                    Status = 0;
-                }
+                // A press asks for the opposite of the map's state, so a press while the location
+                // source is unavailable changes nothing.
+                Status = (mv.Status == 0) ? 1 : 0;
                 // When LocStatus is 0 only the disabled image is shown and the map's GPS state is
                 // left unchanged.
                 if (mv.LocStatus == 0)

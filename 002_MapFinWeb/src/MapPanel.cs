@@ -631,12 +631,18 @@ namespace MapFinWeb
                 if (spCAT.SelectedItemPosition == 0)
                 {
 					
-                    // Online reload happens only when the source index changes, so choosing the
-                    // same source again leaves the tile cache as it is.
-                    if(mMap.mapProvider != spCATW.SelectedItemPosition)
+                    // Online reload happens when the source index changes or an offline map is
+                    // shown, so choosing the same online source again leaves the tile cache as it is.
+                    if(mMap.mapProvider != spCATW.SelectedItemPosition || mMap.mapType == 0)
 					{
 					mMap.mapProvider = spCATW.SelectedItemPosition;
 					mMap.mpanel.oName.Text = "Offline " + spCATW.SelectedItem;
+
+                    // Cached tiles and downloads are cleared before world.sqlitedb is rebuilt and
+                    // the provider index changes, so tiles from the old source are neither reused
+                    // nor stored.
+                    mMap.mapView.tileProvider.Clear();
+                    mMap.mapViewD.tileProvider.Clear();
 					
 					
 					  // world.sqlitedb is rebuilt from the first 15360 bytes of the asset each
@@ -665,12 +671,6 @@ namespace MapFinWeb
 
                     mMap.mapView.getTilesProvider().OfflineMode = false;
                     mMap.mapViewD.getTilesProvider().OfflineMode = false;
-
-                    // Cached tiles are cleared before the provider index changes, so tiles from
-                    // the old source are not reused.
-                    mMap.mapView.tileProvider.Clear();
-                    mMap.mapViewD.tileProvider.Clear();
-
 
                     mMap.mapView.tileProvider.mapProvider = spCATW.SelectedItemPosition;
                     mMap.mapView.tileProvider.webProvider.WebTileInd = spCATW.SelectedItemPosition;

@@ -250,11 +250,13 @@ namespace MapFinWeb
         }
 
         /// <summary>
-        /// Forgets the tiles in memory and the pending downloads, so nothing of the previous source
-        /// is shown or stored.
+        /// Forgets the pending downloads and the tiles in memory, so nothing of the previous source
+        /// is shown or stored. Call it before tilesDB's file is replaced.
         /// </summary>
         public void Clear()
         {
+            // Cancelling first waits for a tile being handed over, which is then cleared with the rest.
+            webProvider.cancelDownloads();
             lock (tilesLock)
             {
                 tiles.Clear();
@@ -263,7 +265,6 @@ namespace MapFinWeb
                     arrived.Clear();
                 }
             }
-            webProvider.cancelDownloads();
         }
     }
 }
