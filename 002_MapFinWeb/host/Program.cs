@@ -3,10 +3,12 @@ using System.Globalization;
 using Android.App;
 using GMap.NET;
 
-// The host's part and no more: launches MainActivity on a 1280x800 display through the Android host
-// stand-in, prints what the app shows and says, and reads the user's actions, one a line:
+// The host's part and no more: launches MainActivity, or the activity named by its class name in the
+// first argument (e.g. Bino), on a 1280x800 display through the Android host stand-in, prints what the
+// app shows and says, and reads the user's actions, one a line:
 //   tap X Y | double X Y | long X Y | drag X1 Y1 X2 Y2 | pinch X Y FROM TO | type X Y TEXT
-//   choose X Y ITEM | gps LONGITUDE LATITUDE SPEED_KMH | gps off | gps on | views | wait MS | quit
+//   choose X Y ITEM | gps LONGITUDE LATITUDE SPEED_KMH | gps off | gps on | orient AZIMUTH
+//   views | screen | wait MS | quit
 // With "--tile-server PORT" it runs only the tile server stand-in.
 class Program
 {
@@ -22,7 +24,17 @@ class Program
         if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("GMAP_TILE_SERVER")))
             System.Environment.SetEnvironmentVariable("GMAP_TILE_SERVER", new TileServer().Start(0));
 
-        Host host = Host.Launch<MapFinWeb.MainActivity>();
+        Type activity = typeof(MapFinWeb.MainActivity);
+        if (args.Length > 0)
+        {
+            activity = Array.Find(activity.Assembly.GetTypes(), t => t.Name == args[0] && typeof(Activity).IsAssignableFrom(t));
+            if (activity == null)
+            {
+                Console.WriteLine("unknown activity: " + args[0]);
+                return;
+            }
+        }
+        Host host = Host.Launch(activity);
         PrintRecords(host);
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -50,6 +62,11 @@ class Program
                     case "views":
                         foreach (Host.ShownView v in host.Shown())
                             Console.WriteLine("view " + v);
+                        break;
+                    case "orient": host.Orientation(F(w[1])); break;
+                    case "screen":
+                        foreach (Android.Graphics.Canvas.Call c in host.LastFrame.Calls)
+                            Console.WriteLine("draw " + c);
                         break;
                     case "wait": host.Wait(int.Parse(w[1])); break;
                     case "quit": return;
