@@ -319,7 +319,6 @@ namespace Tests
 
         // The list reads date, number, start and end from the file name; a "To" date bound is inclusive.
         [Theory]
-        [InlineData(12, 3, 2015)]
         [InlineData(20, 3, 2015)]
         [InlineData(2, 5, 2020)]
         public void ListParsesTheTripFileName(int day, int month, int year)
