@@ -84,33 +84,21 @@ namespace Lucuma
 
 namespace Lucuma.Libs
 {
-    public class GoogleGmap : IGeoCodeProvider
+    /// <summary>What every provider does here: it answers from the places data file.</summary>
+    public abstract class PlacesProvider : IGeoCodeProvider
     {
         public IGeoCodeResult GetCoordinates(string address) { return GeoCodeResult.Lookup(address); }
     }
 
-    public class BingMap : IGeoCodeProvider
-    {
-        public IGeoCodeResult GetCoordinates(string address) { return GeoCodeResult.Lookup(address); }
-    }
+    public class GoogleGmap : PlacesProvider { }
 
-    public class CloudMade : IGeoCodeProvider
-    {
-        public IGeoCodeResult GetCoordinates(string address) { return GeoCodeResult.Lookup(address); }
-    }
+    public class BingMap : PlacesProvider { }
 
-    public class YahooPlaceFinder : IGeoCodeProvider
-    {
-        public IGeoCodeResult GetCoordinates(string address) { return GeoCodeResult.Lookup(address); }
-    }
+    public class CloudMade : PlacesProvider { }
 
-    public class MapQuestMap : IGeoCodeProvider
-    {
-        public IGeoCodeResult GetCoordinates(string address) { return GeoCodeResult.Lookup(address); }
-    }
+    public class YahooPlaceFinder : PlacesProvider { }
 
-    public class OpenStreetMap : IGeoCodeProvider
-    {
-        public IGeoCodeResult GetCoordinates(string address) { return GeoCodeResult.Lookup(address); }
-    }
+    public class MapQuestMap : PlacesProvider { }
+
+    public class OpenStreetMap : PlacesProvider { }
 }
