@@ -17,7 +17,7 @@ namespace MailLib
 
             if (client.Connect() && client.Login("store@mailbox.example", "YOUR_PASSWORD"))
                 return true;
-            else return false;
+            else { client = null; return false; }
         }
 
         public bool CreateUser(string un, string pass, string ipa)
@@ -38,12 +38,19 @@ namespace MailLib
             ImapX.Folder f = client.Folders[un];
             smtp.SendMail(msg);
 
+            // The record reaches the Inbox some time after it is sent: wait for it before it is moved.
             ImapX.Message[] msgs = client.Folders.Inbox.Search("ALL");
+            for (int wait = 0; wait < 30 && !Array.Exists(msgs, m => m.Subject.Contains("user -" + un + "-")); wait++)
+            {
+                System.Threading.Thread.Sleep(1000);
+                msgs = client.Folders.Inbox.Search("ALL");
+            }
             for (int n = 0; n < msgs.Length; n++)
             {
                 if (msgs[n].Subject.Contains("user -" + un + "-"))
                 {
                    msgs[n].MoveTo(f);
+                   rval = true;
                 }
             }
 
@@ -67,14 +74,13 @@ namespace MailLib
                 }
             }
 
-            if (msgs.Length > 1)
+            if (msgs.Length > 1 && s_odd != -1)
             {
                for (int n = 0; n < msgs.Length; n++)
                    if (n != s_odd)
                        msgs[n].Remove();
             }
 
-            rval = true;
             return rval;
 
         }

@@ -51,7 +51,7 @@ namespace QuickEmailer
 
         public void SendMessage(string fromAddr, string fromName, string to, string subject, string body, bool isHtml, string smtpHost, bool smtpAnonymous, string smtpUser, string smtpPass)
         {
-            MailMessage msg = new MailMessage();
+            using MailMessage msg = new MailMessage();
             msg.From = new MailAddress(fromAddr, fromName);
             msg.To.Add(to);
             msg.Subject = subject;
@@ -60,7 +60,7 @@ namespace QuickEmailer
             if (isHtml == true)
                 msg.IsBodyHtml = true;
 
-            SmtpClient smtp = new SmtpClient();
+            using SmtpClient smtp = new SmtpClient();
             smtp.Host = smtpHost;
 
             System.Net.NetworkCredential nc = new System.Net.NetworkCredential();
