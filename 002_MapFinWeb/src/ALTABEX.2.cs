@@ -103,6 +103,7 @@ namespace MapFinWeb
 			// Panel Background Image
 			Stream buttonStream = this.Context.Assets.Open ("PanelS.png");
 			Bitmap localizationButtonImage = BitmapFactory.DecodeStream (buttonStream);
+			buttonStream.Close ();
 			Bitmap scaledButtonImage = Bitmap.CreateScaledBitmap (localizationButtonImage, 480, 320, true);
 			BitmapDrawable buttonDrawable = new BitmapDrawable (scaledButtonImage);
 			SetBackgroundColor (Color.BlueViolet);

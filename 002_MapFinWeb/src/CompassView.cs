@@ -48,12 +48,13 @@ namespace MapFinWeb
             BitmapFactory.Options opts = new BitmapFactory.Options();
             Stream inStream = context.Assets.Open("Compass.png");
             this.bMapCompass = BitmapFactory.DecodeStream(inStream,null,opts);
+            inStream.Close();
 
             // Both images are scaled to two thirds, and the positions in Draw depend on these
             // scaled sizes.
             bMapCompass = Bitmap.CreateScaledBitmap(bMapCompass, bMapCompass.Width * 2/3, bMapCompass.Height * 2/3, true);
-            // The alpha is set on the drawable and not on the bitmap. Drawing dr.Bitmap later with
-            // bitmapPaint does not apply it.
+            // The alpha is set on the drawable and not on the bitmap, so Draw sets it on
+            // bitmapPaint for the dial.
             BitmapDrawable dr = new BitmapDrawable(bMapCompass);
             dr.SetAlpha(80);
             bMapCompass=dr.Bitmap;
@@ -61,6 +62,7 @@ namespace MapFinWeb
                 opts = new BitmapFactory.Options();
             inStream = context.Assets.Open("Soy2.png");
             this.bMapSoy = BitmapFactory.DecodeStream(inStream,null,opts);
+            inStream.Close();
 
             bMapSoy = Bitmap.CreateScaledBitmap(bMapSoy, bMapSoy.Width * 2/3, bMapSoy.Height * 2/3, true);
             bitmapPaint = new Paint();
@@ -73,7 +75,9 @@ namespace MapFinWeb
         public void Draw(Canvas canvas)
         {
             canvas.Save();
+            bitmapPaint.Alpha = 80;
             canvas.DrawBitmap(bMapCompass, 0, 800-bMapCompass.Height, bitmapPaint);
+            bitmapPaint.Alpha = 255;
             rotatedBmp = bMapSoy;
             // use canvas.rotate to rotate the picture
             canvas.Rotate((float)bearing, bMapCompass.Width/2+2, 800-bMapCompass.Height/2);

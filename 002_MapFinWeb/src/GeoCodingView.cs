@@ -80,6 +80,7 @@ namespace MapFinWeb
 			int h = display.Height;
 			Stream stream = Context.Assets.Open ("TBaseR2.png");
 			Bitmap bitmap = BitmapFactory.DecodeStream (stream);
+			stream.Close ();
 			Bitmap bmp = Bitmap.CreateScaledBitmap (bitmap, 880, 48, true);
 			Drawable d = new BitmapDrawable (bmp);
 			ImageView imageView1 = new ImageView (context);

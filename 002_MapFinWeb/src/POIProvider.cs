@@ -203,6 +203,7 @@ namespace MapFinWeb
             File file = new File(path);
             file.CreateNewFile();
             StreamWriter fileWriter = new StreamWriter(path);
+            using System.IO.Stream fileStream = fileWriter.BaseStream;
             ObjectOutputStream objOS = new ObjectOutputStream(fileWriter.BaseStream);
             int i = 0;
             // The count comes first so the reader knows how many records to expect.
@@ -230,20 +231,20 @@ namespace MapFinWeb
         }//end
 
         /// <summary>
-        /// Replaces the whole in-memory list with the file contents; the list is cleared before the
-        /// file is opened, so a failed open leaves it empty.
+        /// Replaces the whole in-memory list with the file contents; the list is cleared once the
+        /// file's header and count are read.
         /// </summary>
         public int importPoints(String path, Context context)//begin
         {
-            this.poiColl.Clear();
             File file = new File(path);
-            StreamReader fileReader = new StreamReader(path);
+            using StreamReader fileReader = new StreamReader(path);
             System.IO.Stream ois = fileReader.BaseStream;
             ObjectInputStream objIS = new ObjectInputStream(ois);
             int i = 0;
             // The count is read outside the try, so a file too short to hold it throws instead of
-            // returning 0.
+            // returning 0, and leaves the list as it was.
             int count = objIS.ReadInt();
+            this.poiColl.Clear();
             try
             {
                 // A file shorter than its count ends the loop through EOFException, keeping the
@@ -375,6 +376,7 @@ namespace MapFinWeb
             // either way.
             file.CreateNewFile();
             StreamWriter fileWriter = new StreamWriter(path);
+            using System.IO.Stream fileStream = fileWriter.BaseStream;
             ObjectOutputStream objOS = new ObjectOutputStream(fileWriter.BaseStream);
             int i = 0;
             objOS.WriteInt(poiList.Count);
@@ -406,16 +408,16 @@ namespace MapFinWeb
         /// </summary>
         public int importPoints(String path, Context context)//begin
         {            
-            PoiDB db = new PoiDB(context);
-            db.open();
             File file = new File(path);
-            StreamReader fileReader = new StreamReader(path);
+            using StreamReader fileReader = new StreamReader(path);
             System.IO.Stream ois = fileReader.BaseStream;
             ObjectInputStream objIS = new ObjectInputStream(ois);
             int i = 0;
             // The count is read before the try, so a file too short for the header throws here,
-            // with the database still open.
+            // before the database is opened.
             int count = objIS.ReadInt();
+            PoiDB db = new PoiDB(context);
+            db.open();
             try
             {
                 while (i < count)

@@ -42,6 +42,7 @@ namespace MapFinWeb
             BitmapFactory.Options Options = new BitmapFactory.Options();
             Stream strMap = context.Assets.Open("rcar48.png");
             bMapCompass = BitmapFactory.DecodeStream(strMap, null, Options);
+            strMap.Close();
             BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapCompass);
             // The alpha is applied to the drawable, while Draw paints the bitmap itself with
             // bitmapPaint, which sets its own alpha of 190.

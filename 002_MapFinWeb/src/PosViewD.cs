@@ -42,6 +42,7 @@ namespace MapFinWeb
             BitmapFactory.Options Options = new BitmapFactory.Options();
             Stream strMap = context.Assets.Open("PosDir48.png");
             bMapCompass = BitmapFactory.DecodeStream(strMap, null, Options);
+            strMap.Close();
             BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapCompass);
             bitmapDrawable.SetAlpha(100);
             bMapCompass = bitmapDrawable.Bitmap;

@@ -83,6 +83,7 @@ namespace MapFinWeb
             BitmapFactory.Options opts = new BitmapFactory.Options();
             Stream inStream = context.Assets.Open("Speedometer.png");
             this.bMapCompass = BitmapFactory.DecodeStream(inStream, null, opts);
+            inStream.Close();
 
             bMapCompass = Bitmap.CreateScaledBitmap(bMapCompass, bMapCompass.Width * 2 / 3, bMapCompass.Height * 2 / 3, true);
 
@@ -90,6 +91,7 @@ namespace MapFinWeb
             opts = new BitmapFactory.Options();
             inStream = context.Assets.Open("SpeedSoy2.png");
             this.bMapSoy = BitmapFactory.DecodeStream(inStream, null, opts);
+            inStream.Close();
             bMapSoy = Bitmap.CreateScaledBitmap(bMapSoy, bMapSoy.Width * 2 / 3, bMapSoy.Height * 2 / 3, true);
 
             bitmapPaint = new Paint();

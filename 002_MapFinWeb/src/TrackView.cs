@@ -85,6 +85,7 @@ namespace MapFinWeb
 			int h = display.Height;
 			Stream stream = Context.Assets.Open ("PanelS2.png");
 			Bitmap bitmap = BitmapFactory.DecodeStream (stream);
+			stream.Close ();
 			// The panel image is scaled to 847x48, but the view shows it in a 790x43 box, so the
 			// ImageView's scale type decides how it fits.
 			Bitmap bmp = Bitmap.CreateScaledBitmap (bitmap, 847, 48, true);

@@ -81,9 +81,11 @@ namespace MapFinWeb
 
             Stream strMap1 = context.Assets.Open("PanelS3.png");
             bMap = BitmapFactory.DecodeStream(strMap1);
+            strMap1.Close();
 
             Stream strMap2 = context.Assets.Open("TBaseR2.png");
             bMapB = BitmapFactory.DecodeStream(strMap2);
+            strMap2.Close();
 
             // These starting widths are replaced on the first Draw, when each banner is resized to
             // its measured text.
@@ -111,6 +113,7 @@ namespace MapFinWeb
                 if ((mMap.TrackStr1.Length > 0) || (mMap.TrackStr2.Length > 0) || (mMap.TrackStr1b.Length > 0) || (mMap.TrackStr2b.Length > 0))
                 {
                     bitmapPaint.Color = Color.Black;
+                    bitmapPaint.Alpha = 80;
                     bitmapPaint.TextSize = 24;
                     bitmapPaint.SetTypeface(getTypeface(mMap.Context, 7));
 
@@ -154,6 +157,13 @@ namespace MapFinWeb
                     paint.Color = Color.AliceBlue;
                     paint.StrokeWidth = 4;
                     canvas.DrawLine(640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width, 800 - 12, 640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width + (float)((bMapCompassb.Width - 40) * mMap.TrackMinP / 100), 800 - 12, paint);
+                    // The right half of the second row uses a smaller 19 px serif face, so it is
+                    // measured after its own font and size are set, before either half is placed.
+                    bitmapPaint.SetTypeface(getTypeface(mMap.Context, 2));
+                    bitmapPaint.TextSize = 19;
+                    size1 = bitmapPaint.MeasureText(mMap.TrackStr2b);
+                    if (size1 + 40 != bMapSoyb.Width)
+                        bMapSoyb = Bitmap.CreateScaledBitmap(bMap, (int)size1+40, 48, true);
                     bitmapPaint.TextSize = 24;
                     bitmapPaint.SetTypeface(getTypeface(mMap.Context, 7));
                     // The second row sits 48 px higher, in the strip between 704 and 752.
@@ -163,13 +173,8 @@ namespace MapFinWeb
                     canvas.DrawBitmap(bMapSoy, 640-(bMapSoy.Width+bMapSoyb.Width)/2, 800 - 96, bitmapPaint);
                     canvas.DrawText(mMap.TrackStr2, 640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20, 800 - 64, bitmapPaint);
 
-                    // The right half of the second row uses a smaller 19 px serif face, so it is
-                    // measured after its own font and size are set.
                     bitmapPaint.SetTypeface(getTypeface(mMap.Context, 2));
                     bitmapPaint.TextSize = 19;
-                    size1 = bitmapPaint.MeasureText(mMap.TrackStr2b);
-                    if (size1 + 40 != bMapSoyb.Width)
-                        bMapSoyb = Bitmap.CreateScaledBitmap(bMap, (int)size1+40, 48, true);
                     canvas.DrawBitmap(bMapSoyb, 640-(bMapSoy.Width+bMapSoyb.Width)/2 + bMapSoy.Width, 800 - 96, bitmapPaint);
                     canvas.DrawText(mMap.TrackStr2b, 640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20 + bMapSoy.Width, 800 - 64, bitmapPaint);
 
@@ -190,6 +195,7 @@ namespace MapFinWeb
             if (mMap.GeoCodingVisible && (mMap.GeoCodingStr.Length > 0))
             {
                 bitmapPaint.Color = Color.Black;
+                bitmapPaint.Alpha = 80;
                 bitmapPaint.TextSize = 16;
                 bitmapPaint.SetTypeface(getTypeface(mMap.Context, 5));
 
@@ -204,6 +210,7 @@ namespace MapFinWeb
             if (mMap.TInfoVisible && (mMap.TInfoStr.Length > 0))
             {
                 bitmapPaint.Color = Color.Black;
+                bitmapPaint.Alpha = 80;
                 bitmapPaint.TextSize = 15;
                 bitmapPaint.SetTypeface(getTypeface(mMap.Context, 6));
 

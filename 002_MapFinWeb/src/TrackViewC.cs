@@ -77,22 +77,29 @@ namespace MapFinWeb
 
             Stream strMap = context.Assets.Open("BP2.png");
             bMapMain = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
             strMap = context.Assets.Open("BP2c.png");
             bMapMainC = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
             strMap = context.Assets.Open("Soy2.png");
             bMapSoyM = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
             strMap = context.Assets.Open("SpeedSoy2.png");
             bMapSoyS = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
 
 
             // Three separate decodes so bMapGeo and bMapTInfo can be replaced by rescaled copies
             // without touching the base image bMapD.
             strMap = context.Assets.Open("TBaseR2.png");
             bMapD = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
             strMap = context.Assets.Open("TBaseR2.png");
             bMapGeo = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
             strMap = context.Assets.Open("TBaseR2.png");
             bMapTInfo = BitmapFactory.DecodeStream(strMap);
+            strMap.Close();
             bitmapPaint = new Paint();
         }
 

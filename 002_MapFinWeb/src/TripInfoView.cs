@@ -81,6 +81,7 @@ namespace MapFinWeb
 			int h = display.Height;
 			Stream stream = Context.Assets.Open ("TBaseR2.png");
 			Bitmap bitmap = BitmapFactory.DecodeStream (stream);
+			stream.Close ();
 			// Here filtering is off, unlike the other panels, so the scaled image uses
 			// nearest-neighbour sampling.
 			Bitmap bmp = Bitmap.CreateScaledBitmap (bitmap, 680, 48, false);

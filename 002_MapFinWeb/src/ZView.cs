@@ -51,6 +51,7 @@ namespace MapFinWeb
 
             System.IO.Stream sr = base.Context.Assets.Open("ZLevel.png");
             Bitmap bitmap = BitmapFactory.DecodeStream(sr);
+            sr.Close();
             zLev = bitmap;
             Zoom = 0;
         }
