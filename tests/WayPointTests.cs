@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Canvas = Android.Graphics.Canvas;
@@ -327,6 +328,19 @@ namespace Tests
             Fix(Lat0 - 0.0135, Lon0, 50);
             Assert.Same(route, App.drs);
             Assert.DoesNotContain("Recalculaing Route ...", Host.Recorded("speech"));
+        }
+
+        // Navigate To on a device whose decimal mark is a comma still asks for the route with dotted coordinates.
+        [Fact]
+        public void NavigateUnderCommaDecimalLocaleGetsTheRoute()
+        {
+            LaunchAtFix();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { NavigateNorthEast(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(GoogleMapsApi.Entities.Directions.Response.DirectionsStatusCodes.OK, App.drs.Status);
+            Assert.Contains(Host.Frame().Calls, c => c.Name == "DrawPath");
         }
 
         // Save matches the stored waypoint with the panel's coordinates and renames it in place, keeping its id, alert, phone and web.

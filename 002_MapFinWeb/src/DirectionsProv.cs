@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Linq;
 
@@ -27,15 +28,14 @@ namespace MapFinWeb
         public void GetDirectionsGM (out DirectionsResponse drs, double originLat, double originLong, 
 		                             double destinationLat, double destinationLong, List<PointLatLng> wp, bool alt) {
 			DirectionsRequest request = new DirectionsRequest();
-			// ToString uses the current culture, so on a device where the decimal mark is a comma
-			// the coordinate contains an extra comma.
-			request.Origin = originLat.ToString() + "," + originLong.ToString();
-			request.Destination = destinationLat.ToString() + "," + destinationLong.ToString();
+			// The invariant culture keeps the decimal mark a dot whatever the device's locale.
+			request.Origin = originLat.ToString(CultureInfo.InvariantCulture) + "," + originLong.ToString(CultureInfo.InvariantCulture);
+			request.Destination = destinationLat.ToString(CultureInfo.InvariantCulture) + "," + destinationLong.ToString(CultureInfo.InvariantCulture);
 			// Waypoints are set only when the list is non-empty; a null list throws here.
 			if (wp.Count() > 0) {
 				request.Waypoints = new string[wp.Count()];
 				for(int i=0; i<wp.Count(); i++) {
-					request.Waypoints[i] = wp[i].Lat.ToString() + "," + wp[i].Lng.ToString();
+					request.Waypoints[i] = wp[i].Lat.ToString(CultureInfo.InvariantCulture) + "," + wp[i].Lng.ToString(CultureInfo.InvariantCulture);
 				}
 			}
 			request.Alternatives = alt;
@@ -51,11 +51,11 @@ namespace MapFinWeb
         * Consume the Google Directions API (XML output)
         */
         public List<DirectionSteps> GetDirections(double originLat, double originLong, double destinationLat, double destinationLong) {
-            // N13 gives 13 decimal places but also uses the current culture's separators; the
-            // comma between coordinates is literal.
-            string url = string.Format("http://maps.google.com/maps/api/directions/xml?origin={0,2:N13},{1,2:N13}&destination={2,2:N13},{3,2:N13}&sensor=false", originLat, originLong, destinationLat, destinationLong);
+            // N13 gives 13 decimal places, with the invariant culture's dot; the comma between
+            // coordinates is literal.
+            string url = string.Format(CultureInfo.InvariantCulture, "http://maps.google.com/maps/api/directions/xml?origin={0,2:N13},{1,2:N13}&destination={2,2:N13},{3,2:N13}&sensor=false", originLat, originLong, destinationLat, destinationLong);
             try {
-                WebClient wc = new WebClient();
+                using WebClient wc = new WebClient();
                 string result = wc.DownloadString(url);
                 // A network or parse error returns null, while a response with a non-OK status
                 // returns an empty list.
