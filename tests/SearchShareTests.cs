@@ -181,7 +181,7 @@ namespace Tests
     // J14: registering a sharing account, logging in and out, tracking.
     public class ShareTests : SharePanelTest
     {
-        [Fact] // J14: Register stores the account (once), Log In/Log Out and Track/Stop switch the sharing states
+        [Fact] // J14: Register stores the account (once), Log In/Log Out and Track/Stop switch the sharing states; Track takes the name to track
         public void RegisterLogInAndTrack()
         {
             Launch();
@@ -203,8 +203,11 @@ namespace Tests
             TapLogIn("Log Out");
             Assert.False(App.Sharing);
 
+            Host.Type(1040, 328, "bob");
             Host.Tap(900, 368);
             Assert.True(App.Tracking);
+            Assert.Equal("bob", App.TrackingName);
+            Assert.Equal("alice", App.SharingName);
             Assert.Equal("Stop", Host.Shown().Single(v => v.Left == 860 && v.Top == 348).Text);
             Host.Tap(900, 368);
             Assert.False(App.Tracking);

@@ -197,12 +197,13 @@ namespace MapFinWeb
 
 			System.IO.Stream stream = context.Assets.Open ("PanelS.png");
 			Bitmap bitmap = BitmapFactory.DecodeStream (stream);
+			stream.Close ();
 			// The background image is stretched to a fixed 450 × 370, whatever size the asset is.
 			Bitmap thumbImage = Bitmap.CreateScaledBitmap (bitmap, 450, 370, true);
 			BitmapDrawable drawable = new BitmapDrawable (thumbImage);
 
 			SetBackgroundColor(Color.BlueViolet);
-			Background.SetAlpha(110);
+			drawable.SetAlpha(110);
 			this.SetBackgroundDrawable (drawable);
 
 			bClosel.Click += delegate
@@ -261,7 +262,7 @@ namespace MapFinWeb
 				{
 					bConnect.SetText("Stop", TextView.BufferType.Normal);
 					mMap.Tracking = true;
-					mMap.SharingName = edUserName.Text;
+					mMap.TrackingName = etWActivity.Text;
 				}
 				else
 				{
