@@ -81,18 +81,18 @@ namespace MapFinWeb
                  v.LayoutParameters = ip;
 
                
-                // Views that are not TextViews throw on the casts below, and the empty catch skips
-                // them so the remaining children still get their sizes.
+                // Views that are not TextViews or Spinners throw on the casts below, and the empty
+                // catch skips them so the remaining children still get their sizes.
                 try
                 {
                     // The text size is set to 12 px times the smaller of the two scale factors.
                     // With factors 1.5 and 2 that gives 12 * 1.5 = 18 px. The existing size is
                     // multiplied by zero, so it never adds up across repeated layouts.
-                    if (!((TextView)v).Text.Equals("Search For Places"))
+                    if (v is TextView && !((TextView)v).Text.Equals("Search for Places"))
                     ((TextView)v).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)v).TextSize * 0f + 12f) * (Java.Lang.Math.Min(1 * 1 * mMap.dScaleFactorX * 1 + 0f, 1 * 1 * mMap.dScaleFactorY * 1 + 0f)));
 
-                    // Only a view whose runtime type is exactly Button passes this check.
-                    if (((object)((View)v).GetType()).Equals(typeof(Android.Widget.Button)))
+                    // Only a view whose runtime type is exactly Spinner passes this check.
+                    if (((object)((View)v).GetType()).Equals(typeof(Android.Widget.Spinner)))
                         ((TextView)((Spinner)v).SelectedView).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(1 * 1 * mMap.dScaleFactorX * 1 + 0f, 1 * 1 * mMap.dScaleFactorY * 1 + 0f)));
                 }
                 catch { }
@@ -107,7 +107,7 @@ namespace MapFinWeb
         /// </summary>
         public void ShowNotification(string txt)
         {
-            Notification notification = new Notification(0, txt, System.Environment.TickCount);
+            Notification notification = new Notification(Android.Resource.Drawable.IcDialogMap, txt, System.Environment.TickCount);
             PendingIntent pi = PendingIntent.GetActivity(mMap.Context, 0, new Intent(Context, mMap.act1.GetType()), 0);
             notification.SetLatestEventInfo(mMap.Context, "TripEveryday Waypoint", txt, pi);
 
@@ -282,7 +282,7 @@ namespace MapFinWeb
             spnl.Add("airport");
             spnl.Add("amusement_park");
             spnl.Add("aquarium");
-            spnl.Add("art_gallary");
+            spnl.Add("art_gallery");
             spnl.Add("atm");
             spnl.Add("bakery");
             spnl.Add("bank");
@@ -299,7 +299,7 @@ namespace MapFinWeb
             spnl.Add("car_repair");
             spnl.Add("car_wash");
             spnl.Add("casino");
-            spnl.Add("cementery");
+            spnl.Add("cemetery");
             spnl.Add("church");
             spnl.Add("city_hall");
             spnl.Add("clothing_store");
@@ -432,13 +432,14 @@ namespace MapFinWeb
             // size.
             var iStream = base.Context.Assets.Open("PanelS.png");
             Bitmap  bmp = BitmapFactory.DecodeStream(iStream);
+            iStream.Close();
 
             Bitmap bm1 = Bitmap.CreateScaledBitmap(bmp, 450, 370, true);
             BitmapDrawable bd1 = new BitmapDrawable(bm1);
-            // The background colour and alpha are set first, but SetBackgroundDrawable then
-            // replaces that background with the bitmap.
+            // The background colour is set first, but SetBackgroundDrawable then replaces that
+            // background with the bitmap, which carries the alpha.
             this.SetBackgroundColor(Android.Graphics.Color.BlueViolet);
-            this.Background.SetAlpha(110);
+            bd1.SetAlpha(110);
             this.SetBackgroundDrawable(bd1);
 
             // Closing hides the panel, restores the map's 3D view state and clears the highlight
@@ -490,10 +491,11 @@ namespace MapFinWeb
                                        }
                                        if (chARM.Checked)
                                        {
-                                           plr.Radius = System.Convert.ToDouble(edRad.Text);
+                                           plr.Radius = edRad.Text.Length < 1 ? 0 : System.Convert.ToDouble(edRad.Text);
                                            if (edRad.Text.Length < 1 || plr.Radius == 0)
                                            {
                                                Toast.MakeText(context, "Enter Something in Radius", ToastLength.Long).Show();
+                                               return;
                                            }
                                        }
 
@@ -573,10 +575,10 @@ namespace MapFinWeb
 
                                            if (chPlace.Checked) plt.Query = edPlace.Text;
                                            if (chARM.Checked) plt.Radius = System.Convert.ToDouble(edRad.Text);
-                                            // Here a text search needs a live GPS fix even when a
-                                            // waypoint was chosen. Without one, the handler
-                                            // returns silently.
-                                            if( mMap.mapView.getGpsLocation() == null)
+                                            // Like the nearby search, a text search needs a live
+                                            // GPS fix only around "Me"; a waypoint supplies the
+                                            // position.
+                                            if( mMap.mapView.getGpsLocation() == null && spWCAT.SelectedItemPosition == 0)
                                                 return;
                                        
                                            loca = new Location(curLOC.Latitude, curLOC.Longitude);
@@ -584,9 +586,9 @@ namespace MapFinWeb
 
                                            if (chCAT.Checked)
                                            {
-                                               // The text search gets the display label from spn,
-                                               // not the key from spnl.
-                                               var t1 = spn.GetItem(spCAT.SelectedItemPosition);
+                                               // The text search gets the key from spnl, as the
+                                               // nearby search does.
+                                               var t1 = spnl[spCAT.SelectedItemPosition];
                                                plt.Types = t1;
                                            }
 
@@ -619,11 +621,10 @@ namespace MapFinWeb
                                        // list.
                                        if (!(resPlace.Results == null && resPlaceText.Results == null && result == null ))
                                        {
-                                           // Each flag becomes true only when that source returned
-                                           // an empty list. A source that returned null leaves its
-                                           // flag false, so "Nothing Found" is shown only when all
-                                           // three sources came back empty.
-                                           bool sc1 = false, sc2 = false, sc3 = false;
+                                           // Each flag becomes true when that source returned
+                                           // null or an empty list, so "Nothing Found" is shown,
+                                           // and no result view added, when no source found any.
+                                           bool sc1 = resPlace.Results == null, sc2 = resPlaceText.Results == null, sc3 = result == null;
                                             if (resPlace.Results != null)
                                                 if (resPlace.Results.Count() < 1) sc1 = true;
                                             if (resPlaceText.Results != null)
@@ -638,6 +639,7 @@ namespace MapFinWeb
                                                        mMap.Restore3DViewState();
                                                        mMap.bv.SetBackgroundColor(Color.Transparent);
                                                        Android.Widget.Toast.MakeText(context, "Nothing Found", ToastLength.Long).Show();
+                                                       return;
                                                    }
 
                                           

@@ -8,5 +8,11 @@ namespace Android
             /// <summary>The platform's layout of a spinner item: one text view.</summary>
             public const int SimpleSpinnerItem = 17367048;
         }
+
+        public sealed class Drawable
+        {
+            /// <summary>The platform's map icon.</summary>
+            public const int IcDialogMap = 17301546;
+        }
     }
 }
