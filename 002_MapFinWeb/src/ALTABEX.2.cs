@@ -107,9 +107,8 @@ namespace MapFinWeb
 			Bitmap scaledButtonImage = Bitmap.CreateScaledBitmap (localizationButtonImage, 480, 320, true);
 			BitmapDrawable buttonDrawable = new BitmapDrawable (scaledButtonImage);
 			SetBackgroundColor (Color.BlueViolet);
-			Background.SetAlpha (110);
-			// The bitmap drawable replaces the colored background, so the alpha of 110 applies
-			// only to the earlier color drawable.
+			buttonDrawable.SetAlpha (110);
+			// The bitmap drawable replaces the colored background and carries the alpha of 110.
 			SetBackgroundDrawable (buttonDrawable);
 		}
 
