@@ -382,14 +382,14 @@ namespace Tests
             Assert.Equal(expected, App.mapView.getZoom());
         }
 
-        // J2 rule: a pinch's scale is kept at 0.1 or more, so it zooms out at most nine levels.
+        // J2 rule: a pinch's scale is kept at 0.1 or more, and each level halves it, so it zooms out at most four levels.
         [Fact]
-        public void APinchInZoomsOutAtMostNineLevels()
+        public void APinchInZoomsOutAtMostFourLevels()
         {
             Launch();
             SliderTo(12);
             Host.Pinch(640, 500, 400, 20);
-            Assert.Equal(3, App.mapView.getZoom());
+            Assert.Equal(8, App.mapView.getZoom());
         }
     }
 
@@ -421,6 +421,19 @@ namespace Tests
                 Assert.Equal(lon, back.x, degPerPx);
                 Assert.Equal(lat, back.y, degPerPx);
             }
+        }
+
+        // TilesManager: a location given as its ratio of the map size is the same location.
+        [Fact]
+        public void ALocationByRatioIsTheLocationOfThatRatio()
+        {
+            TilesManager m = At(10);
+            PointD r = m.calcRatio(72.37, 23.02);
+            m.setLocationByRatio(r.x, r.y);
+            Rect a = m.getVisibleRegion();
+            m.setLocation(72.37, 23.02);
+            Rect b = m.getVisibleRegion();
+            Assert.Equal((b.Left, b.Top, b.Right, b.Bottom), (a.Left, a.Top, a.Right, a.Bottom));
         }
 
         // TilesManager: points beyond the world clamp to its edge pixels.

@@ -318,6 +318,7 @@ namespace MapFinWeb
                 // The panel background image is scaled to a fixed 450x370 bitmap.
                 System.IO.Stream iW = base.Context.Assets.Open("PanelS.png");
                 global::Android.Graphics.Bitmap bitWP = global::Android.Graphics.BitmapFactory.DecodeStream(iW);
+                iW.Close();
                 Bitmap bmbP = Bitmap.CreateScaledBitmap(bitWP, 450, 370, true);
                 BitmapDrawable nBW = new BitmapDrawable(bmbP);
 
@@ -643,6 +644,7 @@ namespace MapFinWeb
                     // nor stored.
                     mMap.mapView.tileProvider.Clear();
                     mMap.mapViewD.tileProvider.Clear();
+                    if (mMap.tilesDB != null) mMap.tilesDB.Close();
 					
 					
 					  // world.sqlitedb is rebuilt from the first 15360 bytes of the asset each
@@ -693,6 +695,7 @@ namespace MapFinWeb
                     String path =
                     Android.OS.Environment.ExternalStorageDirectory +
                     "/TripEveryDay/Maps/" + spCATW.SelectedItem.ToString() + ".sqlitedb";
+                    if (mMap.tilesDB != null) mMap.tilesDB.Close();
                     mMap.tilesDB = SQLiteDatabase.OpenDatabase(path, null,
                      DatabaseOpenFlags.OpenReadwrite);
 

@@ -145,10 +145,12 @@ namespace MapFinWeb
             Stream ims = context.Assets.Open("Map5.png");
 
             bMapMap = BitmapFactory.DecodeStream (ims);
+            ims.Close ();
             bMapMap = Bitmap.CreateScaledBitmap (bMapMap, viewWidthZ, viewHeightZ / 2, true);
 
             Stream ims1 = base.Context.Assets.Open ("Grid.png");
             Bitmap bm = BitmapFactory.DecodeStream (ims1);
+            ims1.Close ();
             int sired = System.Math.Min (viewWidthZ, viewHeightZ);
             scaledGrid = Bitmap.CreateScaledBitmap (bm, 256, 256, true);
 
@@ -480,14 +482,14 @@ namespace MapFinWeb
                             canTsX = (int)((double)this.mScaleDetector.FocusX - (double)(base.Width / 2));
                             canTsY = (int)((double)this.mScaleDetector.FocusY - (double)(base.Height / 2));
 
-                            // The accumulated scale becomes whole zoom steps by counting down
+                            // The accumulated scale becomes whole zoom steps by halving it
                             // while above 1. For example, 2.5 gives two zoomIn calls and 0.3 gives
-                            // 1/0.3 ≈ 3.33, so three zoomOut calls. A scale between 0.5 and 2
+                            // 1/0.3 ≈ 3.33, so two zoomOut calls. A scale between 0.5 and 2
                             // still counts one step when it is above 1 or its inverse is above 1.
                             double zm = (Double)mScaleFactor;
                             if (zm > 1.0) {
                                 double znum = Math.Floor(mScaleFactor);
-                                for (; zm > 1; zm--) {
+                                for (; zm > 1; zm /= 2) {
                                     this.zoomIn();
                                 }
                             }
@@ -496,7 +498,7 @@ namespace MapFinWeb
                                     System.Single sc = 1 / (float)(mScaleFactor);
                                     Math.Floor(sc);
                                     zm = 1 / (Double)(mScaleFactor);
-                                    for (; zm > 1; zm--) {
+                                    for (; zm > 1; zm /= 2) {
                                         this.zoomOut();
                                     }
                                 }
@@ -684,7 +686,8 @@ namespace MapFinWeb
             
             // Overlays get onClick on every touch event, including moves, and not only on
             // confirmed taps.
-            PointD tmp = this.tileManager.pixelXYToLonLat ((int)nPoint.x, (int)nPoint.y);
+            Android.Graphics.Point seekP = this.tileManager.lonLatToPixelXY (this.seekLocation.x, this.seekLocation.y);
+            PointD tmp = this.tileManager.pixelXYToLonLat (seekP.X - viewWidth / 2 + (int)nPoint.x, seekP.Y - viewHeight / 2 + (int)nPoint.y);
             if (this.overlays != null) {
                 for (Int32 i = 0; i < this.overlays.Count; i++) {
                     overlays[i].onClick (tmp.x, tmp.y);

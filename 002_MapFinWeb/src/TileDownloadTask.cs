@@ -66,7 +66,8 @@ namespace MapFinWeb
         }
         //ok, go on
         
-        System.IO.Stream input= httpConnection.InputStream;
+        using (System.IO.Stream input= httpConnection.InputStream)
+        {
         byte[] buffer=new byte[4096];
         ByteArrayOutputStream output =new ByteArrayOutputStream();
         while(true) 
@@ -82,6 +83,7 @@ namespace MapFinWeb
         file=output.ToByteArray();
         output.Close();
         taskState = TASK_COMPLETE;
+        }
         }
         catch (SocketTimeoutException e) 
         {

@@ -221,7 +221,7 @@ namespace MapFinWeb
         public void setLocationByRatio(double x, double y)
         {
             double longitude = x * MaxMinLongitude + MinLongitude;
-            double latitude = -1 * (y * MaxMinLatitude) + MinLatitude;
+            double latitude = 90 - 360 * Math.Atan(System.Math.Exp(-(0.5 - y) * 2 * Math.PI)) / Math.PI;
             updateVisibleRegion(longitude, latitude, zoom);
         }
         public void setViewDimensions(int width, int height)
