@@ -129,7 +129,7 @@ namespace Tests
             Assert.Equal("GPS Tracking ON", Host.Recorded("toast").Last());
         }
 
-        // J8: a double tap opens the waypoint panel with the address looked up; Save refuses an empty name and stores a name; a double tap on the waypoint edits it.
+        // J8: a double tap opens the waypoint panel with the address looked up; Save refuses an empty name and stores a name; a double tap on the waypoint edits it, refusing an empty coordinate and storing new ones.
         [Fact]
         public void DoubleTapCreatesWayPointAndSaveStoresIt()
         {
@@ -158,6 +158,15 @@ namespace Tests
             Assert.Equal("Edit WayPoint", App.wpanel.txInfo.Text);
             Assert.Equal("Dhaba", App.wpanel.edPlace.Text);
             Assert.Single(App.poiData.getAllPoints(false));
+
+            Host.Type(App.wpanel.txLongV, "");
+            TapOn("Save");
+            Assert.Equal("Please Enter Valid WayPoint Coordinates.", Host.Recorded("toast").Last());
+            Host.Type(App.wpanel.txLongV, "72.37");
+            Host.Type(App.wpanel.txLatV, "23.02");
+            TapOn("Save");
+            p = App.poiData.getAllPoints(false).Single();
+            Assert.Equal((72.37, 23.02, 72.37 * 23.02), (p.longitude, p.latitude, p.id));
         }
 
         // J9: the waypoint list filters by name, starts Call/Web/Share, shows and hides a waypoint on the maps and deletes it.
@@ -351,6 +360,37 @@ namespace Tests
                 new object[] { h.id, h.alin, h.Phone, h.Web });
         }
 
+        // Save of a new waypoint no longer stored: bad coordinates are refused, and a stored waypoint holding its id (longitude times latitude) is kept.
+        [Fact]
+        public void SaveOfAnUnstoredWayPointRefusesBadCoordinatesAndKeepsAnotherWithItsId()
+        {
+            LaunchAtFix();
+            Host.DoubleTap(640, 470);
+            double id = App.wpanel.Long * App.wpanel.Lat;
+            App.poiData.deletePOI(id);
+            Host.Type(App.wpanel.txLatV, "north");
+            TapOn("Save");
+            Assert.Equal("Please Enter Valid WayPoint Coordinates.", Host.Recorded("toast").Last());
+            Assert.Empty(App.poiData.getAllPoints(false));
+
+            App.poiData.addPOI(id, "Hotel Sahyog", 72.38495, 23.00462, true, "", "", "", "");
+            Host.Type(App.wpanel.txLatV, App.wpanel.Lat.ToString());
+            TapOn("Save");
+            Assert.Equal("Another WayPoint has the same ID.", Host.Recorded("toast").Last());
+            Assert.Equal("Hotel Sahyog", App.poiData.getAllPoints(false).Single().name);
+        }
+
+        // The waypoint list gives 0 km to a waypoint at the fix.
+        [Fact]
+        public void ListGivesZeroKmToAWayPointAtTheFix()
+        {
+            Launch();
+            Fix(23.01853, 72.36641);   // Rajwadi Kathiyawadi Dhaba
+            App.poiData.addPOI(72.36641 * 23.01853, "Rajwadi Kathiyawadi Dhaba", 72.36641, 23.01853, true, "", "", "", "");
+            Host.Tap(1072, 24);
+            Assert.Contains(Host.Shown(), s => s.Text == "0.000 km");
+        }
+
         // PoiDB's visible flag: hidden points are left out of the visible list and shown again when the flag is set back.
         [Fact]
         public void VisibleFlagSelectsPoints()
@@ -363,6 +403,7 @@ namespace Tests
             App.poiData.setPointVisible(72.38495 * 23.00462, true);
             App.poiData.setPointVisible(2.5, false);
             Assert.Equal(new[] { "Hotel Sahyog" }, App.poiData.getAllPoints(true).Select(p => p.name));
+            Assert.Equal(new[] { true, false }, new[] { App.poiData.getPOI(72.38495 * 23.00462).visible, App.poiData.getPOI(2.5).visible });
         }
 
         // WayPoints.dat imports back into the database with every field; a file cut short keeps the records before the cut.

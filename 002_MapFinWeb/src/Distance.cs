@@ -71,9 +71,9 @@ namespace MapFinWeb
             double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2))
                     + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2))
                     * Math.Cos(deg2rad(theta));
-            // Acos gives NaN when rounding pushes the cosine just past 1, which can happen for
-            // identical points.
-            dist = Math.Acos(dist);
+            // Rounding can push the cosine just past 1 for identical points, where Acos would give
+            // NaN, so it is kept at 1.
+            dist = Math.Acos(Math.Min(dist, 1));
             dist = rad2deg(dist);
             dist = dist * 60 * 1.1515;
             // unit is fixed at 1, so the result is always in kilometres.

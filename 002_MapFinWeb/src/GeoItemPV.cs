@@ -194,7 +194,7 @@ namespace MapFinWeb
             // At scale 1 with neither Call nor Web present, Share sits at x = 232.
             Android.Widget.AbsoluteLayout.LayoutParams lp3 =
                 new Android.Widget.AbsoluteLayout.LayoutParams((int)(70), (int)((40)),
-                (int)((222 + 20) * mMap.dScaleFactorX) - 60 * ((Phone.Length > 0) ? 1 : 0) - 5 - 70 * ((Web.Length > 0) ? 1 : 0) - 5, (int)(50 * mMap.dScaleFactorY) - 6);
+                (int)((222 + 20) * mMap.dScaleFactorX) - 70 * ((Phone.Length > 0) ? 1 : 0) - 5 - 70 * ((Web.Length > 0) ? 1 : 0) - 5, (int)(50 * mMap.dScaleFactorY) - 6);
             
             tb3.SetTextSize(Android.Util.ComplexUnitType.Px, 12);
             AddView(tb3, lp3);

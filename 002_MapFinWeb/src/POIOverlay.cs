@@ -178,7 +178,7 @@ namespace MapFinWeb
                 for (int i = 0; i < points.Count; i++)
                 {
                     double d = Distance.distance(latitude, longitude, points[i].latitude, points[i].longitude);
-                    // Standing exactly on the point gives NaN.
+                    // A NaN distance is taken as 0.
                     if (Double.IsNaN(d))
                     {
                         d = 0;

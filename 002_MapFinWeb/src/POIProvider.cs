@@ -327,11 +327,11 @@ namespace MapFinWeb
             return poi;
         }//end
 
-        public void renamePOI(double id, String newName, string alin, string alout, string Phone, string Web)//begin
+        public void renamePOI(double id, String newName, double longitude, double latitude, string alin, string alout, string Phone, string Web)//begin
         {
             PoiDB db = new PoiDB(context);
             db.open();
-            db.setPOIName(id, newName, alin, alout, Phone, Web);
+            db.setPOIName(id, newName, longitude, latitude, alin, alout, Phone, Web);
             db.close();
             exportPoints(Environment.ExternalStorageDirectory + "/TripEveryDay/WayPoints.dat", context);
         }//end

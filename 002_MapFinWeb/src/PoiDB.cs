@@ -114,18 +114,20 @@ namespace MapFinWeb
 				string Phone = cr.GetString(I_PHONE);
 				string Web = cr.GetString(I_WEB);
 
-				POI p = new POI(idp, np, lp, tp, false, alin, alout, Phone, Web);
+				POI p = new POI(idp, np, lp, tp, cr.GetString(I_VISIBLE).CompareTo("False")!=0, alin, alout, Phone, Web);
+				cr.Close();
 				return p;
 			}
-			else
-				return null;
+			cr.Close();
+			return null;
 		}
 
 		/// <summary>
-		/// Each column is written by its own UPDATE, and a null argument stores an empty string
-		/// rather than NULL.
+		/// Each text column is written by its own UPDATE, and a null argument stores an empty string
+		/// rather than NULL. The position goes last, with the id it gives (longitude times latitude),
+		/// unless another point holds that id.
 		/// </summary>
-		public void setPOIName(double id, string name, string alin, string alout, string Phone, string Web){
+		public void setPOIName(double id, string name, double longitude, double latitude, string alin, string alout, string Phone, string Web){
 			string q = "UPDATE " + TABLE_NAME + " SET " + K_NAME + " = ? WHERE "
 				+ K_ID + " = " + id;
 			db.ExecSQL(q, new Java.Lang.Object[] { name ?? "" });
@@ -141,6 +143,9 @@ namespace MapFinWeb
 			q = "UPDATE " + TABLE_NAME + " SET " + K_WEB + " = ? WHERE "
 				+ K_ID + " = " + id;
 			db.ExecSQL(q, new Java.Lang.Object[] { Web ?? "" });
+			q = "UPDATE OR IGNORE " + TABLE_NAME + " SET " + K_LON + " = ?, " + K_LAT + " = ?, " + K_ID + " = ? WHERE "
+				+ K_ID + " = " + id;
+			db.ExecSQL(q, new Java.Lang.Object[] { longitude, latitude, longitude * latitude });
 		}
 		
 		public void setPOIVisible(double id, bool visible){
@@ -179,6 +184,7 @@ namespace MapFinWeb
 					}
 				} while(cr.MoveToNext());
 			}
+			cr.Close();
 			// The list is empty when the table has no rows.
 			return PL;					
 		}

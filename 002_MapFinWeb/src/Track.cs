@@ -45,7 +45,7 @@ namespace MapFinWeb
 
         /// <summary>
         /// Length in km along the points, summed over consecutive pairs with Distance.distance.
-        /// Two equal points make Distance.distance return NaN, so such a pair counts as 0.
+        /// A pair whose distance is NaN counts as 0.
         /// </summary>
         public double Length
         {

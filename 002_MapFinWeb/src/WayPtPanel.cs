@@ -192,6 +192,7 @@ namespace MapFinWeb
 			// Panel Background Image
 			Stream buttonStream = this.Context.Assets.Open ("PanelS.png");
 			Bitmap localizationButtonImage = BitmapFactory.DecodeStream (buttonStream);
+			buttonStream.Close ();
 			Bitmap scaledButtonImage = Bitmap.CreateScaledBitmap (localizationButtonImage, 340, 310, true);
 			BitmapDrawable buttonDrawable = new BitmapDrawable (scaledButtonImage);
 			SetBackgroundColor (Color.BlueViolet);
@@ -213,6 +214,11 @@ namespace MapFinWeb
 				int len;
 				int i;
 
+				// Coordinates that are empty or not numbers stop the save before anything is changed.
+				if(!double.TryParse(txLongV.Text, out _) || !double.TryParse(txLatV.Text, out _)) {
+					Toast.MakeText (Context, "Please Enter Valid WayPoint Coordinates.", ToastLength.Long).Show ();
+					return;
+				}
 				List<POI> pl = mMap.poiData.getAllPoints (false);
 				len = pl.Count();
 				bool found = false;
@@ -237,7 +243,8 @@ namespace MapFinWeb
 						poi.Web = Web;
 						
 						((POIOverlay)mMap.mapView.overlays[0]).editPoint (pl[i], poi);
-						mMap.poiData.renamePOI (poi.id, poi.name, poi.alin, poi.alout, poi.Phone, poi.Web);
+						mMap.poiData.renamePOI (poi.id, poi.name, poi.longitude, poi.latitude, poi.alin, poi.alout, poi.Phone, poi.Web);
+						poi.id = poi.longitude * poi.latitude;
 						mMap.mapView.Invalidate ();
 						Toast.MakeText (Context, "WayPoint Information Saved.", ToastLength.Long).Show ();
 						Visibility = ViewStates.Invisible;
@@ -254,7 +261,12 @@ namespace MapFinWeb
 					}
 
 					// The id is derived as Long*Lat; for (10, 2) it is 20, so any two points whose
-					// product is equal share an id.
+					// product is equal share an id. No point here is stored at Long, Lat, so a stored
+					// point with that id is another one, and it is kept.
+					if(pl.Any(p => p.id == Long*Lat)) {
+						Toast.MakeText (Context, "Another WayPoint has the same ID.", ToastLength.Long).Show ();
+						return;
+					}
 					POI poi = new POI (Long*Lat, edPlace.Text, Long, Lat, true, edNear.Text, "", edAway.Text, Web);
 
 					((POIOverlay)mMap.mapView.overlays[0]).remPoint (poi);

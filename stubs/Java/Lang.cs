@@ -13,6 +13,7 @@ namespace Java.Lang
         Object(object value) { this.value = value; }
 
         public static implicit operator Object(int v) { return new Object(v); }
+        public static implicit operator Object(double v) { return new Object(v); }
         public static implicit operator Object(string v) { return v == null ? null : new Object(v); }
         public static explicit operator int(Object o) { return (int)o.value; }
 
