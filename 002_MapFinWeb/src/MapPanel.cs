@@ -326,9 +326,8 @@ namespace MapFinWeb
 
 				 // Set the Background
 				 this.SetBackgroundColor(Android.Graphics.Color.BlueViolet);
-                 // The translucent colour is replaced at once by the bitmap drawable on the next
-                 // line.
-                 this.Background.SetAlpha(110);
+                 // The colour is replaced at once by the bitmap drawable, which carries the alpha.
+                 nBW.SetAlpha(110);
                  this.SetBackgroundDrawable(nBW);				
 				
 

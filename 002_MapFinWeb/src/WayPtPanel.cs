@@ -196,7 +196,7 @@ namespace MapFinWeb
 			Bitmap scaledButtonImage = Bitmap.CreateScaledBitmap (localizationButtonImage, 340, 310, true);
 			BitmapDrawable buttonDrawable = new BitmapDrawable (scaledButtonImage);
 			SetBackgroundColor (Color.BlueViolet);
-			Background.SetAlpha (110);
+			buttonDrawable.SetAlpha (110);
 			SetBackgroundDrawable (buttonDrawable);
 			
 			bClose.Click += (sender, e) => {
