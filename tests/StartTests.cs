@@ -33,5 +33,19 @@ namespace Tests
             Assert.NotNull(App._GeoTimer);
             Assert.True(File.Exists(Path.Combine(Storage, "TripEveryDay", "Maps", "world.sqlitedb")));
         }
+
+        // StopTimers stops the running timers: the map's timer no longer marks a redraw.
+        [Fact]
+        public void StopTimersStopsTheRunningTimers()
+        {
+            Launch(stopTimers: false);
+            App.StopTimers();
+            Host.Wait(50);
+            while (App.mapView.MysTimerTask.Running)
+                Host.Wait(10);
+            App.stime = false;
+            Host.Wait(1500);
+            Assert.False(App.stime);
+        }
     }
 }

@@ -147,6 +147,19 @@ namespace Tests
             Assert.Empty(Rows());
             Assert.Single(Directory.GetFiles(TripsDir, "*.kml"));
         }
+
+        // The trip list scrolls down to its last row.
+        [Fact]
+        public void TripListScrollsToItsLastRow()
+        {
+            Launch();
+            for (int n = 1; n <= 8; n++)
+                new KMLIO().WriteKML(Points(StationLat, StationLon, HotelLat, HotelLon), "A", "B", new DateTime(2015, 3, 10 + n), n);
+            TapOn(App.rv);
+            Host.Drag(1000, 700, 1000, 320);
+            Host.Drag(1000, 700, 1000, 320);
+            Assert.Contains(Host.Shown(), v => v.View is GeoItemTV row && row.TripNo == 8);
+        }
     }
 
     // J15: the dashboard drawn over the flat map.
@@ -300,7 +313,7 @@ namespace Tests
     // KMLIO and the trip list's reading of trip files (J11, J12).
     public class TripFileTests : TripTest
     {
-        // WriteKML names the file by date, time, number, start and end, creating Trips; ReadKMLZ gives the route back.
+        // WriteKML names the file by date, time, number, start and end, creating Trips; ReadKMLZ and ReadKML give the route back.
         [Fact]
         public void WriteKmlNamesTheFileAndReadKmlzGivesThePointsBack()
         {
@@ -314,6 +327,8 @@ namespace Tests
 
             List<TrackPoint> back;
             new KMLIO().ReadKMLZ(out back, file);
+            Assert.Equal(pts.Select(p => (p.getLatitude(), p.getLongitude())), back.Select(p => (p.getLatitude(), p.getLongitude())));
+            new KMLIO().ReadKML(out back, file);
             Assert.Equal(pts.Select(p => (p.getLatitude(), p.getLongitude())), back.Select(p => (p.getLatitude(), p.getLongitude())));
         }
 
@@ -341,9 +356,9 @@ namespace Tests
             Assert.Empty(Rows());
         }
 
-        // The filters combine by OR; the end-waypoint filter takes trips ending within 0.4 km of it.
+        // The filters combine by AND, so both date bounds give a range; the end-waypoint filter takes trips ending within 0.4 km of it.
         [Fact]
-        public void FiltersCombineByOrAndEndWaypointMatchesWithinPoint4Km()
+        public void FiltersCombineByAndEndWaypointMatchesWithinPoint4Km()
         {
             Launch();
             App.poiData.addPOI(1, "Hotel", HotelLon, HotelLat, true, "", "", "", "");
@@ -357,7 +372,26 @@ namespace Tests
             Assert.Equal(new[] { 1 }, TripNos());
             TapOn(App.tcoll.tb);
             ChooseOn(App.tcoll.spnWYear, "2017");
-            Assert.Equal(new[] { 1, 3 }, TripNos());
+            Assert.Empty(Rows());
+            TapOn(App.tcoll.tbTo);
+            ChooseOn(App.tcoll.spnWYear, "2016");
+            Assert.Equal(new[] { 2, 3 }, TripNos());
+            TapOn(App.tcoll.tb2);
+            ChooseOn(App.tcoll.spnWYear2, "2016");
+            ChooseOn(App.tcoll.spnWMonth2, "Dec");
+            ChooseOn(App.tcoll.spnWDate2, "31");
+            Assert.Equal(new[] { 2 }, TripNos());
+        }
+
+        // A trip file that can't be read is skipped, and the trips after it are still listed.
+        [Fact]
+        public void UnreadableTripFileIsSkipped()
+        {
+            Launch();
+            new KMLIO().WriteKML(Points(StationLat, StationLon, HotelLat, HotelLon), "Home", "Work", new DateTime(2015, 3, 12, 9, 30, 0), 7);
+            File.WriteAllText(Path.Combine(TripsDir, "1 March 2015 - 09 30 Trip - 6 From Home To Work.kml"), "");
+            TapOn(App.rv);
+            Assert.Equal(new[] { 7 }, TripNos());
         }
     }
 }

@@ -24,8 +24,8 @@ namespace Tests
             Host.Tap(1262, 335);
         }
 
-        /// <summary>Drives above the start speed for four trip checks, so a trip starts; one more fix puts a point in its track.</summary>
-        protected void StartTrip()
+        /// <summary>Drives above the start speed for four trip checks, so a trip starts; unless point is false, one more fix puts a point in its track.</summary>
+        protected void StartTrip(bool point = true)
         {
             for (int i = 0; i < 4; i++)
             {
@@ -33,7 +33,8 @@ namespace Tests
                 App.MyTripTimerTask.Do(App);
             }
             Assert.True(App.TripActive);
-            Fix(Lat0, Lon0, 50);
+            if (point)
+                Fix(Lat0, Lon0, 50);
         }
 
         /// <summary>Double taps the map about 440 m north and 440 m east of the fix and taps Navigate To in the waypoint panel.</summary>
@@ -242,6 +243,19 @@ namespace Tests
             Assert.Null(App.drs);
         }
 
+        // J9: the waypoint list scrolls down to its last row.
+        [Fact]
+        public void WayPointListScrollsToItsLastRow()
+        {
+            LaunchAtFix();
+            for (int n = 1; n <= 12; n++)
+                App.poiData.addPOI(n, "Point " + n, Lon0, Lat0 + n * 0.001, true, "", "", "", "");
+            Host.Tap(1072, 24);
+            Host.Drag(1000, 700, 1000, 250);
+            Host.Drag(1000, 700, 1000, 250);
+            Assert.Contains(Rows(), r => r.Name1 == App.poiData.getAllPoints(false).Last().name);
+        }
+
         // J10: Navigate To without a GPS fix says so and asks for no route.
         [Fact]
         public void NavigateWithoutFixSaysSo()
@@ -311,22 +325,39 @@ namespace Tests
 
     public class WayPointRuleTests : WayPointTest
     {
-        // Route progress during a trip (free): the leg bar follows the driven track; leaving the route keeps it without Pro.
+        // Route progress during a trip (free): the leg bar follows the driven track, the arrival time the rest of the leg at the average speed; leaving the route keeps it without Pro.
         [Fact]
-        public void TripTrackFillsLegShareAndOffRouteKeepsRouteWhenFree()
+        public void TripTrackFillsLegShareAndArrivalTimeAndOffRouteKeepsRouteWhenFree()
         {
             LaunchAtFix();
             StartTrip();
             NavigateNorthEast();
             var route = App.drs;
-            Fix(Lat0, Lon0, 50);
+            Fix(Lat0, Lon0, 16);
+            for (int i = 0; i < 7; i++)
+                App.MyTripTimerTask.Do(App);
             Fix(Lat0 + 0.002, Lon0, 50);
             double leg = route.Routes.First().Legs.First().Distance.Value / 1000.0;
             Assert.Equal(Distance.distance(Lat0, Lon0, Lat0 + 0.002, Lon0) / leg * 100, App.TrackDistP, 6);
+            TimeSpan left = TimeSpan.FromHours((leg - Distance.distance(Lat0, Lon0, Lat0 + 0.002, Lon0)) / 16);
+            Assert.EndsWith("\n\r" + left.Hours + ":" + left.Minutes, App.TrackStr1b);
 
             Fix(Lat0 - 0.0135, Lon0, 50);
             Assert.Same(route, App.drs);
             Assert.DoesNotContain("Recalculaing Route ...", Host.Recorded("speech"));
+        }
+
+        // Navigate To just after a trip starts, before its track has a point, draws the route and writes no trip.
+        [Fact]
+        public void NavigateBeforeTheTripTrackHasAPointDrawsTheRoute()
+        {
+            LaunchAtFix();
+            StartTrip(false);
+            NavigateNorthEast();
+            Assert.NotNull(App.drs);
+            Assert.Equal(ViewStates.Invisible, App.wpanel.Visibility);
+            Assert.True(App.TripActive);
+            Assert.Empty(Directory.GetFiles(Path.Combine(Storage, "TripEveryDay", "Trips")));
         }
 
         // Save matches the stored waypoint with the panel's coordinates and renames it in place, keeping its id, alert, phone and web.

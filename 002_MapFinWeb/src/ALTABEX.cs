@@ -562,7 +562,7 @@ namespace MapFinWeb
 
                     if (TripActive && ((TracksOverlay)mapView.overlays[1]).myTrack != null)
                     {
-                        TimeSpan tsarriva = new TimeSpan((int)(((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed))), (int)(((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed)) - (int)((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed))), 0);
+                        TimeSpan tsarriva = new TimeSpan((int)(((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed))), (int)((((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed)) - (int)((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed))) * 60), 0);
                         TrackStr1b = String.Format("{0,1}" + "\n\r{1,1}", (DateTime.Now - TripStartTime).Hours + ":" + (DateTime.Now - TripStartTime).Minutes + ":" + (DateTime.Now - TripStartTime).Seconds, tsarriva.Hours + ":" + tsarriva.Minutes);
                     }
                     else
@@ -765,10 +765,9 @@ namespace MapFinWeb
                     ((TracksOverlay)mapViewD.overlays[1]).Steps.Add(route);
                 }
 
-                // Recalculating during a trip closes the current track. It is written to KML as a
-                // finished trip, the counter is advanced, and timing restarts. getTrackPoints()[0]
-                // assumes the track already has a point.
-                if (TripActive)
+                // Recalculating during a trip closes the current track once it has a point. It is
+                // written to KML as a finished trip, the counter is advanced, and timing restarts.
+                if (TripActive && ((TracksOverlay)mapView.overlays[1]).myTrack.getTrackPoints().Count > 0)
                 {
                     String addS = GetAddFromPoint(((TracksOverlay)mapView.overlays[1]).myTrack.getTrackPoints()[0].getLongitude(), ((TracksOverlay)mapView.overlays[1]).myTrack.getTrackPoints()[0].getLatitude());
                     String addE = "Unknown";
@@ -1153,10 +1152,13 @@ namespace MapFinWeb
                                     ((ALTABEX)mMap).TripStartLOC = new Android.Locations.Location("");
                                     ((ALTABEX)mMap).TripStartLOC = ((ALTABEX)mMap).mapView.getGpsLocation();
                                     ((ALTABEX)mMap).TrackSpeeds = new List<float>();
-                                    ((TracksOverlay)((ALTABEX)mMap).mapView.overlays[1]).myTrack = new Track( ((ALTABEX)mMap).TotalTrips + 1, "Trip: " + (((ALTABEX)mMap).TotalTrips + 1).ToString() );
-                                    ((ALTABEX)mMap).mapView.Invalidate();
-                                    ((TracksOverlay)((ALTABEX)mMap).mapViewD.overlays[1]).myTrack = new Track( ((ALTABEX)mMap).TotalTrips + 1, "Trip: " + (((ALTABEX)mMap).TotalTrips + 1).ToString() );
-                                    ((ALTABEX)mMap).mapViewD.Invalidate();
+                                    // The new tracks are set on the UI thread, which appends the fixes to them.
+                                    ((ALTABEX)mMap).act1.RunOnUiThread(() => {
+                                        ((TracksOverlay)((ALTABEX)mMap).mapView.overlays[1]).myTrack = new Track( ((ALTABEX)mMap).TotalTrips + 1, "Trip: " + (((ALTABEX)mMap).TotalTrips + 1).ToString() );
+                                        ((ALTABEX)mMap).mapView.Invalidate();
+                                        ((TracksOverlay)((ALTABEX)mMap).mapViewD.overlays[1]).myTrack = new Track( ((ALTABEX)mMap).TotalTrips + 1, "Trip: " + (((ALTABEX)mMap).TotalTrips + 1).ToString() );
+                                        ((ALTABEX)mMap).mapViewD.Invalidate();
+                                    });
                                     // Start address: an existing waypoint within 0.4 of the
                                     // position is reused. Otherwise the address is geocoded and
                                     // saved as a new waypoint. If several lie within range, the
@@ -1275,11 +1277,11 @@ namespace MapFinWeb
                                     ((ALTABEX)mMap).TrackSpeeds.Add((float)((ALTABEX)mMap).LOCSPEED);
                                     ((ALTABEX)mMap).TenReadings = ((ALTABEX)mMap).TenReadings + 1;
                                     // Every 7 driving ticks the average is recomputed over all
-                                    // recorded speeds. The sum is added onto the current
-                                    // TripAvgSpeed before dividing by the count.
+                                    // recorded speeds.
                                     if (((ALTABEX)mMap).TenReadings > 6)
                                     {
                                         ((ALTABEX)mMap).TenReadings = 0;
+                                        ((ALTABEX)mMap).TripAvgSpeed = 0;
                                         for (int i = 0; i < ((ALTABEX)mMap).TrackSpeeds.Count; i++)
                                         {
                                             ((ALTABEX)mMap).TripAvgSpeed = ((ALTABEX)mMap).TripAvgSpeed + ((ALTABEX)mMap).TrackSpeeds[i];
@@ -1451,19 +1453,13 @@ namespace MapFinWeb
         }
 
         /// <summary>
-        /// GeoTimer and TripTimer are only created by StartTripTimer and FireTheMissiles. They must
-        /// exist before this is called.
+        /// Stops the timers that run: BeginTimers' trip and address timers and the map's sTimer.
         /// </summary>
         public void StopTimers()
         {
-            this.mapView.sTimer.Enabled = false;
-            this.mapViewD.sTimer.Enabled = false;
-            TripTimer.Enabled = false;
-            GeoTimer.Enabled = false;
-            this.mapView.sTimer.Stop();
-            this.mapViewD.sTimer.Stop();
-            TripTimer.Stop();
-            GeoTimer.Stop();
+            this.mapView._sTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            _TripTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            _GeoTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         private void GeoTimerWork(Object state)

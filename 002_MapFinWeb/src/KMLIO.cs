@@ -72,9 +72,8 @@ namespace MapFinWeb
 			// the name unchanged.
 			string filename = dtime.ToString("d MMMM yyyy", System.Globalization.CultureInfo.InvariantCulture)+" - "+dtime.ToShortTimeString().Replace(":"," ")+" Trip - "+TripNo.ToString()+" From "+start+" To "+end+".kml";
 			
-			System.IO.StreamWriter file = new System.IO.StreamWriter (Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+filename);
-			kmlFile.Save(file.BaseStream);
-			file.Close();
+			using (System.IO.StreamWriter file = new System.IO.StreamWriter (Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+filename))
+				kmlFile.Save(file.BaseStream);
 			return filename;
 		}
 
@@ -84,17 +83,20 @@ namespace MapFinWeb
 			// With no resolver, loading does not fetch external DTDs or entities.
 			doc.XmlResolver = null;
 			doc.Load(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+file);
-			XmlNodeList nodes = doc.SelectNodes("kml/Folder/Placemark/LineString");
+			XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+			ns.AddNamespace("k", "http://www.opengis.net/kml/2.2");
+			XmlNodeList nodes = doc.SelectNodes("k:kml/k:Folder/k:Placemark/k:LineString", ns);
 			Pts = new List<TrackPoint> ();
 			foreach (XmlNode node in nodes) {
 				if (node["coordinates"] != null) {
-					string coord = node["coordinates"].InnerText;
-					Location tpl = new Location("");
-					tpl.Longitude = 0;
-					tpl.Latitude = 0;
-					TrackPoint tp = new TrackPoint(tpl);
-					Pts.Add(tp);
-
+					// Each "longitude,latitude" tuple, separated by white space, is one point.
+					foreach (string coord in node["coordinates"].InnerText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) {
+						Location tpl = new Location("");
+						tpl.Longitude = double.Parse(coord.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+						tpl.Latitude = double.Parse(coord.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
+						TrackPoint tp = new TrackPoint(tpl);
+						Pts.Add(tp);
+					}
 				}
 			}
 		}
@@ -104,8 +106,9 @@ namespace MapFinWeb
 		/// The list is empty when the root is not a Kml element.
 		/// </summary>
 		public void ReadKMLZ(out List<TrackPoint> Pts, string file) {
-			StreamReader sr = new StreamReader(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+file);
-			KmlFile kmlFile = KmlFile.Load(sr.BaseStream);
+			KmlFile kmlFile;
+			using (StreamReader sr = new StreamReader(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+file))
+				kmlFile = KmlFile.Load(sr.BaseStream);
 			Kml kml1 = kmlFile.Root as Kml;
 			Kml kml = new Kml();
 			Folder folder1 = new Folder();

@@ -152,6 +152,7 @@ namespace MapFinWeb
  
             SRead = context.Assets.Open("PanelS.png");
             bitmapWiFiIcon = BitmapFactory.DecodeStream(SRead);
+            SRead.Close();
             myBitmap = Bitmap.CreateScaledBitmap(bitmapWiFiIcon, 450, 580, false);
             bD = new BitmapDrawable(bitmapWiFiIcon);
 
@@ -569,10 +570,10 @@ namespace MapFinWeb
             int width = display.Width;
             int height = display.Height;
 
-            // The list content is laid out on a fixed 1280x752 area. Scrolling covers whatever
-            // exceeds the view size set by TrackColl.
+            // The list content is laid out 1280 wide and as high as its rows. Scrolling covers
+            // whatever exceeds the view size set by TrackColl.
             tx = new TrackGroup(base.Context,mMap);
-            AbsoluteLayout.LayoutParams ALLa = new AbsoluteLayout.LayoutParams(1280, 752, 0, 0);
+            AbsoluteLayout.LayoutParams ALLa = new AbsoluteLayout.LayoutParams(1280, ViewGroup.LayoutParams.WrapContent, 0, 0);
             this.AddView(tx, ALLa);
 
         }

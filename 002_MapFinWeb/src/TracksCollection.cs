@@ -86,118 +86,124 @@ namespace MapFinWeb
                 int ItmNo = 0;
                 for (i = 0; i < FileNames.Count(); i++)
                 {
-                    List<TrackPoint> listAll = new List<TrackPoint>();
-                    kmlsav.ReadKMLZ(out listAll, FileNames[i].ToString() + ".kml");
-                    TrackPoint fp = listAll[0];
-                    TrackPoint tp = listAll[listAll.Count - 1];
-                    // File names are expected as "<day> <Month> <year> - Trip -<n> From <origin>
-                    // To <destination>". For "12 March 2015 - Trip -3 From Home To Work",
-                    // IndexOf("-") is 14, so dt becomes "12 March 2015". The -1 drops the space
-                    // before the dash.
-                    string dt = FileNames[i].Substring(0, FileNames[i].IndexOf("-") - 1);
-                    string str = FileNames[i].ToString();
-                    // The start is just past "Trip -" and the length runs up to " From". In the
-                    // example the start is 22 and the length is 23 + 1 - 23 = 1, which gives "3".
-                    // Convert.ToInt16 throws on a non-numeric or out-of-range value, and the catch
-                    // below then ends the whole rebuild.
-                    int TripNo = Convert.ToInt16(str.Substring(str.IndexOf("Trip -") + 6, str.IndexOf(" From") + 1 - (str.IndexOf("Trip -") + 6 + 1)));
-                    // From keeps the space before "To", so the example gives "Home ".
-                    // IndexOf("To") finds the first "To" anywhere in the name, including inside
-                    // the date or the origin text.
-                    string From = str.Substring(str.IndexOf("From") + 5, str.IndexOf("To") - (str.IndexOf("From") + 5));
-                    string To = str.Substring(str.IndexOf("To") + 3);
-                    int dd1 = Convert.ToInt16(dt.Substring(0, dt.IndexOf(" ")));
-                    // The month name lies between the first space and the year. In the example the
-                    // start is 3 and the length is 9 - 1 - 2 - 1 = 5, which gives "March". This
-                    // assumes the year begins with "20"; as below, a day of "20" is skipped.
-                    string mon1 = dt.Substring(dt.IndexOf(" ") + 1, dt.Substring(2).IndexOf("20") + 2 - 1 - dt.IndexOf(" ") - 1);
-                    // If no English month name matches exactly, the month stays at 1 (January).
-                    int mm1 = 1;
-                    int j;
-                    bool bDisp = false;
-                    for (j = 0; j < 12; j++)
+                    // A track that can't be read or named is skipped, and the rest are still listed.
+                    try
                     {
-                        if (mon[j].ToString().CompareTo(mon1) == 0)
+                        List<TrackPoint> listAll = new List<TrackPoint>();
+                        kmlsav.ReadKMLZ(out listAll, FileNames[i].ToString() + ".kml");
+                        TrackPoint fp = listAll[0];
+                        TrackPoint tp = listAll[listAll.Count - 1];
+                        // File names are expected as "<day> <Month> <year> - Trip -<n> From <origin>
+                        // To <destination>". For "12 March 2015 - Trip -3 From Home To Work",
+                        // IndexOf("-") is 14, so dt becomes "12 March 2015". The -1 drops the space
+                        // before the dash.
+                        string dt = FileNames[i].Substring(0, FileNames[i].IndexOf("-") - 1);
+                        string str = FileNames[i].ToString();
+                        // The start is just past "Trip -" and the length runs up to " From". In the
+                        // example the start is 22 and the length is 23 + 1 - 23 = 1, which gives "3".
+                        // Convert.ToInt16 throws on a non-numeric or out-of-range value, and the catch
+                        // below then skips the track.
+                        int TripNo = Convert.ToInt16(str.Substring(str.IndexOf("Trip -") + 6, str.IndexOf(" From") + 1 - (str.IndexOf("Trip -") + 6 + 1)));
+                        // From keeps the space before "To", so the example gives "Home ". The end
+                        // starts at the first " To " after "From", so a "To" inside a word is passed over.
+                        string From = str.Substring(str.IndexOf("From") + 5, str.IndexOf(" To ", str.IndexOf("From")) + 1 - (str.IndexOf("From") + 5));
+                        string To = str.Substring(str.IndexOf(" To ", str.IndexOf("From")) + 4);
+                        int dd1 = Convert.ToInt16(dt.Substring(0, dt.IndexOf(" ")));
+                        // The month name lies between the first space and the year. In the example the
+                        // start is 3 and the length is 9 - 1 - 2 - 1 = 5, which gives "March". This
+                        // assumes the year begins with "20"; as below, a day of "20" is skipped.
+                        string mon1 = dt.Substring(dt.IndexOf(" ") + 1, dt.Substring(2).IndexOf("20") + 2 - 1 - dt.IndexOf(" ") - 1);
+                        // If no English month name matches exactly, the month stays at 1 (January).
+                        int mm1 = 1;
+                        int j;
+                        bool bDisp = true;
+                        for (j = 0; j < 12; j++)
                         {
-                            mm1 = j + 1;
+                            if (mon[j].ToString().CompareTo(mon1) == 0)
+                            {
+                                mm1 = j + 1;
+                            }
                         }
-                    }
-                    // The search for "20" starts after the first two characters, so a day of "20"
-                    // is not taken for the year. In the example " March 2015".IndexOf("20") is 7,
-                    // and 7 + 2 = 9 gives "2015".
-                    int yy1 = Convert.ToInt16(dt.Substring(dt.Substring(2).IndexOf("20") + 2, 4));
-                    DateTime trackdate = new DateTime(yy1, mm1, dd1);
-                    // With no filter checked, every track is shown. Each checked filter below can
-                    // only switch display on, so the filters combine by OR. A track passing any
-                    // one of them is listed.
-                    if (!mMap.tcoll.tb.Checked && !mMap.tcoll.tb2.Checked && !mMap.tcoll.tbFrom.Checked && !mMap.tcoll.tbTo.Checked)
-                    {
-                        bDisp = true;
-                    }
-                    if (mMap.tcoll.tb.Checked)
-                    {
-                        // Spinner position 0 maps to year 2014, and the month and day spinners are
-                        // zero-based. Any track on or after this date passes. A day that does not
-                        // exist in the chosen month makes DateTime throw, and the catch ends the
-                        // listing.
-                        DateTime date = new DateTime(mMap.tcoll.spnWYear.SelectedItemPosition + 2014, mMap.tcoll.spnWMonth.SelectedItemPosition + 1, mMap.tcoll.spnWDate.SelectedItemPosition + 1);
-                        TimeSpan TSdays = date - trackdate;
-                        if ((TSdays.TotalSeconds) <= 0)
+                        // The search for "20" starts after the first two characters, so a day of "20"
+                        // is not taken for the year. In the example " March 2015".IndexOf("20") is 7,
+                        // and 7 + 2 = 9 gives "2015".
+                        int yy1 = Convert.ToInt16(dt.Substring(dt.Substring(2).IndexOf("20") + 2, 4));
+                        DateTime trackdate = new DateTime(yy1, mm1, dd1);
+                        // With no filter checked, every track is shown. Each checked filter below can
+                        // only switch display off, so the filters combine by AND. A track must pass
+                        // every one of them to be listed.
+                        if (!mMap.tcoll.tb.Checked && !mMap.tcoll.tb2.Checked && !mMap.tcoll.tbFrom.Checked && !mMap.tcoll.tbTo.Checked)
                         {
                             bDisp = true;
                         }
-                    }
-                    if (mMap.tcoll.tb2.Checked)
-                    {
-                        // This is the upper bound: tracks on or before this date pass.
-                        DateTime date = new DateTime(mMap.tcoll.spnWYear2.SelectedItemPosition + 2014, mMap.tcoll.spnWMonth2.SelectedItemPosition + 1, mMap.tcoll.spnWDate2.SelectedItemPosition + 1);
-                        TimeSpan TSdays = date - trackdate;
-                        if ((TSdays.TotalSeconds) >= 0)
+                        if (mMap.tcoll.tb.Checked)
                         {
-                            bDisp = true;
+                            // Spinner position 0 maps to year 2014, and the month and day spinners are
+                            // zero-based. Any track on or after this date passes. A day that does not
+                            // exist in the chosen month makes DateTime throw, and the catch skips
+                            // every track.
+                            DateTime date = new DateTime(mMap.tcoll.spnWYear.SelectedItemPosition + 2014, mMap.tcoll.spnWMonth.SelectedItemPosition + 1, mMap.tcoll.spnWDate.SelectedItemPosition + 1);
+                            TimeSpan TSdays = date - trackdate;
+                            if ((TSdays.TotalSeconds) > 0)
+                            {
+                                bDisp = false;
+                            }
                         }
-                    }
-                    if (mMap.tcoll.tbFrom.Checked && mMap.tcoll.spnWFrom.SelectedItemPosition >= 0)
-                    {
-                        // 0.400 is in the units Distance.distance returns. Those are the same
-                        // units the row shows as " km".
-                        if (Distance.distance(todos[mMap.tcoll.spnWFrom.SelectedItemPosition].latitude, todos[mMap.tcoll.spnWFrom.SelectedItemPosition].longitude, fp.getLatitude(), fp.getLongitude()) < (0.400))
+                        if (mMap.tcoll.tb2.Checked)
                         {
-                            bDisp = true; 
+                            // This is the upper bound: tracks on or before this date pass.
+                            DateTime date = new DateTime(mMap.tcoll.spnWYear2.SelectedItemPosition + 2014, mMap.tcoll.spnWMonth2.SelectedItemPosition + 1, mMap.tcoll.spnWDate2.SelectedItemPosition + 1);
+                            TimeSpan TSdays = date - trackdate;
+                            if ((TSdays.TotalSeconds) < 0)
+                            {
+                                bDisp = false;
+                            }
                         }
-                    }
-                    if (mMap.tcoll.tbTo.Checked && mMap.tcoll.spnWTo.SelectedItemPosition >= 0)
-                    {
-                        if (Distance.distance(todos[mMap.tcoll.spnWTo.SelectedItemPosition].latitude, todos[mMap.tcoll.spnWTo.SelectedItemPosition].longitude, tp.getLatitude(), tp.getLongitude()) < (0.400))
+                        if (mMap.tcoll.tbFrom.Checked && mMap.tcoll.spnWFrom.SelectedItemPosition >= 0)
                         {
-                            bDisp = true; 
+                            // 0.400 is in the units Distance.distance returns. Those are the same
+                            // units the row shows as " km".
+                            if (Distance.distance(todos[mMap.tcoll.spnWFrom.SelectedItemPosition].latitude, todos[mMap.tcoll.spnWFrom.SelectedItemPosition].longitude, fp.getLatitude(), fp.getLongitude()) >= (0.400))
+                            {
+                                bDisp = false; 
+                            }
                         }
-                    }
-                    if (bDisp)
-                    {
-                        string OriN = From;
-                        for (j = 0; j < todos.Count(); j++)
+                        if (mMap.tcoll.tbTo.Checked && mMap.tcoll.spnWTo.SelectedItemPosition >= 0)
                         {
-                            if (Distance.distance(todos[j].latitude, todos[j].longitude, fp.getLatitude(), fp.getLongitude()) < (0.400))
-                                OriN = todos[j].getName();
+                            if (Distance.distance(todos[mMap.tcoll.spnWTo.SelectedItemPosition].latitude, todos[mMap.tcoll.spnWTo.SelectedItemPosition].longitude, tp.getLatitude(), tp.getLongitude()) >= (0.400))
+                            {
+                                bDisp = false; 
+                            }
                         }
-                        string DestN = To;
-                        for (j = 0; j < todos.Count(); j++)
+                        if (bDisp)
                         {
-                            if (Distance.distance(todos[j].latitude, todos[j].longitude, tp.getLatitude(), tp.getLongitude()) < (0.400))
-                                DestN = todos[j].getName();
-                        }
+                            string OriN = From;
+                            for (j = 0; j < todos.Count(); j++)
+                            {
+                                if (Distance.distance(todos[j].latitude, todos[j].longitude, fp.getLatitude(), fp.getLongitude()) < (0.400))
+                                    OriN = todos[j].getName();
+                            }
+                            string DestN = To;
+                            for (j = 0; j < todos.Count(); j++)
+                            {
+                                if (Distance.distance(todos[j].latitude, todos[j].longitude, tp.getLatitude(), tp.getLongitude()) < (0.400))
+                                    DestN = todos[j].getName();
+                            }
 
-                        pv = new MapFinWeb.GeoItemTV(this.Context, 1, OriN, DestN, TripNo, dt, listAll, FileNames[i].ToString(), mMap);
-                        // Rows are stacked at a pitch of (int)(120 * scaleY + 2) pixels, so the y
-                        // position of a row depends only on how many rows were shown before it.
-                        // Hidden tracks leave no gap.
-                        AbsoluteLayout.LayoutParams lpp = new AbsoluteLayout.LayoutParams((int)(362 * mMap.dScaleFactorX), (int)(120 * mMap.dScaleFactorY), (int)(10 * mMap.dScaleFactorX), (int)(120 * mMap.dScaleFactorY + 2) * ItmNo);
-                        // The row is created unchecked, so rebuilding the list never pushes a
-                        // track onto the maps by itself.
-                        pv.chv.Checked = false;
-                        this.AddView(pv, lpp);
-                        ItmNo += 1;
+                            pv = new MapFinWeb.GeoItemTV(this.Context, 1, OriN, DestN, TripNo, dt, listAll, FileNames[i].ToString(), mMap);
+                            // Rows are stacked at a pitch of (int)(120 * scaleY + 2) pixels, so the y
+                            // position of a row depends only on how many rows were shown before it.
+                            // Hidden tracks leave no gap.
+                            AbsoluteLayout.LayoutParams lpp = new AbsoluteLayout.LayoutParams((int)(362 * mMap.dScaleFactorX), (int)(120 * mMap.dScaleFactorY), (int)(10 * mMap.dScaleFactorX), (int)(120 * mMap.dScaleFactorY + 2) * ItmNo);
+                            // The row is created unchecked, so rebuilding the list never pushes a
+                            // track onto the maps by itself.
+                            pv.chv.Checked = false;
+                            this.AddView(pv, lpp);
+                            ItmNo += 1;
+                        }
+                    }
+                    catch
+                    {
                     }
                 }
             }
@@ -482,6 +488,7 @@ namespace MapFinWeb
             
             System.IO.Stream stream = context.Assets.Open("PanelS.png");
             Android.Graphics.Bitmap imageBitmap = BitmapFactory.DecodeStream(stream);
+            stream.Close();
             // The scaled bitmap is shown through the ImageView. The unscaled bitmap becomes the
             // panel background.
             Bitmap nimageBitmap = Bitmap.CreateScaledBitmap(imageBitmap, 450,580, false);
@@ -554,9 +561,9 @@ namespace MapFinWeb
 
 
             tx = new MapFinWeb.WPTGroup(this.Context, mMap);
-            // The inner group is fixed at 1280x752 so that the scroll view always has content to
-            // scroll, however many rows are added.
-            AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams((int)(1280 ),(int)(752), (int)(0), (int)(0));
+            // The inner group is 1280 wide and as high as its rows, so the scroll view reaches
+            // the last row however many are added.
+            AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams((int)(1280 ),ViewGroup.LayoutParams.WrapContent, (int)(0), (int)(0));
             this.AddView(tx, lpc);
         }
     }

@@ -104,6 +104,7 @@ namespace MapFinWeb
             // shader-drawn paths.
             Stream pngImage = context.Assets.Open("Path.png");
             bMap = BitmapFactory.DecodeStream(pngImage);
+            pngImage.Close();
         }
 
         private void drawCanvas(Canvas canvas, Bitmap bMap, int x, int y, List<PointZ> pts, Paint paint)
