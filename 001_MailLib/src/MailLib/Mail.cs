@@ -22,7 +22,7 @@ namespace MailLib
 
         public bool CreateUser(string un, string pass, string ipa)
         {
-            bool rval = false;
+            bool moved = false;
             if (client == null)
                 Init();
 
@@ -50,38 +50,38 @@ namespace MailLib
                 if (msgs[n].Subject.Contains("user -" + un + "-"))
                 {
                    msgs[n].MoveTo(f);
-                   rval = true;
+                   moved = true;
                 }
             }
 
 
 
             msgs = client.Folders[un].Search("ALL");
-            int s_odd = -1;
+            int newest = -1;
 
-            double miss = 12355312;
+            double newestAge = 12355312;
             DateTime now = DateTime.Now;
             for (int n = 0; n < msgs.Length; n++)
             {
                 if (msgs[n].Subject.Contains("user -" + un + "-"))
                 {
                     TimeSpan ts = now.Subtract(msgs[n].Date.Value);
-                    if (ts.Days<3&&ts.TotalSeconds < miss)
+                    if (ts.Days<3&&ts.TotalSeconds < newestAge)
                     {
-                        miss = ts.TotalSeconds;
-                        s_odd = n;
+                        newestAge = ts.TotalSeconds;
+                        newest = n;
                     }
                 }
             }
 
-            if (msgs.Length > 1 && s_odd != -1)
+            if (msgs.Length > 1 && newest != -1)
             {
                for (int n = 0; n < msgs.Length; n++)
-                   if (n != s_odd)
+                   if (n != newest)
                        msgs[n].Remove();
             }
 
-            return rval;
+            return moved;
 
         }
 
@@ -102,13 +102,11 @@ namespace MailLib
 
         public bool ReadUser(string un, out string pass, out string ipa)
         {
-            bool rval = false;
             if (client == null)
                 Init();
             pass = "";
             ipa = "";
             ImapX.Message[] msgs = client.Folders[un].Search("ALL");
-            DateTime now = DateTime.Now;
             for (int n = 0; n < msgs.Length; n++)
             {
                 if (msgs[n].Subject.Contains("user -" + un + "-"))
@@ -121,7 +119,7 @@ namespace MailLib
                 }
             }
 
-            return rval;
+            return false;
         }
     }
 }
