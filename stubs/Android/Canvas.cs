@@ -146,7 +146,7 @@ namespace Android.Graphics
         {
             List<float> values = new List<float>();
             string verbs = "";
-            foreach (KeyValuePair<char, PointF2> p in path.Points)
+            foreach (KeyValuePair<char, PathPoint> p in path.Points)
             {
                 float x, y;
                 matrix.MapPoint(p.Value.X, p.Value.Y, out x, out y);
