@@ -56,8 +56,8 @@ namespace MapFinWeb
             viewWidth = width;
             viewHeight = height;
             // Counts only whole tiles: 800 / 256 gives 3. setViewDimensions adds one more.
-            tileCountX =(int) ((float)viewWidth / (float)tileSize);
-            tileCountY =(int) ((float)viewHeight / (float)tileSize);
+            tileCountX =(int) ((float)viewWidth / tileSize);
+            tileCountY =(int) ((float)viewHeight / tileSize);
         }
 
         // Converts a point from latitude/longitude WGS-84 coordinates (in degrees)
@@ -68,8 +68,8 @@ namespace MapFinWeb
             // For example, (0,0) gives (0.5, 0.5) and longitude 90 gives x = 0.75. At latitude ±90
             // the log makes y infinite, so callers that need finite values clamp first.
             double x = (longitude + 180.0) / 360.0;
-            double sinLatitude = (double)Math.Sin(latitude * Math.PI / 180.0);
-            double y = (double)(0.5 - System.Math.Log((1 + sinLatitude) / (1 - sinLatitude)) / (4 * System.Math.PI));
+            double sinLatitude = Math.Sin(latitude * Math.PI / 180.0);
+            double y = 0.5 - System.Math.Log((1 + sinLatitude) / (1 - sinLatitude)) / (4 * System.Math.PI);
             return new PointD(x, y);
         }
 
@@ -137,7 +137,7 @@ namespace MapFinWeb
             latitude = clamp(latitude, MinLatitude, MaxLatitude);
             // At the equator, zoom 0 and 256 px tiles this gives about 156543 m/px, halving with
             // each zoom level.
-            return (double)(Math.Cos(latitude * Math.PI / 180.0) * 2.0 * Math.PI * EarthRadius)
+            return (Math.Cos(latitude * Math.PI / 180.0) * 2.0 * Math.PI * EarthRadius)
                     / (tileSize * ZmapSize());
         }
 
@@ -230,8 +230,8 @@ namespace MapFinWeb
             viewHeight = height;
             // Adds one tile per axis over setDimensions and recomputes the region at once; 800 px
             // gives 4.
-            tileCountX = (int)((float)width / (float)tileSize)+1;
-            tileCountY = (int)((float)height / (float)tileSize)+1;
+            tileCountX = (int)((float)width / tileSize)+1;
+            tileCountY = (int)((float)height / tileSize)+1;
             updateVisibleRegion(location.x, location.y, zoom); 
         }
 
