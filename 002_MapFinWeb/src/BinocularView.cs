@@ -68,7 +68,7 @@ namespace MapFinWeb
                 // Layout is given for the unscaled base screen (240 wide at x 160, y 170). The
                 // height grows with dScaleFactorX/3, and all four values are then multiplied by
                 // the scale factors.
-                AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams((int)(240 * 1), (int)( 45 + 5d* (mMap.dScaleFactorX / 3)), (int)(160), (int)(130 + 40));
+                AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams(240, (int)( 45 + 5d* (mMap.dScaleFactorX / 3)), 160, 130 + 40);
                 lp.X = (int)(lp.X * mMap.dScaleFactorX);
                 lp.Y = (int)(lp.Y * mMap.dScaleFactorY);
                 lp.Width = (int)(lp.Width * mMap.dScaleFactorX);
@@ -80,7 +80,7 @@ namespace MapFinWeb
                     try
                     {
                         ((TextView)((ViewGroup)se.Parent).GetChildAt(0)).SetTextSize(
-                                                  Android.Util.ComplexUnitType.Px, 12 * Math.Min(1 * mMap.dScaleFactorX * 1 +0, 1 * mMap.dScaleFactorY * 1+0));
+                                                  Android.Util.ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                     }
                     catch { }
                 };
