@@ -47,7 +47,7 @@ namespace MapFinWeb
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
 		{
-			base.OnLayout (changed, (int) (l * 1.0f), (int)(t * 1.0f), (int)(r * 1.0f), (int)(b * 1.0f));
+			base.OnLayout (changed, l, t, r, b);
 		}
 
 		public static Typeface getTypeface (Context context, int fontIdentifier)
@@ -61,8 +61,8 @@ namespace MapFinWeb
 
 		private static void loadFonts (Context context)
 		{
-			// The bound of seven must match both the array length and the number of file names.
-			for (int i = 0; i < 7; ++i) {
+			// The bound must match both the array length and the number of file names.
+			for (int i = 0; i < NUM_OF_CUSTOM_FONTS; ++i) {
 				fonts [i] = Typeface.CreateFromAsset (context.Assets, fontPath [i]);
 			}
 			fontsLoaded = true;
