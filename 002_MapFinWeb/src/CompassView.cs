@@ -80,7 +80,7 @@ namespace MapFinWeb
             bitmapPaint.Alpha = 255;
             rotatedBmp = bMapSoy;
             // use canvas.rotate to rotate the picture
-            canvas.Rotate((float)bearing, bMapCompass.Width/2+2, 800-bMapCompass.Height/2);
+            canvas.Rotate(bearing, bMapCompass.Width/2+2, 800-bMapCompass.Height/2);
             canvas.DrawBitmap(rotatedBmp, bMapCompass.Width / 2 - bMapSoy.Width / 2 + 2, 800-bMapCompass.Height / 2 - bMapSoy.Height / 2, bitmapPaint);
             canvas.Restore();
         }

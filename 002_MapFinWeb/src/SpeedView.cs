@@ -35,7 +35,7 @@ namespace MapFinWeb
       
         public Bitmap bMapSoy;
         private Paint bitmapPaint;
-        Bitmap bMapCompass;
+        Bitmap bMapDial;
         private Bitmap rotatedBmp;
 
         private static int NUM_OF_CUSTOM_FONTS = 5;
@@ -82,10 +82,10 @@ namespace MapFinWeb
 
             BitmapFactory.Options opts = new BitmapFactory.Options();
             Stream inStream = context.Assets.Open("Speedometer.png");
-            this.bMapCompass = BitmapFactory.DecodeStream(inStream, null, opts);
+            this.bMapDial = BitmapFactory.DecodeStream(inStream, null, opts);
             inStream.Close();
 
-            bMapCompass = Bitmap.CreateScaledBitmap(bMapCompass, bMapCompass.Width * 2 / 3, bMapCompass.Height * 2 / 3, true);
+            bMapDial = Bitmap.CreateScaledBitmap(bMapDial, bMapDial.Width * 2 / 3, bMapDial.Height * 2 / 3, true);
 
 
             opts = new BitmapFactory.Options();
@@ -99,7 +99,7 @@ namespace MapFinWeb
         }
         public void Draw(Canvas canvas)
         {
-            canvas.DrawBitmap(bMapCompass, 1280 - bMapCompass.Width, 800 - bMapCompass.Height, bitmapPaint);
+            canvas.DrawBitmap(bMapDial, 1280 - bMapDial.Width, 800 - bMapDial.Height, bitmapPaint);
             // This value is overwritten on the next line, so only LOCSPEED sets the needle.
             bearing = 2 + mMap.bearing;
             // One degree per km/h, plus 4. For example, 60 km/h rotates the needle 64 degrees.
@@ -108,8 +108,8 @@ namespace MapFinWeb
 
             canvas.Save();
             // use canvas.rotate to rotate the picture
-            canvas.Rotate(bearing, 1280 - bMapCompass.Width + bMapSoy.Width / 2 - 7, 800 - bMapCompass.Height + bMapSoy.Height / 2);
-            canvas.DrawBitmap(rotatedBmp, 1280 - bMapCompass.Width + -7, 800 - bMapCompass.Height + 0, bitmapPaint);
+            canvas.Rotate(bearing, 1280 - bMapDial.Width + bMapSoy.Width / 2 - 7, 800 - bMapDial.Height + bMapSoy.Height / 2);
+            canvas.DrawBitmap(rotatedBmp, 1280 - bMapDial.Width - 7, 800 - bMapDial.Height, bitmapPaint);
             canvas.Restore();
 
             bitmapPaint.Color = Color.Yellow;
@@ -120,7 +120,7 @@ namespace MapFinWeb
             bitmapPaint.SetTypeface(getTypeface(mMap.Context, 7));
             // The speed is shown with one decimal and a width of 2, for example "60.0 km/h",
             // centred near the dial.
-            canvas.DrawText(String.Format("{0,2:N1}", mMap.LOCSPEED) + " km/h", 1280 - bMapCompass.Width / 2 - 40 + 8, 800 - bMapCompass.Height / 2 + 25 + 8, bitmapPaint);
+            canvas.DrawText(String.Format("{0,2:N1}", mMap.LOCSPEED) + " km/h", 1280 - bMapDial.Width / 2 - 40 + 8, 800 - bMapDial.Height / 2 + 25 + 8, bitmapPaint);
         
 
         }
