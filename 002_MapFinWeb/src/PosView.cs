@@ -27,7 +27,7 @@ namespace MapFinWeb
         public float bearing;
         public Bitmap bMapSoy;
         private Paint bitmapPaint;
-        private Bitmap bMapCompass;
+        private Bitmap bMapMarker;
         private Bitmap rotatedBmp;
 
 
@@ -41,13 +41,13 @@ namespace MapFinWeb
             MyHeight = display.Height;
             BitmapFactory.Options Options = new BitmapFactory.Options();
             Stream strMap = context.Assets.Open("rcar48.png");
-            bMapCompass = BitmapFactory.DecodeStream(strMap, null, Options);
+            bMapMarker = BitmapFactory.DecodeStream(strMap, null, Options);
             strMap.Close();
-            BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapCompass);
+            BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapMarker);
             // The alpha is applied to the drawable, while Draw paints the bitmap itself with
             // bitmapPaint, which sets its own alpha of 190.
             bitmapDrawable.SetAlpha(100);
-            bMapCompass = bitmapDrawable.Bitmap;
+            bMapMarker = bitmapDrawable.Bitmap;
             bitmapPaint = new Paint();
            }
 
@@ -58,7 +58,7 @@ namespace MapFinWeb
             // overwritten here.
             bearing = (float)(mMap.pbearing);
 
-            rotatedBmp = bMapCompass;
+            rotatedBmp = bMapMarker;
 
             if (mMap.mapView.gpsLocation != null)
             {
@@ -70,19 +70,18 @@ namespace MapFinWeb
                     PointD seekPTR = mMap.mapView.calcRatio(mMap.mapView.seekLocation.x, mMap.mapView.seekLocation.y);
                     // World size in pixels at the current zoom, 256 per tile; at zoom 3 this is
                     // 2^3 * 256 = 2048.
-                    int tilesOnZoomLevel = (int)Math.Pow(2, mMap.mapView.tileManager.getZoom()) * 256;
-                    Point CXY = new Point((int)(seekPTR.x * tilesOnZoomLevel), (int)(seekPTR.y * tilesOnZoomLevel));
+                    int mapSize = (int)Math.Pow(2, mMap.mapView.tileManager.getZoom()) * 256;
+                    Point CXY = new Point((int)(seekPTR.x * mapSize), (int)(seekPTR.y * mapSize));
                     // Top-left world pixel of the view, with seekLocation centred on it, so
                     // subtracting it turns world pixels into canvas pixels.
-                    Point bluepoint = new Point((int)(CXY.X - mMap.mapView.viewWidth / 2), (int)(CXY.Y - mMap.mapView.viewHeight / 2));
+                    Point viewOrigin = new Point(CXY.X - mMap.mapView.viewWidth / 2, CXY.Y - mMap.mapView.viewHeight / 2);
                     canvas.Save();
-                    // The pivot is the marker centre; the "0 *" terms add nothing and the pivot
-                    // stays on the GPS point.
-                    canvas.Rotate((float)bearing, (float)gpsMyXY.X - bluepoint.X + (float)0 * bMapCompass.Width, (float)gpsMyXY.Y - bluepoint.Y + (float)0 * bMapCompass.Height);
+                    // The pivot is the marker centre, which stays on the GPS point.
+                    canvas.Rotate(bearing, (float)gpsMyXY.X - viewOrigin.X, (float)gpsMyXY.Y - viewOrigin.Y);
                     bitmapPaint.Alpha = 190;
                     // The bitmap is offset by half its size so that its centre sits on the pivot
                     // used by the rotation.
-                    canvas.DrawBitmap(rotatedBmp, gpsMyXY.X - bluepoint.X - bMapCompass.Width / 2, gpsMyXY.Y - bluepoint.Y - bMapCompass.Height / 2, bitmapPaint);
+                    canvas.DrawBitmap(rotatedBmp, gpsMyXY.X - viewOrigin.X - bMapMarker.Width / 2, gpsMyXY.Y - viewOrigin.Y - bMapMarker.Height / 2, bitmapPaint);
                     canvas.Restore();
                 }
             }

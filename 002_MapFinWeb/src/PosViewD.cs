@@ -27,7 +27,7 @@ namespace MapFinWeb
         public float bearing;
         public Bitmap bMapSoy;
         private Paint bitmapPaint;
-        private Bitmap bMapCompass;
+        private Bitmap bMapMarker;
         private Bitmap rotatedBmp;
 
 
@@ -41,11 +41,11 @@ namespace MapFinWeb
             MyHeight = display.Height;
             BitmapFactory.Options Options = new BitmapFactory.Options();
             Stream strMap = context.Assets.Open("PosDir48.png");
-            bMapCompass = BitmapFactory.DecodeStream(strMap, null, Options);
+            bMapMarker = BitmapFactory.DecodeStream(strMap, null, Options);
             strMap.Close();
-            BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapCompass);
+            BitmapDrawable bitmapDrawable = new BitmapDrawable(bMapMarker);
             bitmapDrawable.SetAlpha(100);
-            bMapCompass = bitmapDrawable.Bitmap;
+            bMapMarker = bitmapDrawable.Bitmap;
             bitmapPaint = new Paint();
            }
 
@@ -55,7 +55,7 @@ namespace MapFinWeb
             // The first assignment is overwritten; only pbearing sets the rotation.
             bearing = (float)(mMap.pbearing);
 
-            rotatedBmp = bMapCompass;
+            rotatedBmp = bMapMarker;
 
             if (mMap.mapViewD.gpsLocation != null)
             {
@@ -65,16 +65,16 @@ namespace MapFinWeb
                     Point gpsMyXY = mMap.mapViewD.tileManager.lonLatToPixelXY(mMap.mapViewD.gpsLocation.Longitude, mMap.mapViewD.gpsLocation.Latitude);
                     PointD seekPTR = mMap.mapViewD.calcRatio(mMap.mapViewD.seekLocation.x, mMap.mapViewD.seekLocation.y);
                     // Full map width in pixels at this zoom, e.g. zoom 4 gives 16 * 256 = 4096.
-                    int tilesOnZoomLevel = (int)Math.Pow(2, mMap.mapViewD.tileManager.getZoom()) * 256;
-                    Point CXY = new Point((int)(seekPTR.x * tilesOnZoomLevel), (int)(seekPTR.y * tilesOnZoomLevel));
+                    int mapSize = (int)Math.Pow(2, mMap.mapViewD.tileManager.getZoom()) * 256;
+                    Point CXY = new Point((int)(seekPTR.x * mapSize), (int)(seekPTR.y * mapSize));
                     // Subtracting half the view size gives the world pixel at the view's top-left,
                     // used to move the GPS point into canvas space.
-                    Point bluepoint = new Point((int)(CXY.X - mMap.mapViewD.viewWidth / 2), (int)(CXY.Y - mMap.mapViewD.viewHeight / 2));
+                    Point viewOrigin = new Point(CXY.X - mMap.mapViewD.viewWidth / 2, CXY.Y - mMap.mapViewD.viewHeight / 2);
                     canvas.Save();
                     // Rotation pivots on the GPS point, which is also the bitmap centre placed by
                     // the next draw.
-                    canvas.Rotate((float)bearing, (float)gpsMyXY.X - bluepoint.X + (float)0 * bMapCompass.Width, (float)gpsMyXY.Y - bluepoint.Y + (float)0 * bMapCompass.Height);
-                    canvas.DrawBitmap(rotatedBmp, gpsMyXY.X - bluepoint.X - bMapCompass.Width / 2, gpsMyXY.Y - bluepoint.Y - bMapCompass.Height / 2, bitmapPaint);
+                    canvas.Rotate(bearing, (float)gpsMyXY.X - viewOrigin.X, (float)gpsMyXY.Y - viewOrigin.Y);
+                    canvas.DrawBitmap(rotatedBmp, gpsMyXY.X - viewOrigin.X - bMapMarker.Width / 2, gpsMyXY.Y - viewOrigin.Y - bMapMarker.Height / 2, bitmapPaint);
                     canvas.Restore();
                 }
             }
