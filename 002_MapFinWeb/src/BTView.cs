@@ -41,10 +41,10 @@ namespace MapFinWeb
         public bool OnTouch(View v, MotionEvent e)
         {
 
-            MotionEventActions aa = e.Action;
+            MotionEventActions action = e.Action;
             // Only the press starts a search; move and up events fall through, so one tap sends
             // one query.
-            if (aa == MotionEventActions.Down)
+            if (action == MotionEventActions.Down)
             {
                 // Providers are added in order of preference. The query runs on the UI thread, so
                 // the screen blocks until the geocoder returns.
