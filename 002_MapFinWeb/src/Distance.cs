@@ -92,7 +92,7 @@ namespace MapFinWeb
         /// Haversine central angle in radians, not a length. Multiply by an Earth radius to get a
         /// distance.
         /// </summary>
-        public static double getDistance(double latitude1, double longitude1,
+        public static double getCentralAngle(double latitude1, double longitude1,
                                     double latitude2, double longitude2)
         {
 
