@@ -12,7 +12,7 @@ namespace MapFinWeb
     {
 
         protected DBSchema schema;
-        protected MySQLiteOpenHelper zhelper;
+        protected MySQLiteOpenHelper helper;
         protected SQLiteDatabase db;
 
         protected abstract void makeSchema();
@@ -21,12 +21,12 @@ namespace MapFinWeb
         {
             // makeSchema must run first because the helper constructor reads schema's name.
             makeSchema();
-            zhelper = new MySQLiteOpenHelper(context, schema, 1);
+            helper = new MySQLiteOpenHelper(context, schema, 1);
         }
         public SQLiteDatabase open()
         {
             // Asking for WritableDatabase runs OnCreate or OnUpgrade when needed.
-            db = zhelper.WritableDatabase;
+            db = helper.WritableDatabase;
             return db;
         }
         public void close()
