@@ -110,8 +110,6 @@ namespace MapFinWeb
 			using (StreamReader sr = new StreamReader(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/"+file))
 				kmlFile = KmlFile.Load(sr.BaseStream);
 			Kml kml1 = kmlFile.Root as Kml;
-			Kml kml = new Kml();
-			Folder folder1 = new Folder();
 
 			Pts = new List<TrackPoint> ();
 			if (kml1 != null)
@@ -121,7 +119,6 @@ namespace MapFinWeb
 						kml1.Flatten().OfType<LineString>();
 				foreach (LineString line in lines)
 				{
-					Placemark p = new Placemark();
 					foreach (Vector v in line.Coordinates){
 						Location tpl = new Location("");
 						tpl.Longitude = v.Longitude;
