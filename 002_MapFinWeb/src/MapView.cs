@@ -98,8 +98,7 @@ namespace MapFinWeb
             mActivePointerId = INVALID_POINTER_ID;
             viewWidth = viewHeight = -1;
             if (!this.IsInEditMode) {
-                int zoom = 0;
-                zoom = 10;
+                int zoom = 10;
                 tileManager = new TilesManager(tilesSize, viewWidth, viewHeight, mMap);
                 tileManager.setZoom(zoom);
             }
@@ -151,7 +150,6 @@ namespace MapFinWeb
             Stream ims1 = base.Context.Assets.Open ("Grid.png");
             Bitmap bm = BitmapFactory.DecodeStream (ims1);
             ims1.Close ();
-            int sired = System.Math.Min (viewWidthZ, viewHeightZ);
             scaledGrid = Bitmap.CreateScaledBitmap (bm, 256, 256, true);
 
             if (this.seekLocation == null) {
@@ -192,7 +190,6 @@ namespace MapFinWeb
         /// </summary>
         public void StartSTimer()
         {
-            TimerCallback timerDelegate=new TimerCallback(sTimerWork);
             _sTimer = new System.Threading.Timer(new TimerCallback(sTimerWork), "someArg", 
                 TimeSpan.Zero,TimeSpan.FromMilliseconds(1000));
             
@@ -219,7 +216,7 @@ namespace MapFinWeb
                     this.autoFollow = false;
                     String MessageText = "GPS Signal Unavailable";
                     try {
-                        Toast.MakeText(mMap.Context, ((String)MessageText).ToString(), ToastLength.Short).Show();
+                        Toast.MakeText(mMap.Context, MessageText, ToastLength.Short).Show();
                     }
                     catch {
                     }
@@ -229,7 +226,7 @@ namespace MapFinWeb
                 }
                 else {
                     String MessageText = "GPS Active";
-                    Toast.MakeText(mMap.Context, ((String)MessageText).ToString(), ToastLength.Short).Show();
+                    Toast.MakeText(mMap.Context, MessageText, ToastLength.Short).Show();
                     if (Status == 1) {
                         if (gp != null) {
                             gp.SetImageBitmap(gp.on);
@@ -264,10 +261,10 @@ namespace MapFinWeb
             }
         }
         private void GeoTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
-            FireTheMissiles();
+            GeoTimerWork();
 
         }
-        private void FireTheMissiles() {
+        private void GeoTimerWork() {
 
         }
         /// <summary>
@@ -279,7 +276,7 @@ namespace MapFinWeb
                 this.autoFollow = false;
                 String MessageText = "GPS Tracking OFF";
                 if (!ThreeD && tst>0) {
-                    Toast.MakeText(this.context, ((String)MessageText).ToString(), ToastLength.Short).Show();
+                    Toast.MakeText(this.context, MessageText, ToastLength.Short).Show();
                 }
                 if (gp != null) {
                     gp.SetImageBitmap(gp.off);
@@ -301,7 +298,7 @@ namespace MapFinWeb
                     }
                 }
                 if (!ThreeD && tst > 0) {
-                    Toast.MakeText(context, ((String)MessageText).ToString(), ToastLength.Short).Show();
+                    Toast.MakeText(context, MessageText, ToastLength.Short).Show();
                 }
                 
                 try {
@@ -460,7 +457,7 @@ namespace MapFinWeb
                         if (ThreeD) {
                             canvas.ClipRect (new Android.Graphics.Rect (24, (base.Height / 2) + 8 + 3, this.Width - 24, (this.Height - 8) - 3));
                         }
-                        canvas.Scale (this.mScaleFactor, this.mScaleFactor, (float)this.mScaleDetector.FocusX, this.mScaleDetector.FocusY);
+                        canvas.Scale (this.mScaleFactor, this.mScaleFactor, this.mScaleDetector.FocusX, this.mScaleDetector.FocusY);
                         if (this.overlays != null && this.overlays.Count > 0) {
                             this.overlays[0].setVisible(false);
                         }
@@ -478,7 +475,7 @@ namespace MapFinWeb
                         if (DoZOOM == 1) {
                             DoZOOM = 0;
                             cZoom = 1;
-                            canvas.Scale(1, 1, (float)this.mScaleDetector.FocusX, this.mScaleDetector.FocusY);
+                            canvas.Scale(1, 1, this.mScaleDetector.FocusX, this.mScaleDetector.FocusY);
                             canTsX = (int)((double)this.mScaleDetector.FocusX - (double)(base.Width / 2));
                             canTsY = (int)((double)this.mScaleDetector.FocusY - (double)(base.Height / 2));
 
@@ -486,17 +483,14 @@ namespace MapFinWeb
                             // while above 1. For example, 2.5 gives two zoomIn calls and 0.3 gives
                             // 1/0.3 ≈ 3.33, so two zoomOut calls. A scale between 0.5 and 2
                             // still counts one step when it is above 1 or its inverse is above 1.
-                            double zm = (Double)mScaleFactor;
+                            double zm = mScaleFactor;
                             if (zm > 1.0) {
-                                double znum = Math.Floor(mScaleFactor);
                                 for (; zm > 1; zm /= 2) {
                                     this.zoomIn();
                                 }
                             }
                             else {
                                 if (mScaleFactor < 1) {
-                                    System.Single sc = 1 / (float)(mScaleFactor);
-                                    Math.Floor(sc);
                                     zm = 1 / (Double)(mScaleFactor);
                                     for (; zm > 1; zm /= 2) {
                                         this.zoomOut();
@@ -637,8 +631,7 @@ namespace MapFinWeb
         /// second.
         /// </summary>
         public void OnSensorChanged (SensorEvent e) {
-            Heading = (double)e.Values[0];
-            Heading = Heading - 0;
+            Heading = e.Values[0];
             mMap.bearing = (float)Heading;
             if (mMap.stime) {
                 mMap.mapView.Invalidate();
@@ -680,9 +673,8 @@ namespace MapFinWeb
             MotionEventActions action = mevent.Action;
             MotionEvent ev = mevent;
             Invalidate ();
-            int pointerIndex = 0;
             this.mScaleDetector.OnTouchEvent (ev);
-            PointD nPoint = new PointD ((double)mevent.GetX (), (double)mevent.GetY ());
+            PointD nPoint = new PointD (mevent.GetX (), mevent.GetY ());
             
             // Overlays get onClick on every touch event, including moves, and not only on
             // confirmed taps.
@@ -702,7 +694,7 @@ namespace MapFinWeb
 
                     return true;
                 } else if (action == MotionEventActions.Move) {
-                    PointD curTouchPos = new PointD ((double)mevent.GetX (), (double)mevent.GetY ());
+                    PointD curTouchPos = new PointD (mevent.GetX (), mevent.GetY ());
                     PointD gap = new PointD (curTouchPos.x - lastTouchPos.x, curTouchPos.y - lastTouchPos.y);
                     // To pan, the centre is moved in world pixels opposite to the finger drag and
                     // then turned back into longitude/latitude. Dragging right by 10 px moves the
@@ -925,7 +917,7 @@ namespace MapFinWeb
             /// limits one pinch to about three zoom steps either way.
             /// </summary>
             public override bool OnScale (ScaleGestureDetector detector) {
-                mv.mScaleFactor *= (System.Single)detector.ScaleFactor;
+                mv.mScaleFactor *= detector.ScaleFactor;
                 mv.mScaleFactor = Math.Max (0.1f, Math.Min (mv.mScaleFactor, 10.0f));
 
                 return true;
@@ -1026,7 +1018,6 @@ namespace MapFinWeb
                     }
                 }
                 if (!haveCaught) {
-                    CtpGglGeo.Ggl.GeoResult gcoR = new CtpGglGeo.Ggl.GeoResult();
                     Toast.MakeText(mMap.Context, "Creating New WayPoint", ToastLength.Long).Show();
                     string nu = mMap.GetAddFromPoint(clickGeoPoint.x, clickGeoPoint.y);
                     if (nu.StartsWith("Unknown")) {
@@ -1062,7 +1053,6 @@ namespace MapFinWeb
                     mMap.Save3DViewState();
                     mMap.wpanel.Visibility = ViewStates.Visible;
                 }
-                Android.OS.Message xMsg = new Android.OS.Message();
                 return true;
             }
 
@@ -1073,7 +1063,6 @@ namespace MapFinWeb
                 for (i = 0; i < size; i++) {
                     mv.overlays[i].onClick (clickGeoPoint.x, clickGeoPoint.y);
                 }
-                Android.OS.Message xMsg = new Android.OS.Message();
                 return true;
             }
 
