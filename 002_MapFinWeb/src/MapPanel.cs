@@ -105,13 +105,13 @@ namespace MapFinWeb
                     if (!((TextView)childView).Text.Equals("Maps Collection") &&
 						!((TextView)childView).Text.Equals("Create Offline Map"))
                 {
-                    ((TextView)childView).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX*1+0, mMap.dScaleFactorY*1+0));
+                    ((TextView)childView).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                 }
                 // For a Button child the cast to Spinner throws, so the empty catch skips this
                 // resize as well.
                 if (childView.GetType().Equals(typeof(Android.Widget.Button)))
                 {
-                    ((TextView)((Android.Widget.AdapterView)((Android.Widget.Spinner)childView)).SelectedView).SetTextSize(ComplexUnitType.Px, 12*Math.Min(mMap.dScaleFactorX*1+0, mMap.dScaleFactorY*1+0));   
+                    ((TextView)((Android.Widget.AdapterView)((Android.Widget.Spinner)childView)).SelectedView).SetTextSize(ComplexUnitType.Px, 12*Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));   
                 }
                 } catch {
 				}
@@ -119,9 +119,7 @@ namespace MapFinWeb
 
             // Child parameters are not changed here; sizing comes only from the text sizes set
             // above and the canvas scaling.
-            base.OnLayout(changed,
-                  (int)(l * 1), (int)(t * 1),
-                  (int)(r * 1), (int)(b * 1));
+            base.OnLayout(changed, l, t, r, b);
 
         }
 		
@@ -390,7 +388,7 @@ namespace MapFinWeb
                             spCATW1.Y = (int)(spCATW1.Y * mMap.dScaleFactorY);
                             spCATW1.Width = (int)(spCATW1.Width * mMap.dScaleFactorX);
                             spCATW1.Height = (int)(spCATW1.Height * mMap.dScaleFactorY);
-                            ((ViewGroup)this).AddView(spCATW, spCATW1);
+                            this.AddView(spCATW, spCATW1);
                             spCATW.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(spCATW_ItemSelected);
 
                         }
@@ -509,7 +507,7 @@ namespace MapFinWeb
                         }
                         // The count is doubled because the fetch loop below runs over the same
                         // zoom range twice.
-                        mMap.TotalTiles = (long)mMap.TotalTiles * 2;
+                        mMap.TotalTiles = mMap.TotalTiles * 2;
                         mMap.mpanel.tIns.Text = "Tiles to Download: " + mMap.TotalTiles.ToString();
 						mMap.mpanel.Invalidate();
 						mMap.mpanel.tIns.Invalidate();
@@ -558,7 +556,7 @@ namespace MapFinWeb
                 try
                 {
 
-                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX *1+0, mMap.dScaleFactorY*1+0));
+                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
 
                 }
                 catch
@@ -574,7 +572,7 @@ namespace MapFinWeb
                 try
                 {
 
-                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX*1+0, mMap.dScaleFactorY*1+0));
+                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
 
                 }
                 catch
@@ -618,7 +616,7 @@ namespace MapFinWeb
                 try
                 {
 
-                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX*1+0, mMap.dScaleFactorY*1+0));
+                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
 
                 }
                 catch
@@ -734,7 +732,7 @@ namespace MapFinWeb
                 try
                 {
 
-                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX*1+0, mMap.dScaleFactorY*1+0));
+                    ((TextView)(((ViewGroup)e.Parent).GetChildAt(0))).SetTextSize(ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
 
                 }
                 catch

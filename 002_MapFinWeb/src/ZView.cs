@@ -63,7 +63,7 @@ namespace MapFinWeb
             {
                 // Puts the marker at y = 50 + (19 - Zoom) * 10. Zoom 0 draws at 240 and zoom 19 at
                 // 50. Integer 200/20 gives 10.
-                canvas.DrawBitmap(zLev, 0, 50 + (int)((20 - (int)(1 + Zoom)) * (200 / 20)), new Paint());
+                canvas.DrawBitmap(zLev, 0, 50 + (20 - (1 + Zoom)) * (200 / 20), new Paint());
             }
             catch { }
         }
