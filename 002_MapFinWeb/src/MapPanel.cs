@@ -143,18 +143,18 @@ namespace MapFinWeb
             
 
                 // Create a textview- this will be the title of the menu
-                TextView poin1 = new TextView(context);
+                TextView tvTitle = new TextView(context);
                 //  the Layout will be added at well, this allows later programatic location setting
-                AbsoluteLayout.LayoutParams   parmx1y1 = new AbsoluteLayout.LayoutParams(
+                AbsoluteLayout.LayoutParams   titleParams = new AbsoluteLayout.LayoutParams(
                         1280, 40, 40, 28);
 
                 // Set the default Title text
-                poin1.Text = "Maps Collection";
-                poin1.SetTextSize(Android.Util.ComplexUnitType.Px,20);
+                tvTitle.Text = "Maps Collection";
+                tvTitle.SetTextSize(Android.Util.ComplexUnitType.Px,20);
 
-                poin1.SetTextColor(Android.Graphics.Color.Blue);
+                tvTitle.SetTextColor(Android.Graphics.Color.Blue);
                 // Add the Title to the View
-                this.AddView(poin1, parmx1y1);
+                this.AddView(tvTitle, titleParams);
                 // Create the Spinner
 
 
@@ -201,34 +201,34 @@ namespace MapFinWeb
 
 
                  // Create a textview- this will be the title of the menu
-                 TextView poin1W = new TextView(context);
+                 TextView tvCreateTitle = new TextView(context);
                  //  the Layout will be added at well, this allows later programatic location setting
-                 AbsoluteLayout.LayoutParams parmx1W = new AbsoluteLayout.LayoutParams(
+                 AbsoluteLayout.LayoutParams createTitleParams = new AbsoluteLayout.LayoutParams(
                          1280, 40, 40, 150);
 
                  // Set the default Title text
-                 poin1W.Text = "Create Offline Map";
-                 poin1W.SetTextSize(Android.Util.ComplexUnitType.Px, 20);
+                 tvCreateTitle.Text = "Create Offline Map";
+                 tvCreateTitle.SetTextSize(Android.Util.ComplexUnitType.Px, 20);
 
-                 poin1W.SetTextColor(Android.Graphics.Color.Blue);
+                 tvCreateTitle.SetTextColor(Android.Graphics.Color.Blue);
                  // Add the Title to the View
-                 this.AddView(poin1W, parmx1W);
+                 this.AddView(tvCreateTitle, createTitleParams);
 
-                 Button bPri1W = new Button(context);
-                 AbsoluteLayout.LayoutParams bParri1W = new AbsoluteLayout.LayoutParams(
+                 Button bCreate = new Button(context);
+                 AbsoluteLayout.LayoutParams bCreateParams = new AbsoluteLayout.LayoutParams(
                          80, 40, 40, 220);
-                 bPri1W.Text = "Create";
+                 bCreate.Text = "Create";
 
-                AddView(bPri1W, bParri1W);
+                AddView(bCreate, bCreateParams);
 
 
                 // Button to delete the selected offline map
-                 Button bPri2W = new Button(context);
-                 AbsoluteLayout.LayoutParams bParri2W = new AbsoluteLayout.LayoutParams(
+                 Button bDelete = new Button(context);
+                 AbsoluteLayout.LayoutParams bDeleteParams = new AbsoluteLayout.LayoutParams(
                          80, 40, 301, 220);
-                 bPri2W.Text = "Delete";
+                 bDelete.Text = "Delete";
 
-                AddView(bPri2W, bParri2W);
+                AddView(bDelete, bDeleteParams);
 
 
 				
@@ -289,30 +289,30 @@ namespace MapFinWeb
                 spMaxW.SetSelection(10);
 				
                 // Finish region selection and start the download
-                Button bPri3W = new Button(context);
-                AbsoluteLayout.LayoutParams bParri3W = new AbsoluteLayout.LayoutParams(
+                Button bDone = new Button(context);
+                AbsoluteLayout.LayoutParams bDoneParams = new AbsoluteLayout.LayoutParams(
                         80, 35, 220, 260);
-                bPri3W.Text = "Done";
+                bDone.Text = "Done";
 
-                AddView(bPri3W, bParri3W);
+                AddView(bDone, bDoneParams);
 
 
                 // Cancel region selection or running download
-                Button bPri4W = new Button(context);
-                AbsoluteLayout.LayoutParams bParri4W = new AbsoluteLayout.LayoutParams(
+                Button bCancel = new Button(context);
+                AbsoluteLayout.LayoutParams bCancelParams = new AbsoluteLayout.LayoutParams(
                         80, 35, 301, 260);
-                bPri4W.Text = "Cancel";
+                bCancel.Text = "Cancel";
 
-                AddView(bPri4W, bParri4W);
+                AddView(bCancel, bCancelParams);
 
 
                 // Close Panel Button
-                 Button bPrix2W = new Button(context);
-                 AbsoluteLayout.LayoutParams bParrix2W = new AbsoluteLayout.LayoutParams(
+                 Button bClose = new Button(context);
+                 AbsoluteLayout.LayoutParams bCloseParams = new AbsoluteLayout.LayoutParams(
                          70, 35, 312, 20);
-                 bPrix2W.Text = "Close";
+                 bClose.Text = "Close";
 
-                AddView(bPrix2W, bParrix2W);
+                AddView(bClose, bCloseParams);
                 // The panel background image is scaled to a fixed 450x370 bitmap.
                 System.IO.Stream iW = base.Context.Assets.Open("PanelS.png");
                 global::Android.Graphics.Bitmap bitWP = global::Android.Graphics.BitmapFactory.DecodeStream(iW);
@@ -329,7 +329,7 @@ namespace MapFinWeb
                  this.SetBackgroundDrawable(nBW);				
 				
 
-                bPrix2W.Click += (sender, e) =>
+                bClose.Click += (sender, e) =>
                 {
                     // Closing only hides the panel and gives the 3D view state and map background
                     // back to mMap.
@@ -340,7 +340,7 @@ namespace MapFinWeb
                 };
 
 
-                bPri2W.Click += (sender, e) =>
+                bDelete.Click += (sender, e) =>
                 {
                     // Position 1 of spCAT is "Offline"; only files on storage can be deleted,
                     // online sources cannot.
@@ -401,7 +401,7 @@ namespace MapFinWeb
 					}
                 };
 
-                bPri1W.Click += (sender, e) =>
+                bCreate.Click += (sender, e) =>
                 {
                     tIns.Text="LongPress on map to select Top-Left corner.";
                     // Turns on corner selection in mMap; twoCState 0 means no corner has been
@@ -410,7 +410,7 @@ namespace MapFinWeb
                     mMap.twoCState = 0;
                 };
 
-                bPri4W.Click += (sender, e) =>
+                bCancel.Click += (sender, e) =>
                 {
                     tIns.Text = "";
                     mMap.twoCActive = false;
@@ -428,7 +428,7 @@ namespace MapFinWeb
                 };
 
 
-                bPri3W.Click += (sender, e) =>
+                bDone.Click += (sender, e) =>
                 {                    
 
                     if (!mMap.twoCActive)
@@ -467,15 +467,15 @@ namespace MapFinWeb
                            "/TripEveryDay/Maps/" + mMap.mpanel.oName.Text + ".sqlitedb";
 
                         System.IO.Stream str = mMap.Context.Assets.Open("World.sqlitedb");
-                        Java.IO.FileOutputStream bth = new
+                        Java.IO.FileOutputStream outStream = new
                                 Java.IO.FileOutputStream(Android.OS.Environment.ExternalStorageDirectory +
                                 "/TripEveryDay/Maps/" + mMap.mpanel.oName.Text + ".sqlitedb");
                         // Only the first 15360 bytes of the World.sqlitedb asset are copied; the
                         // new map file starts from that byte block before SQLite opens it.
-                        byte[] strl = new byte[15360];
-                        str.Read(strl, 0, 15360);
-                        bth.Write(strl, 0, 15360);
-                        bth.Close();
+                        byte[] buffer = new byte[15360];
+                        str.Read(buffer, 0, 15360);
+                        outStream.Write(buffer, 0, 15360);
+                        outStream.Close();
                         str.Close();
 
                         // CreateIfNecessary lets SQLite open the file just written at this path,
@@ -647,13 +647,13 @@ namespace MapFinWeb
 					  // world.sqlitedb is rebuilt from the first 15360 bytes of the asset each
 					  // time and then used as the online tile store.
 					  System.IO.Stream str1 = mMap.Context.Assets.Open("World.sqlitedb");
-                    Java.IO.FileOutputStream bth1 = new
+                    Java.IO.FileOutputStream outStream1 = new
                             Java.IO.FileOutputStream(Android.OS.Environment.ExternalStorageDirectory +
                             "/TripEveryDay/Maps/" + "world.sqlitedb");
-                    byte[] strl1 = new byte[15360];
-                    str1.Read(strl1, 0, 15360);
-                    bth1.Write(strl1, 0, 15360);
-                    bth1.Close();
+                    byte[] buffer1 = new byte[15360];
+                    str1.Read(buffer1, 0, 15360);
+                    outStream1.Write(buffer1, 0, 15360);
+                    outStream1.Close();
 
                     str1.Close();
                     string   path = Android.OS.Environment.ExternalStorageDirectory +
