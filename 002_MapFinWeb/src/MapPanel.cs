@@ -165,9 +165,8 @@ namespace MapFinWeb
 				spCATads.Add("Online");
 				spCATads.Add("Offline");
 				
-                ISpinnerAdapter CATAdapter = spCATads;
                 // Assign them to the Spinner
-                spCAT.Adapter = CATAdapter;
+                spCAT.Adapter = spCATads;
                 // Add the Spinner to the View
                  AbsoluteLayout.LayoutParams  spCATB = new AbsoluteLayout.LayoutParams(
                             340, 45+(int)(5*(mMap.dScaleFactorX/3)), 40, 60);
@@ -191,9 +190,8 @@ namespace MapFinWeb
                  
 
 
-                 ISpinnerAdapter CATAdapterW = spCATadsW;
                 // Assign them to the Spinner
-                 spCATW.Adapter = CATAdapterW;
+                 spCATW.Adapter = spCATadsW;
                 // Add the Spinner to the View
                  AbsoluteLayout.LayoutParams  spCATWB = new AbsoluteLayout.LayoutParams(
                             340, 45+(int)(5*(mMap.dScaleFactorX/3)), 40, 100);
@@ -257,9 +255,8 @@ namespace MapFinWeb
                     spMinWads.Add("Min. Zoom " + i.ToString());
                 }
 
-                ISpinnerAdapter MinAdapterW = spMinWads;
                 // Assign them to the Spinner
-                spMinW.Adapter = MinAdapterW;
+                spMinW.Adapter = spMinWads;
                 // Add the Spinner to the View
                 AbsoluteLayout.LayoutParams spMinWB = new AbsoluteLayout.LayoutParams(
                            165, 45 + (int)(5 * (mMap.dScaleFactorX / 3)), 40, 170);
@@ -274,9 +271,8 @@ namespace MapFinWeb
                     spMaxWads.Add("Max. Zoom " + i.ToString());
                 }
 
-                ISpinnerAdapter MaxAdapterW = spMaxWads;
                 // Assign them to the Spinner
-                spMaxW.Adapter = MaxAdapterW;
+                spMaxW.Adapter = spMaxWads;
                 // Add the Spinner to the View
                 AbsoluteLayout.LayoutParams spMaxWB = new AbsoluteLayout.LayoutParams(
                           170, 45 + (int)(5 * (mMap.dScaleFactorX / 3)), 210, 170);
@@ -375,9 +371,8 @@ namespace MapFinWeb
                                 }
                             }
 
-                            Android.Widget.ISpinnerAdapter CATAdapterW = spCATadsW;
                             // Assign them to the Spinner
-                            spCATW.Adapter = CATAdapterW;
+                            spCATW.Adapter = spCATadsW;
                             // Add the Spinner to the View
 
                             AbsoluteLayout.LayoutParams spCATW1 = new Android.Widget.AbsoluteLayout.LayoutParams(
@@ -752,9 +747,8 @@ namespace MapFinWeb
                 {
                     spCATadsW.Add(mMap.MapList[i].ToString());
                 }
-                ISpinnerAdapter CATAdapterW = spCATadsW;
                 // Assign them to the Spinner
-                spCATW.Adapter = CATAdapterW;
+                spCATW.Adapter = spCATadsW;
                 // Add the Spinner to the View
                 AbsoluteLayout.LayoutParams spCATW1 = new AbsoluteLayout.LayoutParams(
                            340, 45 + (int)(5 * (mMap.dScaleFactorX / 3)), 40, 100);
@@ -785,9 +779,8 @@ namespace MapFinWeb
                     }
                 }
 
-                Android.Widget.ISpinnerAdapter CATAdapterW = spCATadsW;
                 // Assign them to the Spinner
-                spCATW.Adapter = CATAdapterW;
+                spCATW.Adapter = spCATadsW;
                 // Add the Spinner to the View
 
                 AbsoluteLayout.LayoutParams spCATW1 = new Android.Widget.AbsoluteLayout.LayoutParams(
