@@ -599,18 +599,6 @@ namespace MapFinWeb
                             // is left unmatched.
                             canvas.Restore();
 
-                            var rect = new RectF();
-
-
-                            rect.Left = 0;
-                            rect.Top = this.Height / 2;
-                            rect.Right = this.Width;
-                            rect.Bottom = this.Height;
-
-                            Paint xclsP = new Paint();
-                            xclsP.StrokeWidth = 10;
-                            xclsP.SetStyle(Android.Graphics.Paint.Style.Stroke);
-                            xclsP.Color = Color.Gold;
                             canvas.DrawBitmap(mMap.mapViewD.bMapMap, 0, this.Height / 2, this.bitmapPaint);
                         }
                         else {
