@@ -385,7 +385,7 @@ namespace MapFinWeb
             // This is the world width in pixels at the current zoom, with 256 px tiles. At zoom 10
             // it is 1024 * 256 = 262144. The int type limits the zoom this can handle before
             // overflow.
-            Int32 mapSize = ((int)Math.Pow (2, this.tileManager.getZoom ()) * 256);
+            Int32 mapSize = ((int)Math.Pow (2, this.tileManager.getZoom ()) * this.tilesSize);
             Android.Graphics.Point zeroZeroPoint = new Android.Graphics.Point ((int)(tmpRatio.x * mapSize), (int)(tmpRatio.y * mapSize));
             // Moving back half the view from the centre pixel gives the world pixel at the view's
             // top-left corner. drawTiles subtracts it from every tile position.
