@@ -444,7 +444,7 @@ namespace MapFinWeb
                     // addStep is still 0 at this check. So the else branch always sets speaknext,
                     // whenever routedist is at least three quarters of maxdist. addStep = 1 makes
                     // the spoken and shown instruction the following step.
-                    if (routedist < ((double)maxdist*3/4))
+                    if (routedist < (maxdist*3/4))
                     {
                         addStep = 0;
                     }
@@ -562,7 +562,7 @@ namespace MapFinWeb
 
                     if (TripActive && ((TracksOverlay)mapView.overlays[1]).myTrack != null)
                     {
-                        TimeSpan tsarriva = new TimeSpan((int)(((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed))), (int)((((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed)) - (int)((double)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / (double)TripAvgSpeed))) * 60), 0);
+                        TimeSpan tsarriva = new TimeSpan((int)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / TripAvgSpeed), (int)((((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / TripAvgSpeed) - (int)((drs.Routes.ElementAt(0).Legs.ElementAt(0).Distance.Value / 1000.0 - ((TracksOverlay)mapView.overlays[1]).myTrack.Length) / TripAvgSpeed)) * 60), 0);
                         TrackStr1b = String.Format("{0,1}" + "\n\r{1,1}", (DateTime.Now - TripStartTime).Hours + ":" + (DateTime.Now - TripStartTime).Minutes + ":" + (DateTime.Now - TripStartTime).Seconds, tsarriva.Hours + ":" + tsarriva.Minutes);
                     }
                     else
@@ -911,7 +911,7 @@ namespace MapFinWeb
             this.INV();
             this.INVD();
                         
-            System.IO.Stream sto1 = ((Context)this.context).Assets.Open("WayPoint48.png");
+            System.IO.Stream sto1 = this.context.Assets.Open("WayPoint48.png");
             Bitmap poiMarker = BitmapFactory.DecodeStream(sto1);
             POIOverlay poio = new POIOverlay(mapView.tileManager, this, context, poiMarker, true);
             mapView.overlays.Add(poio);
@@ -927,7 +927,7 @@ namespace MapFinWeb
             }
 
             this.zSlide = new ZView(this.context, this.mapView, this);
-            System.IO.Stream stzs = ((Context)this.context).Assets.Open("ZSlider.png");
+            System.IO.Stream stzs = this.context.Assets.Open("ZSlider.png");
             Bitmap zst = BitmapFactory.DecodeStream(stzs);
             this.zSlide.SetImageBitmap(zst);
             AbsoluteLayout.LayoutParams lpzz = new AbsoluteLayout.LayoutParams(36, 300, 1244, 250);
@@ -938,7 +938,7 @@ namespace MapFinWeb
             ImageView iZ = new ImageView(this.context);
             BitmapFactory.Options dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stZ = ((Context)this.context).Assets.Open("TBaseL2.png");
+            System.IO.Stream stZ = this.context.Assets.Open("TBaseL2.png");
             Bitmap bZ = BitmapFactory.DecodeStream(stZ, null, dd);
             bZ = Bitmap.CreateScaledBitmap(bZ, 430, 48, true);
 
@@ -950,20 +950,20 @@ namespace MapFinWeb
             D3View Dbtn = new D3View(this.context, this.mapViewD);
             dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stDbtn = ((Context)this.context).Assets.Open("D348.png");
+            System.IO.Stream stDbtn = this.context.Assets.Open("D348.png");
             Bitmap bDbtn = BitmapFactory.DecodeStream(stDbtn, null, dd);
             Dbtn.SetImageBitmap(bDbtn);
             AbsoluteLayout.LayoutParams dbtnl = new AbsoluteLayout.LayoutParams(48, 48, 1232, 0);
 
             this.AddView(Dbtn, dbtnl);
 
-            System.IO.Stream stgps1 = ((Context)this.context).Assets.Open("gps_on48.png");
+            System.IO.Stream stgps1 = this.context.Assets.Open("gps_on48.png");
             Bitmap bgps1 = BitmapFactory.DecodeStream(stgps1, null, dd);
 
-            System.IO.Stream st_gps0 = ((Context)this.context).Assets.Open("gps_off48.png");
+            System.IO.Stream st_gps0 = this.context.Assets.Open("gps_off48.png");
             Bitmap bgps0 = BitmapFactory.DecodeStream(st_gps0, null, dd);
 
-            System.IO.Stream st_gpsd = ((Context)this.context).Assets.Open("gps_dis48.png");
+            System.IO.Stream st_gpsd = this.context.Assets.Open("gps_dis48.png");
             Bitmap bgpsd = BitmapFactory.DecodeStream(st_gpsd, null, dd);
 
             this.locationListener = new MapViewLocationListener(this.mapView, this);
@@ -1005,7 +1005,7 @@ namespace MapFinWeb
             this.gp = new GPSView(this.context, this.mapView, bgps1, bgps0, bgpsd);
             dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stgd = ((Context)this.context).Assets.Open("gps_dis48.png");
+            System.IO.Stream stgd = this.context.Assets.Open("gps_dis48.png");
             Bitmap bgd = BitmapFactory.DecodeStream(stgd, null, dd);
             this.gp.SetImageBitmap(bgd);
             AbsoluteLayout.LayoutParams lpg = new AbsoluteLayout.LayoutParams(48, 48, 1174, 0);
@@ -1017,7 +1017,7 @@ namespace MapFinWeb
             this.mp = new MPICView(this.context, this);
             dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stmp = ((Context)this.context).Assets.Open("Maps.png");
+            System.IO.Stream stmp = this.context.Assets.Open("Maps.png");
             Bitmap bmp = BitmapFactory.DecodeStream(stmp, null, dd);
             this.mp.SetImageBitmap(bmp);
             AbsoluteLayout.LayoutParams lpmp = new AbsoluteLayout.LayoutParams(48, 48, 932, 0);
@@ -1029,7 +1029,7 @@ namespace MapFinWeb
             this.rv = new RouteView(this.context, this);
             dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stmr = ((Context)this.context).Assets.Open("Route48.png");
+            System.IO.Stream stmr = this.context.Assets.Open("Route48.png");
             Bitmap bmr = BitmapFactory.DecodeStream(stmr, null, dd);
             this.rv.SetImageBitmap(bmr);
             AbsoluteLayout.LayoutParams lprr = new AbsoluteLayout.LayoutParams(48, 48, 990, 0);
@@ -1039,7 +1039,7 @@ namespace MapFinWeb
             this.wp = new WPTView(this.context, this);
             dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stmpc = ((Context)this.context).Assets.Open("WayPointC48.png");
+            System.IO.Stream stmpc = this.context.Assets.Open("WayPointC48.png");
             Bitmap bmpc = BitmapFactory.DecodeStream(stmpc, null, dd);
             this.wp.SetImageBitmap(bmpc);
             AbsoluteLayout.LayoutParams lpmpc = new AbsoluteLayout.LayoutParams(48, 48, 1048, 0);
@@ -1050,7 +1050,7 @@ namespace MapFinWeb
             this.bv = new BinocularView(this.context, mapView, mHandler, this);
             dd = new BitmapFactory.Options();
             dd.InSampleSize = 1;
-            System.IO.Stream stbv = ((Context)this.context).Assets.Open("Binocular48.png");
+            System.IO.Stream stbv = this.context.Assets.Open("Binocular48.png");
             Bitmap bbv = BitmapFactory.DecodeStream(stbv, null, dd);
             this.bv.SetImageBitmap(bbv);
             AbsoluteLayout.LayoutParams lpbv = new AbsoluteLayout.LayoutParams(48, 48, 1106, 0);
@@ -1068,7 +1068,7 @@ namespace MapFinWeb
             this.AddView(mpanel, lpInfoMP);
 
             this.sp = new ShareView(this.context, this);
-            this.sp.SetImageBitmap(BitmapFactory.DecodeStream(((Context)this.context).Assets.Open("Share48.png")));
+            this.sp.SetImageBitmap(BitmapFactory.DecodeStream(this.context.Assets.Open("Share48.png")));
             this.AddView(this.sp, new AbsoluteLayout.LayoutParams(48, 48, 874, 0));
 
             spanel = new SharePanel(context, this);
@@ -1114,12 +1114,12 @@ namespace MapFinWeb
             TracksOverlay trackoD = new TracksOverlay(context, mapViewD.tileManager, this);
             mapViewD.overlays.Add(trackoD);
 
-            System.IO.Stream mstr1 = ((Context)this.context).Assets.Open("rcar48.png");
+            System.IO.Stream mstr1 = this.context.Assets.Open("rcar48.png");
             Bitmap pMarker = BitmapFactory.DecodeStream(mstr1);
             PositionMarkerOverlay po = new PositionMarkerOverlay(mapView.tileManager, pMarker);
             mapView.overlays.Add(po);
 
-            System.IO.Stream mstrD = ((Context)this.context).Assets.Open("PosDir48.png");
+            System.IO.Stream mstrD = this.context.Assets.Open("PosDir48.png");
             Bitmap pMarkerD = BitmapFactory.DecodeStream(mstrD);
             PositionMarkerOverlay poD = new PositionMarkerOverlay(mapViewD.tileManager, pMarkerD);
             mapViewD.overlays.Add(poD);
@@ -1381,7 +1381,6 @@ namespace MapFinWeb
                 {
                     this.mv.SetGPSStatus(1, 1);
                 }
-                int k = (int)msg.Obj;                
             }
         }
         
@@ -1661,10 +1660,6 @@ namespace MapFinWeb
         public Activity act1;
         public override bool DispatchTouchEvent(MotionEvent e)
         {
-            if (LOnce)
-            {
-                int y = (int)e.GetY();
-            }
             return base.DispatchTouchEvent(e);
         }
 
@@ -1717,13 +1712,13 @@ namespace MapFinWeb
                                 // The 3D map is right-aligned 40 px from the scaled screen edge.
                                 // For example, at scale 1.5 with viewWidth 448: 1920 - 40 - 672 =
                                 // 1208.
-                                lp.X = (int)((1280 * this.mScaleFactorX - 40) - (((MapView)child).viewWidth * this.mScaleFactorX*1f));
+                                lp.X = (int)((1280 * this.mScaleFactorX - 40) - (((MapView)child).viewWidth * this.mScaleFactorX));
                                 lp.Width = (int)(lp.Width * this.mScaleFactorX);
                                 lp.Height = (int)(lp.Height * this.mScaleFactorY);
 
                                 child.LayoutParameters = lp;
                                 
-                                ((MapView)child).SetWidth((int)(((MapView)child).viewWidth * this.mScaleFactorX*1f),((MapView)child).viewHeight);
+                                ((MapView)child).SetWidth((int)(((MapView)child).viewWidth * this.mScaleFactorX),((MapView)child).viewHeight);
 
                                 this.InvalidateChild(child, new Android.Graphics.Rect(lp.X, lp.Y, lp.X + lp.Width, lp.Y + lp.Height));
 
@@ -1745,9 +1740,6 @@ namespace MapFinWeb
 
                                 lp.X = (int)(((lp.X + lp.Width) * this.mScaleFactorX) - lp.Width);
                                 lp.Y = (int)(lp.Y * this.mScaleFactorY);
-
-                                lp.Width = (int)(lp.Width );
-                                lp.Height = (int)(lp.Height );
 
                                 child.LayoutParameters = lp;
 
@@ -1797,8 +1789,8 @@ namespace MapFinWeb
                 }
             }
                 
-            // The bounds are passed through unchanged. Multiplying by 1.0 leaves them as they are.
-            base.OnLayout(changed, (int)(l*1.0), (int)(t*1.0), (int)(r*1.0), (int)(b*1.0));
+            // The bounds are passed through unchanged.
+            base.OnLayout(changed, l, t, r, b);
 
 
 
