@@ -198,13 +198,13 @@ namespace MapFinWeb
 
 
         public POIProvider poiData;
-        private bool scaledal = false;
-        public TrackViewC trkvB;
+        private bool drawnOnce = false;
+        public TrackViewC trkvC;
         public bool SpecialPos = false;
         public double SpecialLong = 0;
         public double SpecialLat = 0;
         public DirectionsResponse drs;
-        public Leg legs;
+        public Leg leg;
         public Step MajorStep;
         public Step SubStep;
         public DateTime TripStartTime;
@@ -212,14 +212,14 @@ namespace MapFinWeb
         public List<float> TrackSpeeds;
 
         /// <summary>
-        /// scaledal only records that a first draw happened. Drawing itself is left to the base
+        /// drawnOnce only records that a first draw happened. Drawing itself is left to the base
         /// layout.
         /// </summary>
         protected override void OnDraw(Canvas canvas)
         {
-            if (scaledal == false)
+            if (drawnOnce == false)
             {
-                scaledal = true;
+                drawnOnce = true;
             }
             base.OnDraw(canvas); // must be called
         }
@@ -466,23 +466,23 @@ namespace MapFinWeb
                     }
                     
                     
-                    string sttt;
+                    string stepDistText;
                     if (routedist < 1.0)
                     {
-                        sttt = String.Format("{0,0:N1} m", routedist * 1000.0);
+                        stepDistText = String.Format("{0,0:N1} m", routedist * 1000.0);
                     }
                     else
                     {
-                        sttt = String.Format("{0,2:N1} km", routedist);
+                        stepDistText = String.Format("{0,2:N1} km", routedist);
                     }
-                    sttt = String.Format("{0,1:N1} km", routedist);
-                    string spttt = "";
+                    stepDistText = String.Format("{0,1:N1} km", routedist);
+                    string instruction = "";
                     // Bounds check. Past the last step the text falls back to "To Destination"
                     // rather than indexing beyond Steps.
                     if ((((TracksOverlay)mapView.overlays[1]).activeStep + addStep < drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.Count()))
                     {
-                        spttt = System.Text.RegularExpressions.Regex.Replace(drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep + addStep).HtmlInstructions.ToString(), "<b>", "");
-                        spttt = System.Text.RegularExpressions.Regex.Replace(spttt, "</b>", "");
+                        instruction = System.Text.RegularExpressions.Regex.Replace(drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep + addStep).HtmlInstructions.ToString(), "<b>", "");
+                        instruction = System.Text.RegularExpressions.Regex.Replace(instruction, "</b>", "");
                         // The Directions instructions contain HTML. Each pass removes one tag from
                         // the first '<' to the first '>', so at most 14 tags are stripped. A '>'
                         // that comes before the first '<' makes Substring throw, and the outer
@@ -491,21 +491,21 @@ namespace MapFinWeb
                         {
                             int n1 = 0;
                             int n2 = 0;
-                            n1 = spttt.IndexOf("<");
+                            n1 = instruction.IndexOf("<");
                             if (n1 > -1)
                             {
-                                n2 = spttt.IndexOf(">");
+                                n2 = instruction.IndexOf(">");
                                 if (n2 > -1)
                                 {
-                                    spttt = spttt.Replace(spttt.Substring(n1, n2 - n1 + 1), " ");
+                                    instruction = instruction.Replace(instruction.Substring(n1, n2 - n1 + 1), " ");
                                 }
                             }
-                            spttt = spttt.Replace("&nbsp", "");
+                            instruction = instruction.Replace("&nbsp", "");
                         }
                     }
                     else
                     {
-                        spttt = "To Destination";
+                        instruction = "To Destination";
                     }
                    
                     if (speaknext && ttsactive)
@@ -526,13 +526,13 @@ namespace MapFinWeb
                             }
                         }
 
-                        string jj = String.Format("after {0,1:N0} meters ", y);
+                        string afterText = String.Format("after {0,1:N0} meters ", y);
 
                         // Announcements are only given in ProVersion, and never interrupt a phrase
                         // already playing.
                         if (!mTts.IsSpeaking && ProVersion == true)
                         { 
-                            SPEAK(jj + spttt);
+                            SPEAK(afterText + instruction);
                         }
                     }
 
@@ -576,8 +576,8 @@ namespace MapFinWeb
                         // Elapsed trip time as a percentage of the leg duration Google estimated.
                         TrackMinP = (((DateTime.Now - TripStartTime).TotalSeconds) / drs.Routes.ElementAt(0).Legs.ElementAt(0).Duration.Value.TotalSeconds) * 100;
                     }
-                    TrackStr2 = String.Format("{0,1} of {1,1}", sttt, drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep).Distance.Text);
-                    TrackStr2b = spttt;
+                    TrackStr2 = String.Format("{0,1} of {1,1}", stepDistText, drs.Routes.ElementAt(0).Legs.ElementAt(0).Steps.ElementAt(((TracksOverlay)mapView.overlays[1]).activeStep).Distance.Text);
+                    TrackStr2b = instruction;
      
                     
                     // The step is complete once the nearest segment is the step's last one and the
@@ -724,7 +724,7 @@ namespace MapFinWeb
                 // Only the first route and its first leg are used. Waypoints are passed as an
                 // empty list, so there is exactly one leg.
                 Route DirectionRoute = drs.Routes.ElementAt(0);
-                legs = DirectionRoute.Legs.ElementAt(0);
+                leg = DirectionRoute.Legs.ElementAt(0);
                                 
                 int cc = drs.Routes.ElementAt(0).OverviewPath.Points.Count();
                 MapFinWeb.Track route = new Track(1, "Track 1");
@@ -876,7 +876,7 @@ namespace MapFinWeb
             // The 2D map is created 140 px taller than its layout slot.
             this.mapView = new MapView(this.context, this, this.MyWidth, MyHeight + 140, null, tilesDB);
             mapView.SetThreeD(false);
-            mapView.tileProvider.newTileHandler = new zMyHandler(this.mapView);
+            mapView.tileProvider.newTileHandler = new MapViewHandler(this.mapView);
 
             AbsoluteLayout.LayoutParams lpv = new AbsoluteLayout.LayoutParams(MyWidth, MyHeight, 0, 0);
             mapView.SetBackgroundColor(Color.DimGray);
@@ -884,10 +884,10 @@ namespace MapFinWeb
             this.AddView(this.mapView, lpv);
 
             // mHandlerD is built before mapViewD exists, so it holds a null view.
-            mHandlerD = new zMyHandlerD(mapViewD);
+            mHandlerD = new InvalidateHandler(mapViewD);
             this.mapViewD = new MapView(this.context, this, 448, MyHeight / 2 - 40, null, tilesDB);
             mapViewD.SetThreeD(true);
-            mapViewD.tileProvider.newTileHandler = new zMyHandler(this.mapViewD);
+            mapViewD.tileProvider.newTileHandler = new MapViewHandler(this.mapViewD);
 
             mapViewD.SetBackgroundColor(Color.Transparent);
             mapViewD.Background.SetAlpha(5);
@@ -908,8 +908,8 @@ namespace MapFinWeb
             mSensorManager.RegisterListener(this.mapView, s, Android.Hardware.SensorDelay.Normal);
             mSensorManagerD.RegisterListener(this.mapViewD, s, Android.Hardware.SensorDelay.Normal);
 
-            this.INV();
-            this.INVD();
+            this.InvalidateMapView();
+            this.InvalidateMapViewD();
                         
             System.IO.Stream sto1 = this.context.Assets.Open("WayPoint48.png");
             Bitmap poiMarker = BitmapFactory.DecodeStream(sto1);
@@ -1094,7 +1094,7 @@ namespace MapFinWeb
             
             this.AddView(wpanel, lpInfo);
             
-            trkvB = new TrackViewC(context, this);
+            trkvC = new TrackViewC(context, this);
             TrackStr1 = "";
             TrackStr2 = "";
             TrackStr1b = "";
@@ -1275,12 +1275,12 @@ namespace MapFinWeb
                                 else
                                 {
                                     ((ALTABEX)mMap).TrackSpeeds.Add((float)((ALTABEX)mMap).LOCSPEED);
-                                    ((ALTABEX)mMap).TenReadings = ((ALTABEX)mMap).TenReadings + 1;
+                                    ((ALTABEX)mMap).SpeedReadings = ((ALTABEX)mMap).SpeedReadings + 1;
                                     // Every 7 driving ticks the average is recomputed over all
                                     // recorded speeds.
-                                    if (((ALTABEX)mMap).TenReadings > 6)
+                                    if (((ALTABEX)mMap).SpeedReadings > 6)
                                     {
-                                        ((ALTABEX)mMap).TenReadings = 0;
+                                        ((ALTABEX)mMap).SpeedReadings = 0;
                                         ((ALTABEX)mMap).TripAvgSpeed = 0;
                                         for (int i = 0; i < ((ALTABEX)mMap).TrackSpeeds.Count; i++)
                                         {
@@ -1346,7 +1346,7 @@ namespace MapFinWeb
             this.mHandler = newTileHandler;
         }
 
-        public MapView GetMV()
+        public MapView GetMapView()
         {
             return mapView;
         }
@@ -1355,13 +1355,13 @@ namespace MapFinWeb
         /// Tile and GPS messages for one map view. Obj -1 redraws, 0 sets the GPS status to off,
         /// and 1 sets it to on. Obj must be a boxed int, or the cast throws.
         /// </summary>
-        public class zMyHandler : Handler
+        public class MapViewHandler : Handler
         {
             private MapView mv;
             private MapViewLocationListener ll;
             private System.Action<Android.OS.Message> handle_message;
 
-            public zMyHandler(MapView mv)
+            public MapViewHandler(MapView mv)
             {
                 this.mv = mv;
             }
@@ -1386,26 +1386,26 @@ namespace MapFinWeb
         
         public void HandlerHandleMessage(Android.OS.Message msg)
         {
-            this.INV();
+            this.InvalidateMapView();
             
         }
 
-        public void INV()
+        public void InvalidateMapView()
         {
             this.mapView.Invalidate();
         }
-        public void INVD()
+        public void InvalidateMapViewD()
         {
             this.mapViewD.Invalidate();
            
         }
         
-        public class zMyHandlerD : Handler
+        public class InvalidateHandler : Handler
         {
             private MapView mv;
             private System.Action<Android.OS.Message> handle_message;
 
-            public zMyHandlerD(MapView mv)
+            public InvalidateHandler(MapView mv)
             {
                 this.mv = mv;
             }
@@ -1420,7 +1420,7 @@ namespace MapFinWeb
 
         public void HandlerHandleMessageD(Android.OS.Message msg)
         {
-            this.INVD();
+            this.InvalidateMapViewD();
 
         }
         
@@ -1428,7 +1428,7 @@ namespace MapFinWeb
         /// Geotimer is the constant 0, so the System.Timers branch is never taken here. Only the
         /// immediate lookup runs.
         /// </summary>
-        private void FireTheMissiles()
+        private void LookUpAddress()
         {
             int Geotimer = 0;
             if (Geotimer == 1)
@@ -1453,7 +1453,7 @@ namespace MapFinWeb
 
         /// <summary>
         /// Stops the timers that run: BeginTimers' trip and address timers and the map's _sTimer,
-        /// and the older timers where StartTripTimer and FireTheMissiles created them.
+        /// and the older timers where StartTripTimer and LookUpAddress created them.
         /// </summary>
         public void StopTimers()
         {
@@ -1634,7 +1634,7 @@ namespace MapFinWeb
 
         public System.Timers.Timer GeoTimer;
         public System.Threading.Timer _GeoTimer;
-        public int TenReadings = 0;
+        public int SpeedReadings = 0;
         
         /// <summary>
         /// Saves and restores the matrix so that transforms applied while drawing one child cannot
@@ -1663,20 +1663,20 @@ namespace MapFinWeb
             return base.DispatchTouchEvent(e);
         }
 
-        private Boolean LOnce = false;
+        private Boolean childrenScaled = false;
 
         /// <summary>
         /// Scales child positions from the 1280-wide reference layout exactly once, on the first
-        /// layout where any scale factor differs from 1. LOnce prevents scaling again, which would
+        /// layout where any scale factor differs from 1. childrenScaled prevents scaling again, which would
         /// compound the factors on every later layout pass.
         /// </summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            if (LOnce == false)
+            if (childrenScaled == false)
             {
                 if ((this.mScaleFactorX != 1) || (this.mScaleFactorY != 1) || (this.dScaleFactorX != 1) || (this.dScaleFactorY != 1))
                 {
-                    LOnce = true;
+                    childrenScaled = true;
                     int count = this.ChildCount;
                     for (int i = 0; i < count; i++)
                     {

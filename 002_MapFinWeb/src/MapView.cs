@@ -622,7 +622,7 @@ namespace MapFinWeb
                         else {
                             mMap.pView.Draw(canvas);
                             canvas.Scale(mMap.mScaleFactorX, mMap.mScaleFactorY);
-                            mMap.trkvB.Draw(canvas);
+                            mMap.trkvC.Draw(canvas);
                         }
                     }
                 }
