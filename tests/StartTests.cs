@@ -43,9 +43,9 @@ namespace Tests
             Host.Wait(50);
             while (App.mapView.MysTimerTask.Running)
                 Host.Wait(10);
-            App.stime = false;
+            App.RedrawDue = false;
             Host.Wait(1500);
-            Assert.False(App.stime);
+            Assert.False(App.RedrawDue);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace MapFinWeb
         public float dScaleFactorX = 1f;
         public float dScaleFactorY = 1f;
 
-        public bool stime = false;
+        public bool RedrawDue = false;
         public int TodayDate = 0;
         public int TodayMonth = 0;
         public int TotalTrips = 0;

@@ -173,11 +173,11 @@ namespace MapFinWeb
             this.gestureDetector = new GestureDetector (context, mgl);
 
 
-            // The task only sets ALTABEX.stime, letting the next sensor event trigger a redraw.
+            // The task only sets ALTABEX.RedrawDue, letting the next sensor event trigger a redraw.
             MysTimerTask = new AsyncTask<Object, string>() {
                 Do = (mMapz) => {
-                    if (!((ALTABEX)mMapz).stime) {
-                        ((ALTABEX)mMapz).stime = true;
+                    if (!((ALTABEX)mMapz).RedrawDue) {
+                        ((ALTABEX)mMapz).RedrawDue = true;
                     }
                     return "";
                 },
@@ -254,8 +254,8 @@ namespace MapFinWeb
         public abstract class GeoTimerTask: AsyncTask<object, object, Bitmap> {
             protected abstract Bitmap RunInBackground(object mMap);
             protected  Bitmap DoInBackground(object mMap) {
-                if (!((ALTABEX)mMap).stime) {
-                    ((ALTABEX)mMap).stime = true;
+                if (!((ALTABEX)mMap).RedrawDue) {
+                    ((ALTABEX)mMap).RedrawDue = true;
                 }
                 return null;
             }
@@ -633,18 +633,18 @@ namespace MapFinWeb
         }
         /// <summary>
         /// values[0] of the sensor event is taken as the heading in degrees. The views are redrawn
-        /// only when the one-second timer task has set stime, which limits redraws to about one per
+        /// only when the one-second timer task has set RedrawDue, which limits redraws to about one per
         /// second.
         /// </summary>
         public void OnSensorChanged (SensorEvent e) {
             Heading = (double)e.Values[0];
             Heading = Heading - 0;
             mMap.bearing = (float)Heading;
-            if (mMap.stime) {
+            if (mMap.RedrawDue) {
                 mMap.mapView.Invalidate();
                 mMap.mapViewD.Invalidate();
-                // stime is cleared so further sensor events wait for the next timer tick.
-                mMap.stime = false;
+                // RedrawDue is cleared so further sensor events wait for the next timer tick.
+                mMap.RedrawDue = false;
             }
         }
 
@@ -934,8 +934,8 @@ namespace MapFinWeb
         private abstract class sTimerTask:AsyncTask<object,object,Bitmap> {
             protected abstract Bitmap RunInBackground(object mMap);
             protected  Bitmap DoInBackground(object mMap) {
-                if (!((ALTABEX)mMap).stime) {
-                    ((ALTABEX)mMap).stime = true;
+                if (!((ALTABEX)mMap).RedrawDue) {
+                    ((ALTABEX)mMap).RedrawDue = true;
                 }
                 return null;
             }
