@@ -50,12 +50,10 @@ namespace MapFinWeb
 					// every TextView except the title is reset to 12 px times the smaller scale
 					// factor.
 					if (((Android.Widget.TextView) child).Text.CompareTo ("Search Results") != 0)
-						((Android.Widget.TextView)child).SetTextSize (ComplexUnitType.Px, (((Android.Widget.TextView)child).TextSize * (0.0f) + 12) * (float)Math.Min (1.0f * mMap.dScaleFactorX * 1.0f + 0.0f, 1.0f * mMap.dScaleFactorY * 1 + 0));
+						((Android.Widget.TextView)child).SetTextSize (ComplexUnitType.Px, 12 * Math.Min (mMap.dScaleFactorX, mMap.dScaleFactorY));
 				} catch { }
 			}
-			// The multiplications by 1.0 leave the bounds unchanged, so the base layout gets the
-			// original rectangle.
-			base.OnLayout (changed, (int)(l * 1.0f), (int)(t * 1.0f), (int)(r * 1.0f), (int)(b * 1.0f));
+			base.OnLayout (changed, l, t, r, b);
 		}
 		
 		public BinoRes (Context context, ALTABEX mMap) : base (context) {
@@ -71,19 +69,19 @@ namespace MapFinWeb
 
 			TextView txc = new Android.Widget.TextView (context);
 			txc.Text = "Search Results";
-			txc.SetTextSize (Android.Util.ComplexUnitType.Px, (20));
+			txc.SetTextSize (Android.Util.ComplexUnitType.Px, 20);
 			txc.SetTextColor (Color.Blue);
 			AbsoluteLayout.LayoutParams layoutParDT;
-			layoutParDT = new AbsoluteLayout.LayoutParams ((int)(480), (int)(656), (int)(40), (int)(50));
+			layoutParDT = new AbsoluteLayout.LayoutParams (480, 656, 40, 50);
 			AddView (txc, layoutParDT);
 
 			var bClose = new Button (context);
 			bClose.Text = "Close";
 			bClose.SetTextColor (Color.Black);
-			bClose.SetTextSize (Android.Util.ComplexUnitType.Px, (bClose.TextSize * (0.0f) + 12) * (float)Math.Min (1.0f * mMap.dScaleFactorX * 1.0f + 0.0f, 1.0f * mMap.dScaleFactorY * 1 + 0));
+			bClose.SetTextSize (Android.Util.ComplexUnitType.Px, 12 * Math.Min (mMap.dScaleFactorX, mMap.dScaleFactorY));
 			AbsoluteLayout.LayoutParams layoutParC;
 			// Only the x position follows the horizontal scale; width, height and y stay fixed.
-			layoutParC = new AbsoluteLayout.LayoutParams ((int)(60), (int)(35), (int)(324 * mMap.dScaleFactorX), (int)(45));
+			layoutParC = new AbsoluteLayout.LayoutParams (60, 35, (int)(324 * mMap.dScaleFactorX), 45);
 			AddView (bClose, layoutParC);
 
 			bClose.Click += (sender, e) => {
@@ -128,7 +126,7 @@ namespace MapFinWeb
 			BinoGroup binog = new BinoGroup (this.Context, mMap);
 			AbsoluteLayout.LayoutParams layoutParB;
 			// The content group is far larger than the scroll view so the result rows can scroll.
-			layoutParB = new AbsoluteLayout.LayoutParams ((int)(1280), (int)(752), (0), (0));
+			layoutParB = new AbsoluteLayout.LayoutParams (1280, 752, 0, 0);
 			AddView (binog, layoutParB);
 			
 		}
