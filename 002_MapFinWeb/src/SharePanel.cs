@@ -61,7 +61,7 @@ namespace MapFinWeb
 					// the constructor would make them scale too. Any child that is not a TextView
 					// throws on the cast, and the empty catch skips it.
 					if (((TextView)child).Text.CompareTo ("Broadcast Location") != 0 && ((TextView)child).Text.CompareTo ("Track Someone's Activity") != 0)
-						((TextView)child).SetTextSize (ComplexUnitType.Px, (((TextView)child).TextSize * 0 + 12) * Math.Min (1 * mMap.dScaleFactorX * 1 + 0, 1 * mMap.dScaleFactorY * 1 + 0));
+						((TextView)child).SetTextSize (ComplexUnitType.Px, 12 * Math.Min (mMap.dScaleFactorX, mMap.dScaleFactorY));
 				} catch {
 				}
 			}
@@ -102,35 +102,29 @@ namespace MapFinWeb
 		}
 		public SharePanel (Context context, ALTABEX mMap) : base (context)
 		{
-			IWindowManager windowManager = context.GetSystemService (Context.WindowService).JavaCast<Android.Views.IWindowManager> ();
-
-			Display display = windowManager.DefaultDisplay;
-		
 			this.mMap = mMap;
 
-			int usableHeight = display.Width;
-			int usableWidth = display.Height;
             
-			TextView tvLabelPhoto = new TextView (context);
+			TextView tvLabelBroadcast = new TextView (context);
 			// The arguments are width, height, x and y in unscaled panel pixels. OnLayout and the
 			// two Dispatch overrides map them to the current zoom.
-			LayoutParams layoutParamsLabelPhoto = new LayoutParams (1280, 40, 40, 20);
-			tvLabelPhoto.Text = "Broadcast Location";
-			tvLabelPhoto.SetTextSize (Android.Util.ComplexUnitType.Px, 20);
-			tvLabelPhoto.SetTextColor (Color.Blue);
-			AddView (tvLabelPhoto, layoutParamsLabelPhoto);
+			LayoutParams layoutParamsLabelBroadcast = new LayoutParams (1280, 40, 40, 20);
+			tvLabelBroadcast.Text = "Broadcast Location";
+			tvLabelBroadcast.SetTextSize (Android.Util.ComplexUnitType.Px, 20);
+			tvLabelBroadcast.SetTextColor (Color.Blue);
+			AddView (tvLabelBroadcast, layoutParamsLabelBroadcast);
 		
 			TextView tvL1 = new TextView (context);
 			LayoutParams layoutParamsL1 = new LayoutParams (120, 40, 50, 78);
 			tvL1.Text = "Username";
-			tvL1.SetTextSize (Android.Util.ComplexUnitType.Px, (float)16);
+			tvL1.SetTextSize (Android.Util.ComplexUnitType.Px, 16);
 			tvL1.SetTextColor (Color.Blue);
 			AddView (tvL1, layoutParamsL1);
 		
 			TextView tvL2 = new TextView (context);
 			LayoutParams layoutParamsL2 = new LayoutParams (120, 40, 50, 118);
 			tvL2.Text = "Password";
-			tvL2.SetTextSize (Android.Util.ComplexUnitType.Px, (float)16);
+			tvL2.SetTextSize (Android.Util.ComplexUnitType.Px, 16);
 			tvL2.SetTextColor (Color.Blue);
 			AddView (tvL2, layoutParamsL2);
 			edUserName = new EditText (context);
