@@ -135,10 +135,10 @@ namespace MapFinWeb
 				TextView tv1 = new TextView(context);
 				// Labels sit at x=20 and values at x=30. Rows step down by 20 to 25 pixels and end
 				// with the checkbox at y=180, inside the 220 pixels the parent gives each entry.
-				AbsoluteLayout.LayoutParams _5 = new AbsoluteLayout.LayoutParams(width, 40, 20, 20);
+				AbsoluteLayout.LayoutParams _lpTv1 = new AbsoluteLayout.LayoutParams(width, 40, 20, 20);
 				tv1.Text = "Name:";
 				tv1.Typeface = getTypeface (base.Context, 1);
-				this.AddView (tv1, _5);
+				this.AddView (tv1, _lpTv1);
 				
 				TextView tv11 = new TextView(context);
 				AbsoluteLayout.LayoutParams _mlp1 = new AbsoluteLayout.LayoutParams(width, 40, 30, 45);
@@ -147,16 +147,16 @@ namespace MapFinWeb
 				this.AddView (tv11, _mlp1);
 				
 				TextView tv12 = new TextView(context);
-				AbsoluteLayout.LayoutParams _2 = new AbsoluteLayout.LayoutParams(width, 40, 30, 65);
+				AbsoluteLayout.LayoutParams _lpTv12 = new AbsoluteLayout.LayoutParams(width, 40, 30, 65);
 				tv12.Text = Name2;
 				tv12.Typeface = getTypeface (base.Context, 0);
-				this.AddView (tv12, _2);
+				this.AddView (tv12, _lpTv12);
 				
 				TextView tv13 = new TextView(context);
-				AbsoluteLayout.LayoutParams _5a = new AbsoluteLayout.LayoutParams(width, 40, 20, 90);
+				AbsoluteLayout.LayoutParams _lpTv13 = new AbsoluteLayout.LayoutParams(width, 40, 20, 90);
 				tv13.Text = "Latitude/Longitude:";
 				tv13.Typeface = getTypeface (base.Context, 1);
-				this.AddView (tv13, _5a);
+				this.AddView (tv13, _lpTv13);
 				
 				TextView tv14 = new TextView(context);
 				AbsoluteLayout.LayoutParams _mlp2 = new AbsoluteLayout.LayoutParams(width, 40, 30, 110);
@@ -165,10 +165,10 @@ namespace MapFinWeb
 				this.AddView (tv14, _mlp2);
 				
 				TextView tv15 = new TextView(context);
-				AbsoluteLayout.LayoutParams _5ab = new AbsoluteLayout.LayoutParams(width, 40, 20, 135);
+				AbsoluteLayout.LayoutParams _lpTv15 = new AbsoluteLayout.LayoutParams(width, 40, 20, 135);
 				tv15.Text = "Distance:";
 				tv15.Typeface = getTypeface (base.Context, 1);
-				this.AddView (tv15, _5ab);
+				this.AddView (tv15, _lpTv15);
 				
 				TextView tv16 = new TextView(context);
 				AbsoluteLayout.LayoutParams _mlp3 = new AbsoluteLayout.LayoutParams(width, 40, 30, 155);
