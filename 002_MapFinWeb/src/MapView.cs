@@ -1048,7 +1048,7 @@ namespace MapFinWeb
                     mMap.wpanel.txLongV.Text = clickGeoPoint.x.ToString();
                     mMap.wpanel.txLatV.Text = clickGeoPoint.y.ToString();
                     mMap.wpanel.edNear.Text = "";
-                    mMap.wpanel.edAway.Text = "";
+                    mMap.wpanel.edPhoneNo.Text = "";
                     mMap.wpanel.Lat = clickGeoPoint.y;
                     mMap.wpanel.Long = clickGeoPoint.x;
                     if (mMap.mapView.gpsLocation != null) {

@@ -144,7 +144,7 @@ namespace MapFinWeb
             mMap.wpanel.txLongV.Text = poi.longitude.ToString();
             mMap.wpanel.txLatV.Text = poi.latitude.ToString();
             mMap.wpanel.edNear.Text = poi.alin;
-            mMap.wpanel.edAway.Text = poi.Phone;
+            mMap.wpanel.edPhoneNo.Text = poi.Phone;
             mMap.wpanel.Phone = poi.Phone;
             mMap.wpanel.Web = poi.Web;
             mMap.wpanel.Lat = poi.latitude;

@@ -26,7 +26,7 @@ namespace MapFinWeb
 		public EditText txLatV;
 		public TextView txDistV;
 		public EditText edNear;
-		public EditText edAway;
+		public EditText edPhoneNo;
 		public EditText edPhone;
         public EditText edWeb;
         public double Lat,Long;
@@ -60,10 +60,10 @@ namespace MapFinWeb
 				// smaller scale factor on each layout, overriding the sizes set in the
 				// constructor.
 				try {
-					((TextView) child).SetTextSize (ComplexUnitType.Px, (((TextView)child).TextSize * (0.0f) + 12) * (float)Math.Min (1.0f * mMap.dScaleFactorX * 1.0f + 0.0f, 1.0f * mMap.dScaleFactorY * 1 + 0));
+					((TextView) child).SetTextSize (ComplexUnitType.Px, (((TextView)child).TextSize * (0.0f) + 12) * Math.Min (mMap.dScaleFactorX, mMap.dScaleFactorY));
 				} catch { }
 			}
-			base.OnLayout (changed, (int)(l * 1.0f), (int)(t * 1.0f), (int)(r * 1.0f), (int)(b * 1.0f));
+			base.OnLayout (changed, l, t, r, b);
 		}
         
         public WayPtPanel (Context context, ALTABEX mMap) : base (context)
@@ -78,34 +78,34 @@ namespace MapFinWeb
 			//Size & Pos Info
 			AbsoluteLayout.LayoutParams layoutParT;
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(320), (int)(40), (int)40, (int)20);
+			layoutParT = new AbsoluteLayout.LayoutParams(320, 40, 40, 20);
 			txInfo = new Android.Widget.TextView (context);
 			txInfo.SetTextSize (Android.Util.ComplexUnitType.Px, (20));
 			txInfo.SetTextColor(Color.Blue);
 			AddView (txInfo, layoutParT);
 			
 			//Name & Longitude
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(80), (int)(40), (int)40, (int)60);   //S 40
+			layoutParT = new AbsoluteLayout.LayoutParams(80, 40, 40, 60);
 			TextView txPlace = new Android.Widget.TextView (context);
 			txPlace.Text = "Name";
 			txPlace.SetTextColor(Color.Black);
 			txPlace.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txPlace, layoutParT);
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(180), (int)(40), (int)140, (int)52); //S
+			layoutParT = new AbsoluteLayout.LayoutParams(180, 40, 140, 52);
 			edPlace = new Android.Widget.EditText (context);
 			edPlace.Text = "";
 			edPlace.SetMaxLines(1);
 			AddView (edPlace, layoutParT);
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)40, (int)97);
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 40, 97);
 			TextView txLong = new Android.Widget.TextView (context);
 			txLong.Text = "Longitude";
 			txLong.SetTextColor(Color.Black);
 			txLong.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txLong, layoutParT);
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(180), (int)(40), (int)140, (int)92);
+			layoutParT = new AbsoluteLayout.LayoutParams(180, 40, 140, 92);
 			txLongV = new Android.Widget.EditText (context);
 			txLongV.Text = "";
 			txLongV.SetTextColor(Color.Black);
@@ -113,28 +113,28 @@ namespace MapFinWeb
 			AddView (txLongV, layoutParT);
 			
 			//Latitude & Distance
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)40, (int)133); //S
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 40, 133);
 			TextView txLat = new Android.Widget.TextView (context);
 			txLat.Text = "Latitude";
 			txLat.SetTextColor(Color.Black);
 			txLat.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txLat, layoutParT);
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(180), (int)(40), (int)140, (int)125); //S
+			layoutParT = new AbsoluteLayout.LayoutParams(180, 40, 140, 125);
 			txLatV = new Android.Widget.EditText (context);
 			txLatV.Text = "";
 			txLatV.SetTextColor(Color.Black);
 			txLatV.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txLatV, layoutParT);
 
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)40, (int)165); //S
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 40, 165);
 			TextView txDist = new Android.Widget.TextView (context);
 			txDist.Text = "Distance";
 			txDist.SetTextColor(Color.Black);
 			txDist.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txDist, layoutParT);
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)140, (int)165); //S
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 140, 165);
 			txDistV = new Android.Widget.TextView (context);
 			txDistV.Text = "";
 			txDistV.SetTextColor(Color.Black);
@@ -142,14 +142,14 @@ namespace MapFinWeb
 			AddView (txDistV, layoutParT);
 			
 			//Near & Away
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(80), (int)(40), (int)40, (int)200);  //S 40
+			layoutParT = new AbsoluteLayout.LayoutParams(80, 40, 40, 200);
 			TextView txNear = new Android.Widget.TextView (context);
 			txNear.Text = "Near Alert";
 			txNear.SetTextColor(Color.Black);
 			txNear.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txNear, layoutParT);
 			
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(180), (int)(40), (int)140, (int)190); 
+			layoutParT = new AbsoluteLayout.LayoutParams(180, 40, 140, 190);
 			edNear = new Android.Widget.EditText (context);
 			edNear.Text = "";
 			edNear.SetMaxLines(1);
@@ -157,47 +157,47 @@ namespace MapFinWeb
 			
 			// The Phone button and its field are configured but never added to the panel, so they
 			// do not appear.
-			Button txAway = new Android.Widget.Button (context);
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(80), (int)(40), (int)36, (int)204); 
-			txAway.Text = "Phone";
-			txAway.SetTextColor(Color.Black);
-			txAway.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
-			txAway.Click += new EventHandler(txAway_Click);
+			Button btPhone = new Android.Widget.Button (context);
+			layoutParT = new AbsoluteLayout.LayoutParams(80, 40, 36, 204);
+			btPhone.Text = "Phone";
+			btPhone.SetTextColor(Color.Black);
+			btPhone.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
+			btPhone.Click += new EventHandler(btPhone_Click);
 			
-			edAway = new Android.Widget.EditText (context);
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(180), (int)(40), (int)140, (int)204);
-			edAway.Text = "";
-			edAway.SetMaxLines(1);
+			edPhoneNo = new Android.Widget.EditText (context);
+			layoutParT = new AbsoluteLayout.LayoutParams(180, 40, 140, 204);
+			edPhoneNo.Text = "";
+			edPhoneNo.SetMaxLines(1);
 			
 			// Navigate & Save
-			Button bSrchN = new Android.Widget.Button (context);
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)(40), (int)240);
-			bSrchN.Text = "Navigate To";
-			AddView (bSrchN, layoutParT);
+			Button bNavigate = new Android.Widget.Button (context);
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 40, 240);
+			bNavigate.Text = "Navigate To";
+			AddView (bNavigate, layoutParT);
 			
 			Button bSave = new Android.Widget.Button (context); 
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)(180), (int)240);
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 180, 240);
 			bSave.Text = "Save";
 			AddView (bSave, layoutParT);
 			
 			// This button and the Close button are not added to the panel either.
 			Button btnUpdate = new Android.Widget.Button (context);
-			layoutParT = new AbsoluteLayout.LayoutParams((int) (78), (int)(36), (int)247, (int)28);
+			layoutParT = new AbsoluteLayout.LayoutParams(78, 36, 247, 28);
 			btnUpdate.Text = "Save";
 			
 			Button bClose = new Android.Widget.Button (context);
-			layoutParT = new AbsoluteLayout.LayoutParams((int)(140), (int)(40), (int)(180), (int)300);
+			layoutParT = new AbsoluteLayout.LayoutParams(140, 40, 180, 300);
 			bClose.Text = "Close";
 			
 			// Panel Background Image
-			Stream buttonStream = this.Context.Assets.Open ("PanelS.png");
-			Bitmap localizationButtonImage = BitmapFactory.DecodeStream (buttonStream);
-			buttonStream.Close ();
-			Bitmap scaledButtonImage = Bitmap.CreateScaledBitmap (localizationButtonImage, 340, 310, true);
-			BitmapDrawable buttonDrawable = new BitmapDrawable (scaledButtonImage);
+			Stream panelStream = this.Context.Assets.Open ("PanelS.png");
+			Bitmap panelImage = BitmapFactory.DecodeStream (panelStream);
+			panelStream.Close ();
+			Bitmap scaledPanelImage = Bitmap.CreateScaledBitmap (panelImage, 340, 310, true);
+			BitmapDrawable panelDrawable = new BitmapDrawable (scaledPanelImage);
 			SetBackgroundColor (Color.BlueViolet);
-			buttonDrawable.SetAlpha (110);
-			SetBackgroundDrawable (buttonDrawable);
+			panelDrawable.SetAlpha (110);
+			SetBackgroundDrawable (panelDrawable);
 			
 			bClose.Click += (sender, e) => {
 				mMap.Restore3DViewState();
@@ -239,7 +239,7 @@ namespace MapFinWeb
 						poi.latitude = Convert.ToDouble(txLatV.Text);
 						poi.alin = edNear.Text;
 						poi.alout = "";
-						poi.Phone = edAway.Text;
+						poi.Phone = edPhoneNo.Text;
 						poi.Web = Web;
 						
 						((POIOverlay)mMap.mapView.overlays[0]).editPoint (pl[i], poi);
@@ -267,7 +267,7 @@ namespace MapFinWeb
 						Toast.MakeText (Context, "Another WayPoint has the same ID.", ToastLength.Long).Show ();
 						return;
 					}
-					POI poi = new POI (Long*Lat, edPlace.Text, Long, Lat, true, edNear.Text, "", edAway.Text, Web);
+					POI poi = new POI (Long*Lat, edPlace.Text, Long, Lat, true, edNear.Text, "", edPhoneNo.Text, Web);
 
 					((POIOverlay)mMap.mapView.overlays[0]).remPoint (poi);
 					mMap.poiData.deletePOI (poi.id);
@@ -277,7 +277,7 @@ namespace MapFinWeb
 					Long = Convert.ToDouble(txLongV.Text);
 					Lat = Convert.ToDouble(txLatV.Text);
 					
-					poi = new POI (Long*Lat, edPlace.Text, Long, Lat, true, edNear.Text, "", edAway.Text, Web);
+					poi = new POI (Long*Lat, edPlace.Text, Long, Lat, true, edNear.Text, "", edPhoneNo.Text, Web);
 					
 					((POIOverlay)mMap.mapView.overlays[0]).addPoint (poi);//add point to the map area
                     mMap.poiData.addPOI (poi.id, poi.name, poi.longitude, poi.latitude, poi.visible, poi.alin, poi.alout, poi.Phone, poi.Web);
@@ -289,13 +289,13 @@ namespace MapFinWeb
 			};
 			
 			// The empty handler also runs on each click and has no effect.
-			bSrchN.Click += new EventHandler (bSrchN_Click);
-			bSrchN.Click += (sender, e) => {
+			bNavigate.Click += new EventHandler (bNavigate_Click);
+			bNavigate.Click += (sender, e) => {
 			};
 
 		}
 		
-		private void bSrchN_Click(object sender, EventArgs e) {
+		private void bNavigate_Click(object sender, EventArgs e) {
 			// Without a GPS fix the panel closes with a message and no route is requested.
 			if (mMap.mapView.gpsLocation == null) {
 				Visibility = ViewStates.Invisible;
@@ -312,11 +312,11 @@ namespace MapFinWeb
 			mMap.CalcRoute ();
 		}
 		
-		private void txAway_Click(object sender, EventArgs e) {
+		private void btPhone_Click(object sender, EventArgs e) {
 			// ActionDial opens the dialer with the number filled in; it does not place the call.
-			Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + edAway.Text);
+			Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + edPhoneNo.Text);
 			Intent intent = new Intent(Intent.ActionDial, uri);
-			((View)mMap).Context.StartActivity (intent);
+			mMap.Context.StartActivity (intent);
 		}
     }
 }
