@@ -89,16 +89,16 @@ namespace MapFinWeb
                     // With factors 1.5 and 2 that gives 12 * 1.5 = 18 px. The existing size is
                     // multiplied by zero, so it never adds up across repeated layouts.
                     if (v is TextView && !((TextView)v).Text.Equals("Search for Places"))
-                    ((TextView)v).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)v).TextSize * 0f + 12f) * (Java.Lang.Math.Min(1 * 1 * mMap.dScaleFactorX * 1 + 0f, 1 * 1 * mMap.dScaleFactorY * 1 + 0f)));
+                    ((TextView)v).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)v).TextSize * 0f + 12f) * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
 
                     // Only a view whose runtime type is exactly Spinner passes this check.
                     if (((object)((View)v).GetType()).Equals(typeof(Android.Widget.Spinner)))
-                        ((TextView)((Spinner)v).SelectedView).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(1 * 1 * mMap.dScaleFactorX * 1 + 0f, 1 * 1 * mMap.dScaleFactorY * 1 + 0f)));
+                        ((TextView)((Spinner)v).SelectedView).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
                 }
                 catch { }
             }
-            // The bounds go to the base class unchanged. The multiply by 1f has no effect.
-            base.OnLayout(changed, (int)(l * 1f), (int)(t * 1f), (int)(r * 1f), (int)(b * 1f));
+            // The bounds go to the base class unchanged.
+            base.OnLayout(changed, l, t, r, b);
         }
 
         /// <summary>
@@ -375,8 +375,7 @@ namespace MapFinWeb
             spnl.Add("veterinary_care");
             spnl.Add("zoo");
 
-            ISpinnerAdapter newX = spn;
-            spCAT.Adapter = newX;
+            spCAT.Adapter = spn;
             // The height grows with the X scale factor: at dScaleFactorX = 3 it is 45 + 5 = 50.
             LayoutParams lpspCAT = new LayoutParams(240, 45 + (int)(5 * (mMap.dScaleFactorX / 3)), 160, 130);
             AddView(spCAT, lpspCAT);
@@ -392,22 +391,19 @@ namespace MapFinWeb
 
            spWCAT = new Spinner(context);
 
-            List<string> spwl = new List<string>(); //spinner name list
            spnWW = new ArrayAdapter<string>(context, Android.Resource.Layout.SimpleSpinnerItem);
             // Position 0 is always "Me", the GPS position. Waypoint i sits at position i + 1, so
             // the search handler subtracts one when it reads back a waypoint.
             spnWW.Add("Me");
-            List<POI> POIs = new List<POI>();
             // The waypoint list is read once at construction, so waypoints added later do not
             // appear in this spinner.
-            POIs = mMap.poiData.getAllPoints(false);
+            List<POI> POIs = mMap.poiData.getAllPoints(false);
             for (int i = 0; i < POIs.Count(); i++)
                 spnWW.Add(POIs[i].getName());
 
 
 
-            ISpinnerAdapter newW = spnWW;
-            spWCAT.Adapter = newW;
+            spWCAT.Adapter = spnWW;
             spWCATB = new LayoutParams(240, 45, 160, 170);
             AddView(spWCAT, spWCATB);
             spCAT.ItemSelected += spCAT_ItemSelected;
@@ -472,10 +468,10 @@ namespace MapFinWeb
                                        Visibility = Android.Views.ViewStates.Invisible;
                                        mMap.Restore3DViewState();
                                        Toast.MakeText(mMap.Context, "Please Wait - Searching For your Query...", ToastLength.Short).Show();
-                                       string mastk = "YOUR_GOOGLE_API_KEY";
+                                       string apiKey = "YOUR_GOOGLE_API_KEY";
 
                                        var plr = new PlacesRequest();
-                                       plr.ApiKey = mastk;
+                                       plr.ApiKey = apiKey;
                                      
                                        if (chPlace.Checked)
                                        {
@@ -523,7 +519,6 @@ namespace MapFinWeb
                                        {
                                            if (curLOC == null)
                                                curLOC = new Android.Locations.Location("");
-                                           POIs = new List<POI>();
                                            POIs = mMap.poiData.getAllPoints(false);
                                            curLOC.Latitude = POIs[spWCAT.SelectedItemPosition-1].getLatitude();
                                            curLOC.Longitude = POIs[spWCAT.SelectedItemPosition-1].getLongitude();
@@ -540,9 +535,7 @@ namespace MapFinWeb
                                        {
                                            // The key is taken from spnl at the same index as the
                                            // label in spn.
-                                           string s1 = spnl[spCAT.SelectedItemPosition];
-                                           var t1 = s1.ToString();
-                                           plr.Types = t1;
+                                           plr.Types = spnl[spCAT.SelectedItemPosition];
                                        }
                                        // The nearby search always runs. The text search and the
                                        // geocoding below run only when a non-empty name is
@@ -571,7 +564,7 @@ namespace MapFinWeb
                                        if (edPlace.Text.Trim().Length > 0 && chPlace.Checked == true)
                                        {
                                            PlacesTextRequest plt = new PlacesTextRequest();
-                                           plt.ApiKey = mastk;
+                                           plt.ApiKey = apiKey;
 
                                            if (chPlace.Checked) plt.Query = edPlace.Text;
                                            if (chARM.Checked) plt.Radius = System.Convert.ToDouble(edRad.Text);
@@ -588,8 +581,7 @@ namespace MapFinWeb
                                            {
                                                // The text search gets the key from spnl, as the
                                                // nearby search does.
-                                               var t1 = spnl[spCAT.SelectedItemPosition];
-                                               plt.Types = t1;
+                                               plt.Types = spnl[spCAT.SelectedItemPosition];
                                            }
 
 
@@ -665,7 +657,7 @@ namespace MapFinWeb
                                                        // Distances are measured from loca, which is the GPS
                                                        // fix or the waypoint, in whatever unit
                                                        // Distance.distance returns.
-                                                       zDist.Add((double)Distance.distance(result.Locations[i].Latitude, result.Locations[i].Longitude, loca.Latitude, loca.Longitude) * 1);
+                                                       zDist.Add(Distance.distance(result.Locations[i].Latitude, result.Locations[i].Longitude, loca.Latitude, loca.Longitude));
                                                        zPhone.Add("");
                                                        zWeb.Add("");
                                                    }
@@ -677,7 +669,7 @@ namespace MapFinWeb
                                                    zName2.Add(resPlace.Results.ElementAt(i).Vicinity);
                                                    zLong.Add(resPlace.Results.ElementAt(i).Geometry.Location.Longitude);
                                                    zLat.Add(resPlace.Results.ElementAt(i).Geometry.Location.Latitude);
-                                                   zDist.Add((double)Distance.distance(resPlace.Results.ElementAt(i).Geometry.Location.Latitude, resPlace.Results.ElementAt(i).Geometry.Location.Longitude, loca.Latitude, loca.Longitude) * 1);
+                                                   zDist.Add(Distance.distance(resPlace.Results.ElementAt(i).Geometry.Location.Latitude, resPlace.Results.ElementAt(i).Geometry.Location.Longitude, loca.Latitude, loca.Longitude));
                                                    zPhone.Add("");
                                                    zWeb.Add("");
                                                }
@@ -688,8 +680,8 @@ namespace MapFinWeb
                                                    zName2.Add(resPlaceText.Results.ElementAt(i).FormattedAddress);
                                                    zLong.Add(resPlaceText.Results.ElementAt(i).Geometry.Location.Longitude);
                                                    zLat.Add(resPlaceText.Results.ElementAt(i).Geometry.Location.Latitude);
-                                                   zDist.Add(Distance.distance(resPlaceText.Results.ElementAt(i).Geometry.Location.Latitude, resPlaceText.Results.ElementAt(i).Geometry.Location.Longitude, loca.Latitude, loca.Longitude) * 1);
-                                                   pldr.ApiKey = mastk;
+                                                   zDist.Add(Distance.distance(resPlaceText.Results.ElementAt(i).Geometry.Location.Latitude, resPlaceText.Results.ElementAt(i).Geometry.Location.Longitude, loca.Latitude, loca.Longitude));
+                                                   pldr.ApiKey = apiKey;
                                                    // Phone and website come from one details request
                                                    // per text result that has a reference. Otherwise ""
                                                    // is added, so the lists stay the same length.
@@ -759,7 +751,7 @@ namespace MapFinWeb
                                            // The result view has a fixed width y = 450, and its
                                            // right edge sits at (x + y) scaled. At mScaleFactorX =
                                            // 1 the left edge is 1260 - 450 = 810.
-                                           LayoutParams lpBinoResW = new LayoutParams((int)(y), (int)(712 * mMap.mScaleFactorY), (int)((x + y) * mMap.mScaleFactorX - y), (int)(68 * mMap.mScaleFactorY));
+                                           LayoutParams lpBinoResW = new LayoutParams(y, (int)(712 * mMap.mScaleFactorY), (int)((x + y) * mMap.mScaleFactorX - y), (int)(68 * mMap.mScaleFactorY));
                                            mMap.bres.Visibility = Android.Views.ViewStates.Visible;
                                            mMap.AddView(mMap.bres, lpBinoResW);// for 3D AbsoluteLayout
                                            mMap.bres.Visibility = Android.Views.ViewStates.Visible;
@@ -792,7 +784,7 @@ namespace MapFinWeb
         {
             try
             {
-                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(1 * 1 * mMap.dScaleFactorX * 1 + 0f, 1 * 1 * mMap.dScaleFactorY * 1 + 0f)));
+                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
             }
             catch { }
         }
@@ -803,7 +795,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(1 * 1 * mMap.dScaleFactorX * 1 + 0f, 1 * 1 * mMap.dScaleFactorY * 1 + 0f)));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
             }
             catch { }
         }
