@@ -85,7 +85,7 @@ namespace MapFinWeb
 			h = display.Height;
 
 			chv = new CheckBox (context);
-			AbsoluteLayout.LayoutParams bls6 = new AbsoluteLayout.LayoutParams ((int)(480), 100, -5, (int)0);
+			AbsoluteLayout.LayoutParams bls6 = new AbsoluteLayout.LayoutParams (480, 100, -5, 0);
 
 			String sUnit = " (km)";
 			chv.Text = "";
@@ -99,10 +99,10 @@ namespace MapFinWeb
 			TextView bt4a = new TextView (context);
 			// N3 gives three decimals with group separators, for example 1234.5 gives "1,234.500";
 			// the width of 2 only pads shorter strings.
-			String fname = string.Format ("{0,2:N3}", Dist);
+			String sDist = string.Format ("{0,2:N3}", Dist);
 
 			AbsoluteLayout.LayoutParams bls4d = new AbsoluteLayout.LayoutParams ((int) (282 * mMap.dScaleFactorX), (int)(100 * mMap.dScaleFactorY), (int) (40 * mMap.dScaleFactorX) + 5, (int) (5 * mMap.dScaleFactorY));
-			bt4a.Text = fname + sUnit + " " + Name1 + " -- " + Name2;
+			bt4a.Text = sDist + sUnit + " " + Name1 + " -- " + Name2;
 			bt4a.SetMaxLines (4);
 			bt4a.Typeface = getTypeface (Context, 2);
 			bt4a.SetTextColor (Android.Graphics.Color.Black);
@@ -112,7 +112,7 @@ namespace MapFinWeb
 			// The second label repeats the distance in blue, one pixel up and left of the first,
 			// overdrawing its opening characters so they show in a different colour.
 			bls4d = new AbsoluteLayout.LayoutParams ((int) (242 * mMap.dScaleFactorX), (int) (100 * mMap.dScaleFactorY), (int) (40 * mMap.dScaleFactorX) - 1 + 5, (int) (5 * mMap.dScaleFactorY) - 1);
-			bt4b.Text = fname + sUnit;
+			bt4b.Text = sDist + sUnit;
 			bt4b.Typeface = getTypeface (Context, 2);
 			bt4b.SetTextColor (Android.Graphics.Color.Blue);
 			this.AddView (bt4b, bls4d);
@@ -126,7 +126,7 @@ namespace MapFinWeb
 				bt1.Text = "Call";
 				AbsoluteLayout.LayoutParams bls1 = new AbsoluteLayout.LayoutParams (60, 34, (int)(350 * mMap.dScaleFactorX) - 60, (int)(50 * mMap.dScaleFactorY));
 				this.AddView (bt1, bls1);
-				bt1.Click += new EventHandler (tb_Click);
+				bt1.Click += new EventHandler (tbp_Click);
 			}
 			if (Web.Length > 0) {
 				Button bt1 = new Button (context);
@@ -145,10 +145,10 @@ namespace MapFinWeb
 			mMap.Context.StartActivity (myIntent);
 		}
 
-		void tb_Click (object sender, EventArgs e)
+		void tbp_Click (object sender, EventArgs e)
 		{
-			Android.Net.Uri smsUri = Android.Net.Uri.Parse ("tel:" + Phone);
-			Intent intent = new Intent (Intent.ActionDial, smsUri);
+			Android.Net.Uri telUri = Android.Net.Uri.Parse ("tel:" + Phone);
+			Intent intent = new Intent (Intent.ActionDial, telUri);
 			mMap.Context.StartActivity (intent);
 		}
 
@@ -188,8 +188,6 @@ namespace MapFinWeb
 
 		public override bool OnTouchEvent (MotionEvent e)
 		{
-			MotionEventActions action = e.Action;
-
 			return base.OnTouchEvent (e);
 		}
 
