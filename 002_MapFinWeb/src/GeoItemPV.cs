@@ -57,12 +57,10 @@ namespace MapFinWeb
         base.DispatchDraw(canvas); 
     }
     /// <summary>
-    /// Passes the bounds through unchanged, since the factor is 1; changing 1f would scale the box
-    /// given to the base layout.
+    /// Passes the bounds through unchanged.
     /// </summary>
     protected override void OnLayout(Boolean changed, int l, int t, int r, int b) {
-         base.OnLayout(changed, (int)(l * 1f), (int)(t * 1f),
-            (int)(r * 1f), (int)(b * 1f));
+         base.OnLayout(changed, l, t, r, b);
     }
     /// <summary>
     /// Loads all faces on the first call. fontIdentifier must be 0 to NUM_OF_CUSTOM_FONTS - 1, or
@@ -107,7 +105,7 @@ namespace MapFinWeb
               this.Web = Web;
 
         Android.Views.IWindowManager windowManager =
-             (Android.Views.IWindowManager)context.GetSystemService("window").JavaCast<Android.Views.IWindowManager>();
+             context.GetSystemService("window").JavaCast<Android.Views.IWindowManager>();
         Android.Views.Display display = windowManager.DefaultDisplay;
         int width = display.Width;
         int height = display.Height;
@@ -133,7 +131,7 @@ namespace MapFinWeb
         Android.Widget.TextView tx = new Android.Widget.TextView(context);
         // The text starts right of the check box, at 40 px scaled by dScaleFactorX plus 5.
         Android.Widget.AbsoluteLayout.LayoutParams lpx =
-            new Android.Widget.AbsoluteLayout.LayoutParams((int) (322),100, (int)(40*mMap.dScaleFactorX) + 5, 5);
+            new Android.Widget.AbsoluteLayout.LayoutParams(322,100, (int)(40*mMap.dScaleFactorX) + 5, 5);
         tx.Text= ds+msu+" "+Name1 + " -- " + Name2;
         tx.SetMaxLines(4);
         tx.Typeface  = getTypeface(Context,FONT_NAME_3);
@@ -143,7 +141,7 @@ namespace MapFinWeb
         Android.Widget.TextView tx1 = new Android.Widget.TextView(context);
         // Added after tx and placed 1 px left and up of it, so it draws over the distance at the
         // start of tx and shows that number in blue.
-        lpx = new Android.Widget.AbsoluteLayout.LayoutParams((int)(322), 100, (int)(40 *mMap.dScaleFactorX)-1+5, 4);
+        lpx = new Android.Widget.AbsoluteLayout.LayoutParams(322, 100, (int)(40 *mMap.dScaleFactorX)-1+5, 4);
         tx1.Text = ds + msu;
         tx1.Typeface = getTypeface(Context, FONT_NAME_3);
         tx1.SetTextColor(Android.Graphics.Color.Blue);
@@ -154,10 +152,10 @@ namespace MapFinWeb
         // Buttons are 70x40 px with their top at 50 * dScaleFactorY - 6. Delete sits at 292 *
         // dScaleFactorX, which is 292 px at scale 1.
         Android.Widget.AbsoluteLayout.LayoutParams lp1 =
-           new Android.Widget.AbsoluteLayout.LayoutParams((int)(70), (int)((40)), (int)((272+20) *mMap.dScaleFactorX),
+           new Android.Widget.AbsoluteLayout.LayoutParams(70, 40, (int)((272+20) *mMap.dScaleFactorX),
                (int)(50 *mMap.dScaleFactorY)-6);
         AddView(tb1, lp1);
-        tb1.Click +=new System.EventHandler(tb_Click);
+        tb1.Click +=new System.EventHandler(tbd_Click);
 
         this.SetBackgroundColor(Android.Graphics.Color.WhiteSmoke);
         // Background is the color drawable created by the line above. Alpha 110 of 255 lets the
@@ -168,8 +166,8 @@ namespace MapFinWeb
             Android.Widget.Button tb2 = new Android.Widget.Button(context);
             tb2.Text = "Call";
             Android.Widget.AbsoluteLayout.LayoutParams lp2 =
-                new Android.Widget.AbsoluteLayout.LayoutParams((int)(70), (int)((40)),
-                ((int)((209 + 20) * mMap.dScaleFactorX)), (int)(50 * mMap.dScaleFactorY) - 6);
+                new Android.Widget.AbsoluteLayout.LayoutParams(70, 40,
+                (int)((209 + 20) * mMap.dScaleFactorX), (int)(50 * mMap.dScaleFactorY) - 6);
             
             tb2.SetTextSize(Android.Util.ComplexUnitType.Px, 12);
             AddView(tb2, lp2);
@@ -181,7 +179,7 @@ namespace MapFinWeb
             tb2.Text = "Web";
             // At scale 1 this gives x = 237, or 167 when a Call button is present.
             Android.Widget.AbsoluteLayout.LayoutParams lp2 =
-                new Android.Widget.AbsoluteLayout.LayoutParams((int)(70), (int)((40)),
+                new Android.Widget.AbsoluteLayout.LayoutParams(70, 40,
                 (int)((222 + 20) * mMap.dScaleFactorX) - 70 * ((Phone.Length > 0) ? 1 : 0) - 5, (int)(50 * mMap.dScaleFactorY) - 6);
             
             tb2.SetTextSize(Android.Util.ComplexUnitType.Px, 12);
@@ -193,7 +191,7 @@ namespace MapFinWeb
             tb3.Text = "Share";
             // At scale 1 with neither Call nor Web present, Share sits at x = 232.
             Android.Widget.AbsoluteLayout.LayoutParams lp3 =
-                new Android.Widget.AbsoluteLayout.LayoutParams((int)(70), (int)((40)),
+                new Android.Widget.AbsoluteLayout.LayoutParams(70, 40,
                 (int)((222 + 20) * mMap.dScaleFactorX) - 70 * ((Phone.Length > 0) ? 1 : 0) - 5 - 70 * ((Web.Length > 0) ? 1 : 0) - 5, (int)(50 * mMap.dScaleFactorY) - 6);
             
             tb3.SetTextSize(Android.Util.ComplexUnitType.Px, 12);
@@ -205,14 +203,14 @@ namespace MapFinWeb
         Android.Net.Uri pn = Android.Net.Uri.Parse("tel:" + Phone);
         // ActionDial only opens the dialer with the number filled in; it places no call.
         Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionDial, pn);
-        ((Android.Views.View)mMap).Context.StartActivity(intent);
+        mMap.Context.StartActivity(intent);
     }
      private void tbw_Click(object sender, System.EventArgs e)
      {
          // Web must parse as a full URI with a scheme. If no app handles it, StartActivity throws
          // ActivityNotFoundException.
          Android.Content.Intent intentw = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(Web));
-         ((Android.Views.View)mMap).Context.StartActivity(intentw);
+         mMap.Context.StartActivity(intentw);
      }
      private void tbs_Click(object sender, System.EventArgs e)
      {
@@ -220,20 +218,20 @@ namespace MapFinWeb
          // numbers use the current culture's ToString.
          string nph=Name1+" -- "+Name2 ;
          if(Phone.Length >0)
-             nph +=" Phone: "+((object)Phone).ToString();
+             nph +=" Phone: "+Phone;
          if (Web.Length > 0)
-             nph += " Web: " + ((object)Web).ToString();
+             nph += " Web: " + Web;
          nph += "- Longitude: " + Long.ToString() + ", Latitude: " + Lat.ToString();
          // Wrapped in CreateChooser, so the app picker is shown every time.
          Android.Content.Intent sintent = new Android.Content.Intent();
          sintent.SetAction(Android.Content.Intent.ActionSend);
          sintent.SetType("text/plain");
          sintent.PutExtra(Android.Content.Intent.ExtraText, nph);
-         ((Android.Views.View)mMap).Context.StartActivity(Android.Content.Intent.CreateChooser(sintent, "Share with"));
+         mMap.Context.StartActivity(Android.Content.Intent.CreateChooser(sintent, "Share with"));
 
      }
 
-    private void tb_Click(object sender, System.EventArgs e)
+    private void tbd_Click(object sender, System.EventArgs e)
     {
         // Rebuilt with the same Long * Lat first argument that chv_CheckedChange uses, so pointd
         // refers to the point added there.
@@ -254,8 +252,7 @@ namespace MapFinWeb
     /// </summary>
     private void chv_CheckedChange(object sender, Android.Widget.CompoundButton.CheckedChangeEventArgs e)
     {
-        Boolean checkv = chv.Checked;
-        VOM = checkv;
+        VOM = chv.Checked;
         POI point ;
         if (VOM)
         {
@@ -289,8 +286,6 @@ namespace MapFinWeb
 
     public override bool OnTouchEvent(Android.Views.MotionEvent e)
     {
-        Android.Views.MotionEventActions action = e.Action;
-        
         return base.OnTouchEvent(e);
     }
     }
