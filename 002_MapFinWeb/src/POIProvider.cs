@@ -24,7 +24,7 @@ namespace MapFinWeb
     /// In-memory record of one point of interest; defaults are id 1, empty strings and visible, so
     /// a blank record stands for "not found".
     /// </summary>
-    public class POIColl
+    public class POIRecord
     {
         public double id;
         public String name;
@@ -36,7 +36,7 @@ namespace MapFinWeb
         public string Phone;
         public string Web;
 
-        public POIColl()
+        public POIRecord()
         {//begin
             this.id = 1;
             this.name = "";
@@ -55,8 +55,7 @@ namespace MapFinWeb
         /// </summary>
         public POI getPOI()//begin
         {
-            POI poi = new POI(this.id, this.name, this.longitude, this.latitude, this.visible, this.alin, this.alout, this.Phone, this.Web);
-            return poi;
+            return new POI(this.id, this.name, this.longitude, this.latitude, this.visible, this.alin, this.alout, this.Phone, this.Web);
         }//end
     }//end
 
@@ -66,12 +65,12 @@ namespace MapFinWeb
     /// </summary>
     public class POIProviderB {
         public Context context;
-        public List<POIColl> poiColl;
-        public POIColl poic;
+        public List<POIRecord> poiColl;
+        public POIRecord poic;
 
         public POIProviderB(Context context){
             this.context = context;
-            poiColl = new List<POIColl>();
+            poiColl = new List<POIRecord>();
         }
 
         /// <summary>
@@ -80,7 +79,7 @@ namespace MapFinWeb
         /// </summary>
         public POI addPOI(double id, String name, double longitude, double latitude, bool visible, string alin, string alout, string Phone, string Web)//begin
         {
-            poic = new POIColl();
+            poic = new POIRecord();
             poic.id = id;
             poic.name = name;
             poic.longitude = longitude;
@@ -96,12 +95,11 @@ namespace MapFinWeb
             {
                 if (this.poiColl[i].id == id)
                 {
-                    return new POIColl().getPOI();
+                    return new POIRecord().getPOI();
                 }
             }
             poiColl.Add(poic);
-            POI poi = new POI(id, name, longitude, latitude, visible, alin, alout, Phone, Web);
-            return poi;
+            return new POI(id, name, longitude, latitude, visible, alin, alout, Phone, Web);
         }//end
 
         /// <summary>
@@ -110,7 +108,7 @@ namespace MapFinWeb
         /// </summary>
         public POI getPOI(double id)//begin
         {
-            POI poi = new POIColl().getPOI();            
+            POI poi = new POIRecord().getPOI();            
             for (int i=0;i<this.poiColl.Count;i++)
             {
                 if (this.poiColl[i].id == id)
@@ -260,8 +258,7 @@ namespace MapFinWeb
                     string alout = objIS.ReadUTF();
                     string Phone = objIS.ReadUTF();
                     string Web = objIS.ReadUTF();
-                    POI poi = new POI(id, name, longitude, latitude, visible, alin, alout, Phone, Web);
-                    poic = new POIColl();
+                    poic = new POIRecord();
                     poic.id = id;
                     poic.name = name;
                     poic.longitude = longitude;
@@ -332,7 +329,7 @@ namespace MapFinWeb
         {
             PoiDB db = new PoiDB(context);
             db.open();
-            db.setPOIName(id, newName, longitude, latitude, alin, alout, Phone, Web);
+            db.updatePOI(id, newName, longitude, latitude, alin, alout, Phone, Web);
             db.close();
             exportPoints(Environment.ExternalStorageDirectory + "/TripEveryDay/WayPoints.dat", context);
         }//end

@@ -127,7 +127,7 @@ namespace MapFinWeb
 		/// rather than NULL. The position goes last, with the id it gives (longitude times latitude),
 		/// unless another point holds that id.
 		/// </summary>
-		public void setPOIName(double id, string name, double longitude, double latitude, string alin, string alout, string Phone, string Web){
+		public void updatePOI(double id, string name, double longitude, double latitude, string alin, string alout, string Phone, string Web){
 			string q = "UPDATE " + TABLE_NAME + " SET " + K_NAME + " = ? WHERE "
 				+ K_ID + " = " + id;
 			db.ExecSQL(q, new Java.Lang.Object[] { name ?? "" });
@@ -173,7 +173,7 @@ namespace MapFinWeb
 					string tmpv = cr.GetString(I_VISIBLE);
 					// Only the exact text "False" counts as hidden, so "True" or any other text
 					// reads as visible.
-					bool visiblep = (int)(((tmpv.CompareTo("False")==0)?0:1))!=0;
+					bool visiblep = ((tmpv.CompareTo("False")==0)?0:1)!=0;
 					string alin = cr.GetString(I_ALIN);
 					string alout = cr.GetString(I_ALOUT);
 					string Phone = cr.GetString(I_PHONE);
