@@ -419,10 +419,10 @@ namespace MapFinWeb
             bSrch.Text = ("Search");
             AddView(bSrch, lpSrch);
 
-            Button bv = new Button(context);
+            Button bClose = new Button(context);
             LayoutParams lpv = new LayoutParams(140, 40, 225, 220);
-            bv.Text = ("Close");
-            AddView(bv, lpv);
+            bClose.Text = ("Close");
+            AddView(bClose, lpv);
 
             // The asset is decoded and then scaled to a fixed 450 x 370, whatever its original
             // size.
@@ -440,7 +440,7 @@ namespace MapFinWeb
 
             // Closing hides the panel, restores the map's 3D view state and clears the highlight
             // on the map's bv control.
-            bv.Click += delegate {
+            bClose.Click += delegate {
                                         Visibility = Android.Views.ViewStates.Invisible;
                                         mMap.Restore3DViewState();
                                        mMap.bv.SetBackgroundColor(Color.Transparent);
