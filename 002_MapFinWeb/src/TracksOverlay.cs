@@ -206,7 +206,7 @@ namespace MapFinWeb
                 trackPaint.StrokeWidth = 3;
                 trackPaint.AntiAlias = true;
 
-                drawTrackSp(activeAbsTrack, canvas, x, y);
+                drawTexturedTrack(activeAbsTrack, canvas, x, y);
 
             }
 
@@ -261,13 +261,13 @@ namespace MapFinWeb
 				if (pos+1 == size){
 					return;
 				}
-                Point a = (Point)(_track.points[pos]);
-                Point b = (Point)(_track.points[pos + 1]);
+                Point a = _track.points[pos];
+                Point b = _track.points[pos + 1];
                 canvas.DrawLine(a.X + x, a.Y + y, b.X + x, b.Y + y, trackPaint);
             }
 		}
 
-        private void drawTrackSp(AbsTrack _track, Canvas canvas, int x, int y)
+        private void drawTexturedTrack(AbsTrack _track, Canvas canvas, int x, int y)
         {
             if (_track == null) return;
             if (_track.points == null) return;
@@ -322,7 +322,7 @@ namespace MapFinWeb
             }
             for (int i = 0; i < this.tracks.Count; i++)
             {
-                Track inTrack = (Track)tracks[i];
+                Track inTrack = tracks[i];
                 if (inTrack.getID() == track.getID())
                 {
                     return;
@@ -352,7 +352,7 @@ namespace MapFinWeb
 				AbsSteps = new List<AbsTrack>();
 				for (int i = 0; i < Steps.Count(); i++)
                 {
-					AbsSteps.Add(new AbsTrack((Track)Steps[i], tilesManager));
+					AbsSteps.Add(new AbsTrack(Steps[i], tilesManager));
 				}
 			}
             else
@@ -388,9 +388,9 @@ namespace MapFinWeb
 
             for (int i = 0; i < this.absTracks.Count; i++)
             {
-                AbsTrack trackItem = (AbsTrack)absTracks[i];
+                AbsTrack trackItem = absTracks[i];
                 if (trackItem.points.Count < 1) continue;
-                Point checkPoint = (Point)trackItem.points[0];
+                Point checkPoint = trackItem.points[0];
 
                 if (Math.Abs(pixel.X - checkPoint.X) < size &&
                         Math.Abs(pixel.Y - checkPoint.Y) < size)
@@ -408,7 +408,7 @@ namespace MapFinWeb
             String tracksIDs = "";
             for (int i = 0; i < tracks.Count; i++)
             {
-                Track route = (Track)tracks[i];
+                Track route = tracks[i];
                 tracksIDs += route.getID();
                 if (i < tracks.Count - 1) tracksIDs += ",";
             }
@@ -419,7 +419,7 @@ namespace MapFinWeb
         {
             for (int i = 0; i < absTracks.Count; i++)
             {
-                AbsTrack absTrack = (AbsTrack)absTracks[i];
+                AbsTrack absTrack = absTracks[i];
                 absTrack.recreate();
             }
 			AbsMySteps ();
@@ -444,7 +444,7 @@ namespace MapFinWeb
         }
         #endregion
 
-        #region Pt3z
+        #region PointZ
         public class PointZ : Java.Lang.Object, Java.IO.ISerializable
         {
             public float x, y, dx, dy;
