@@ -68,7 +68,7 @@ namespace MapFinWeb
 
                 // The From spinner sits at unscaled (150, 145), 260 wide. Position and size are
                 // then multiplied by the scale factors, like the To spinner below at (150, 185).
-                AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams((int)(260 * 1), (int)( 45 + 5d * (mMap.dScaleFactorX / 3)), (int)(150), (int)(60 + 85));
+                AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams(260, (int)( 45 + 5d * (mMap.dScaleFactorX / 3)), 150, 145);
                 lp.X = (int)(lp.X * mMap.dScaleFactorX);
                 lp.Y = (int)(lp.Y * mMap.dScaleFactorY);
                 lp.Width = (int)(lp.Width * mMap.dScaleFactorX);
@@ -82,7 +82,7 @@ namespace MapFinWeb
                     try
                     {
                         ((TextView)((ViewGroup)se.Parent).GetChildAt(0)).SetTextSize(
-                                                  Android.Util.ComplexUnitType.Px, 12 * Math.Min(1 * mMap.dScaleFactorX * 1 +0, 1 * mMap.dScaleFactorY * 1+0));
+                                                  Android.Util.ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                     }
                     catch { }
                 };
@@ -101,7 +101,7 @@ namespace MapFinWeb
 
                 var ap = mMap.tcoll.spnWWTo;
                 mMap.tcoll.spnWTo.Adapter = ap;
-                lp = new AbsoluteLayout.LayoutParams((int)(260 * 1), (int)( 45 + 5d * (mMap.dScaleFactorX / 3)), (int)(150), (int)(20 + 165));
+                lp = new AbsoluteLayout.LayoutParams(260, (int)( 45 + 5d * (mMap.dScaleFactorX / 3)), 150, 185);
                 lp.X = (int)(lp.X * mMap.dScaleFactorX);
                 lp.Y = (int)(lp.Y * mMap.dScaleFactorY);
                 lp.Width = (int)(lp.Width * mMap.dScaleFactorX);
@@ -113,7 +113,7 @@ namespace MapFinWeb
                     try
                     {
                         ((TextView)((ViewGroup)se.Parent).GetChildAt(0)).SetTextSize(
-                                                  Android.Util.ComplexUnitType.Px, 12 * Math.Min(1 * mMap.dScaleFactorX * 1 +0, 1 * mMap.dScaleFactorY * 1+0));
+                                                  Android.Util.ComplexUnitType.Px, 12 * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                     }
                     catch { }
                 };

@@ -120,13 +120,13 @@ namespace MapFinWeb
                         // marks it, so renaming it here also means changing this string.
                         if (!((TextView)vChildView).Text.Equals("Trips Collection"))
                         {
-                            ((TextView)vChildView).SetTextSize(ComplexUnitType.Px, (((TextView)vChildView).TextSize * 0f + 12f) * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                            ((TextView)vChildView).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                         }
                     }
                     catch { }
                 }
             }
-            base.OnLayout(changed, (int)(l * 1f), (int)(t * 1f), (int)(r * 1f), (int)(b * 1f));
+            base.OnLayout(changed, l, t, r, b);
         }
 
         public TrackColl(Context context,ALTABEX mMap) : base(context)
@@ -456,7 +456,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             // Re-runs the trip filter with the new selection.
@@ -467,7 +467,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();
@@ -477,7 +477,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();
@@ -487,7 +487,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();
@@ -498,7 +498,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();
@@ -508,7 +508,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();
@@ -518,7 +518,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();
@@ -528,7 +528,7 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             mMap.tcoll.mBino.tx.UpdateALL();

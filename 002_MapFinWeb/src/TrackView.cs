@@ -49,9 +49,7 @@ namespace MapFinWeb
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)
 		{
-			// Multiplying by 1.0f leaves the bounds unchanged; the base layout gets the same
-			// values.
-			base.OnLayout (changed, (int) (l * 1.0f), (int)(t * 1.0f), (int)(r * 1.0f), (int)(b * 1.0f));
+			base.OnLayout (changed, l, t, r, b);
 		}
 
 		public static Typeface getTypeface (Context context, int fontIdentifier)

@@ -37,7 +37,7 @@ namespace MapFinWeb
         }
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            base.OnLayout(changed, (int)((float)l * 1.0f), (int)((float)t * 1.0f), (int)((float)r * 1.0f), (int)((float)b * 1.0f));
+            base.OnLayout(changed, l, t, r, b);
 
         }
         public TrackGroup(Context context, MapFinWeb.ALTABEX mMap)
@@ -242,7 +242,7 @@ namespace MapFinWeb
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            base.OnLayout(changed, (int)(l * 1f), (int)(t * 1f), (int)(r * 1f), (int)(b * 1f));
+            base.OnLayout(changed, l, t, r, b);
         }
         /// <summary>
         /// Fonts load from assets on first use and are cached in static fields for the rest of the
@@ -457,12 +457,12 @@ namespace MapFinWeb
                     try
                     {
                         // The title keeps its 20 px size. Every other text child gets 12 px times
-                        // the smaller scale factor. The old size is multiplied by 0, so repeated
+                        // the smaller scale factor. The size is set afresh each time, so repeated
                         // layout passes do not keep shrinking the text. Children that are not
                         // TextViews throw on the cast, and the catch skips them.
                         if (((TextView)c).Text.CompareTo("WayPoint Collection") != 0)
                         {
-                            ((TextView)c).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)c).TextSize * 0f + 12f) * System.Math.Min((1 * mMap.dScaleFactorX) * 1.0f + 0, (1f * mMap.dScaleFactorY) * 1.0f + 0));
+                            ((TextView)c).SetTextSize(Android.Util.ComplexUnitType.Px, 12f * System.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                         }
                     }
                     catch
@@ -471,7 +471,7 @@ namespace MapFinWeb
 
                 }
             }
-            base.OnLayout(changed, (int)((float)l * 1.0f), (int)((float)t * 1.0f), (int)((float)r * 1.0f), (int)((float)b * 1.0f));
+            base.OnLayout(changed, l, t, r, b);
             
         }
         public WayPtColl(Context context, MapFinWeb.ALTABEX mMap)
@@ -503,7 +503,7 @@ namespace MapFinWeb
             tv.Text = "WayPoint Collection";
             tv.SetTextSize(Android.Util.ComplexUnitType.Px, 20f);
             tv.SetTextColor(Color.Blue);
-            AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams((int)(450),(int)(40), 35, 25);
+            AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams(450, 40, 35, 25);
             this.AddView(tv, lp);
 
             tb = new CheckBox(context);
@@ -563,7 +563,7 @@ namespace MapFinWeb
             tx = new MapFinWeb.WPTGroup(this.Context, mMap);
             // The inner group is 1280 wide and as high as its rows, so the scroll view reaches
             // the last row however many are added.
-            AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams((int)(1280 ),ViewGroup.LayoutParams.WrapContent, (int)(0), (int)(0));
+            AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams(1280, ViewGroup.LayoutParams.WrapContent, 0, 0);
             this.AddView(tx, lpc);
         }
     }
@@ -578,7 +578,7 @@ namespace MapFinWeb
         }
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            base.OnLayout(changed, (int)((float)l * 1.0f), (int)((float)t * 1.0f), (int)((float)r * 1.0f), (int)((float)b * 1.0f));
+            base.OnLayout(changed, l, t, r, b);
 
         }
         public WPTGroup(Context context, MapFinWeb.ALTABEX mMap)
