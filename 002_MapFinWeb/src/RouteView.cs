@@ -63,8 +63,7 @@ namespace MapFinWeb
 
                 }
 
-                var apFrom = mMap.tcoll.spnWWFrom;
-                mMap.tcoll.spnWFrom.Adapter = apFrom;
+                mMap.tcoll.spnWFrom.Adapter = mMap.tcoll.spnWWFrom;
 
                 // The From spinner sits at unscaled (150, 145), 260 wide. Position and size are
                 // then multiplied by the scale factors, like the To spinner below at (150, 185).
@@ -99,8 +98,7 @@ namespace MapFinWeb
 
                 }
 
-                var ap = mMap.tcoll.spnWWTo;
-                mMap.tcoll.spnWTo.Adapter = ap;
+                mMap.tcoll.spnWTo.Adapter = mMap.tcoll.spnWWTo;
                 lp = new AbsoluteLayout.LayoutParams(260, (int)( 45 + 5d * (mMap.dScaleFactorX / 3)), 150, 185);
                 lp.X = (int)(lp.X * mMap.dScaleFactorX);
                 lp.Y = (int)(lp.Y * mMap.dScaleFactorY);

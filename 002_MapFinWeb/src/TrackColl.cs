@@ -180,8 +180,7 @@ namespace MapFinWeb
             {
                 spnWWDate.Add((z + 1).ToString());
             }
-            var spnWD = spnWWDate;
-            spnWDate.Adapter = spnWD;
+            spnWDate.Adapter = spnWWDate;
             // Height grows with the X scale factor. For example, at 3 it is 45 + 5 = 50, and at
             // 1.5 it is 45 + (int)2.5 = 47.
             AbsoluteLayout.LayoutParams ALLspnWD = new AbsoluteLayout.LayoutParams(80, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 65);
@@ -203,8 +202,7 @@ namespace MapFinWeb
             spnWWMonth.Add(str_months[10]);
             spnWWMonth.Add(str_months[11]);
 
-            var spnWM = spnWWMonth;
-            spnWMonth.Adapter = spnWM;
+            spnWMonth.Adapter = spnWWMonth;
             AbsoluteLayout.LayoutParams ALLspnWM = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 230, 65);
             this.AddView(spnWMonth, ALLspnWM);
 
@@ -216,8 +214,7 @@ namespace MapFinWeb
             {
                 spnWWYear.Add((z + 1).ToString());
             }
-            var spnWY = spnWWYear;
-            spnWYear.Adapter = spnWY;
+            spnWYear.Adapter = spnWWYear;
             AbsoluteLayout.LayoutParams ALLspnWY = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 320, 65);
             this.AddView(spnWYear, ALLspnWY);
 
@@ -239,8 +236,7 @@ namespace MapFinWeb
             {
                 spnWWDate2.Add((z + 1).ToString());
             }
-            var spnWD2 = spnWWDate2;
-            spnWDate2.Adapter = spnWD2;
+            spnWDate2.Adapter = spnWWDate2;
             AbsoluteLayout.LayoutParams ALLspnWD2 = new AbsoluteLayout.LayoutParams(80, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 105);
             this.AddView(spnWDate2, ALLspnWD2);
 
@@ -259,8 +255,7 @@ namespace MapFinWeb
             spnWWMonth2.Add(str_months[10]);
             spnWWMonth2.Add(str_months[11]);
 
-            var spnWM2 = spnWWMonth2;
-            spnWMonth2.Adapter = spnWM2;
+            spnWMonth2.Adapter = spnWWMonth2;
             AbsoluteLayout.LayoutParams ALLspnWM2 = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 230, 105);
             this.AddView(spnWMonth2, ALLspnWM2);
 
@@ -270,8 +265,7 @@ namespace MapFinWeb
             {
                 spnWWYear2.Add((z + 1).ToString());
             }
-            var spnWY2 = spnWWYear2;
-            spnWYear2.Adapter = spnWY2;
+            spnWYear2.Adapter = spnWWYear2;
             AbsoluteLayout.LayoutParams ALLspnWY2 = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 320, 105);
             this.AddView(spnWYear2, ALLspnWY2);
 
@@ -298,8 +292,7 @@ namespace MapFinWeb
             {
                 spnWWFrom.Add(data[z].getName());
             }
-            var spnWFr = spnWWFrom;
-            spnWFrom.Adapter = spnWFr;
+            spnWFrom.Adapter = spnWWFrom;
             AbsoluteLayout.LayoutParams ALLspnWFr = new AbsoluteLayout.LayoutParams(260, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 145);
             this.AddView(spnWFrom, ALLspnWFr);
 
@@ -319,8 +312,7 @@ namespace MapFinWeb
             {
                 spnWWTo.Add(data[z].getName());
             }
-            var spnWTo2 = spnWWTo;
-            spnWTo.Adapter = spnWTo2;
+            spnWTo.Adapter = spnWWTo;
             AbsoluteLayout.LayoutParams ALLspnWTo2 = new AbsoluteLayout.LayoutParams(260, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 185);
             this.AddView(spnWTo, ALLspnWTo2);
 
