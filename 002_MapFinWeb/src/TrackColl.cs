@@ -143,7 +143,7 @@ namespace MapFinWeb
 
             
             Stream SRead=null;
-            Bitmap bitmapWiFiIcon=null;
+            Bitmap panelBitmap=null;
             Bitmap myBitmap=null;
             BitmapDrawable bD =null;
 
@@ -151,10 +151,10 @@ namespace MapFinWeb
 
  
             SRead = context.Assets.Open("PanelS.png");
-            bitmapWiFiIcon = BitmapFactory.DecodeStream(SRead);
+            panelBitmap = BitmapFactory.DecodeStream(SRead);
             SRead.Close();
-            myBitmap = Bitmap.CreateScaledBitmap(bitmapWiFiIcon, 450, 580, false);
-            bD = new BitmapDrawable(bitmapWiFiIcon);
+            myBitmap = Bitmap.CreateScaledBitmap(panelBitmap, 450, 580, false);
+            bD = new BitmapDrawable(panelBitmap);
 
             ImageView img = new ImageView(context);
             img.SetImageBitmap(myBitmap);
