@@ -23,8 +23,8 @@ namespace MapFinWeb
         int MyWidth;
         int MyHeight;
         public float bearing;
-        private Bitmap bMapCompass;
-        public Bitmap bMapSoy;
+        private Bitmap bMapRow1;
+        public Bitmap bMapRow2;
         public Bitmap bMapGeo;
         public Bitmap bMapTrip;
         private Paint bitmapPaint;
@@ -40,8 +40,8 @@ namespace MapFinWeb
         private static bool fontsLoaded = false;
         private static Typeface[] fonts = new Typeface[9];
         private static string[] fontPath = { "ARLRDBD.TTF", "BASKVILL.TTF", "GEORGIAI.TTF", "FELIXTI.TTF","ALGER.TTF","STENCIL.TTF","ARLRDBD.TTF","DIGITAL-7.TTF","DDream.ttf" };
-        private Bitmap bMapCompassb;
-        public Bitmap bMapSoyb;
+        private Bitmap bMapRow1b;
+        public Bitmap bMapRow2b;
         private float densityMultiplier;
         private float scaledPx;
         private float size;
@@ -89,10 +89,10 @@ namespace MapFinWeb
 
             // These starting widths are replaced on the first Draw, when each banner is resized to
             // its measured text.
-            bMapCompass = Bitmap.CreateScaledBitmap(bMap, 467, 48, true);
-            bMapCompassb = Bitmap.CreateScaledBitmap(bMap, 467, 48, true);
-            bMapSoy = Bitmap.CreateScaledBitmap(bMap, 507, 48, true);
-            bMapSoyb = Bitmap.CreateScaledBitmap(bMap, 507, 48, true);
+            bMapRow1 = Bitmap.CreateScaledBitmap(bMap, 467, 48, true);
+            bMapRow1b = Bitmap.CreateScaledBitmap(bMap, 467, 48, true);
+            bMapRow2 = Bitmap.CreateScaledBitmap(bMap, 507, 48, true);
+            bMapRow2b = Bitmap.CreateScaledBitmap(bMap, 507, 48, true);
             bMapGeo = Bitmap.CreateScaledBitmap(bMap, 707, 48, true);
             bMapTrip = Bitmap.CreateScaledBitmap(bMap, 287, 48, true);
 
@@ -122,16 +122,16 @@ namespace MapFinWeb
 
                     // Banners are rescaled only when the text width changes, so a fixed text costs
                     // no bitmap allocation per frame. Width is text plus 20 px padding each side.
-                    if (size + 40 != bMapCompass.Width)
-                        bMapCompass = Bitmap.CreateScaledBitmap(bMap, (int)size + 40, 48, true);
-                    if (size1 + 40 != bMapCompassb.Width)
-                        bMapCompassb = Bitmap.CreateScaledBitmap(bMap, (int)size1 + 40, 48, true);
+                    if (size + 40 != bMapRow1.Width)
+                        bMapRow1 = Bitmap.CreateScaledBitmap(bMap, (int)size + 40, 48, true);
+                    if (size1 + 40 != bMapRow1b.Width)
+                        bMapRow1b = Bitmap.CreateScaledBitmap(bMap, (int)size1 + 40, 48, true);
                     // The pair of banners is centred on x = 640 and sits in the bottom 48 px of an
                     // 800 px tall canvas; both are fixed values, not the display size.
-                    canvas.DrawBitmap(bMapCompass, 640-(bMapCompass.Width+bMapCompassb.Width)/2, 800 - 48, bitmapPaint);
-                    canvas.DrawText(mMap.TrackStr1, 640-(bMapCompass.Width + bMapCompassb.Width) / 2+ 20, 800 - 16, bitmapPaint);
-                    canvas.DrawBitmap(bMapCompassb, 640-(bMapCompass.Width + bMapCompassb.Width) / 2 + bMapCompass.Width, 800 - 48, bitmapPaint);
-                    canvas.DrawText(mMap.TrackStr1b, 640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width, 800 - 16, bitmapPaint);
+                    canvas.DrawBitmap(bMapRow1, 640-(bMapRow1.Width+bMapRow1b.Width)/2, 800 - 48, bitmapPaint);
+                    canvas.DrawText(mMap.TrackStr1, 640-(bMapRow1.Width + bMapRow1b.Width) / 2+ 20, 800 - 16, bitmapPaint);
+                    canvas.DrawBitmap(bMapRow1b, 640-(bMapRow1.Width + bMapRow1b.Width) / 2 + bMapRow1.Width, 800 - 48, bitmapPaint);
+                    canvas.DrawText(mMap.TrackStr1b, 640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20 + bMapRow1.Width, 800 - 16, bitmapPaint);
                     // Percentages are clamped into mMap itself, so the stored values stay in
                     // 0..100 after drawing.
                     if (mMap.TrackDistP > 100) mMap.TrackDistP = 100;
@@ -144,39 +144,39 @@ namespace MapFinWeb
                     // A 6 px blue track is drawn first and a 4 px AliceBlue fill over it, so the
                     // blue shows as a border. The track runs the banner width minus the 40 px
                     // padding.
-                    canvas.DrawLine(640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20, 800 - 12, 640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width-40, 800 - 12, paint);
+                    canvas.DrawLine(640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20, 800 - 12, 640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20 + bMapRow1.Width-40, 800 - 12, paint);
                     paint.Color = Color.AliceBlue;
                     paint.StrokeWidth = 4;
                     // The fill length is the percentage of the inner width, e.g. a 240 px banner
                     // at 50 shows 200 * 50 / 100 = 100 px.
-                    canvas.DrawLine(640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20, 800 - 12, 640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20+(float)((bMapCompass.Width - 40) * mMap.TrackDistP/100), 800 - 12, paint);
+                    canvas.DrawLine(640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20, 800 - 12, 640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20+(float)((bMapRow1.Width - 40) * mMap.TrackDistP/100), 800 - 12, paint);
 
                     paint.Color = Color.Blue;
                     paint.StrokeWidth = 6;
-                    canvas.DrawLine(640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width, 800 - 12, 640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width + bMapCompassb.Width - 40, 800 - 12, paint);
+                    canvas.DrawLine(640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20 + bMapRow1.Width, 800 - 12, 640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20 + bMapRow1.Width + bMapRow1b.Width - 40, 800 - 12, paint);
                     paint.Color = Color.AliceBlue;
                     paint.StrokeWidth = 4;
-                    canvas.DrawLine(640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width, 800 - 12, 640 - (bMapCompass.Width + bMapCompassb.Width) / 2 + 20 + bMapCompass.Width + (float)((bMapCompassb.Width - 40) * mMap.TrackMinP / 100), 800 - 12, paint);
+                    canvas.DrawLine(640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20 + bMapRow1.Width, 800 - 12, 640 - (bMapRow1.Width + bMapRow1b.Width) / 2 + 20 + bMapRow1.Width + (float)((bMapRow1b.Width - 40) * mMap.TrackMinP / 100), 800 - 12, paint);
                     // The right half of the second row uses a smaller 19 px serif face, so it is
                     // measured after its own font and size are set, before either half is placed.
                     bitmapPaint.SetTypeface(getTypeface(mMap.Context, 2));
                     bitmapPaint.TextSize = 19;
                     size1 = bitmapPaint.MeasureText(mMap.TrackStr2b);
-                    if (size1 + 40 != bMapSoyb.Width)
-                        bMapSoyb = Bitmap.CreateScaledBitmap(bMap, (int)size1+40, 48, true);
+                    if (size1 + 40 != bMapRow2b.Width)
+                        bMapRow2b = Bitmap.CreateScaledBitmap(bMap, (int)size1+40, 48, true);
                     bitmapPaint.TextSize = 24;
                     bitmapPaint.SetTypeface(getTypeface(mMap.Context, 7));
                     // The second row sits 48 px higher, in the strip between 704 and 752.
                     size = bitmapPaint.MeasureText(mMap.TrackStr2);
-                    if (size + 40 != bMapSoy.Width)
-                        bMapSoy = Bitmap.CreateScaledBitmap(bMap, (int)size + 40, 48, true);
-                    canvas.DrawBitmap(bMapSoy, 640-(bMapSoy.Width+bMapSoyb.Width)/2, 800 - 96, bitmapPaint);
-                    canvas.DrawText(mMap.TrackStr2, 640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20, 800 - 64, bitmapPaint);
+                    if (size + 40 != bMapRow2.Width)
+                        bMapRow2 = Bitmap.CreateScaledBitmap(bMap, (int)size + 40, 48, true);
+                    canvas.DrawBitmap(bMapRow2, 640-(bMapRow2.Width+bMapRow2b.Width)/2, 800 - 96, bitmapPaint);
+                    canvas.DrawText(mMap.TrackStr2, 640 - (bMapRow2.Width + bMapRow2b.Width) / 2 + 20, 800 - 64, bitmapPaint);
 
                     bitmapPaint.SetTypeface(getTypeface(mMap.Context, 2));
                     bitmapPaint.TextSize = 19;
-                    canvas.DrawBitmap(bMapSoyb, 640-(bMapSoy.Width+bMapSoyb.Width)/2 + bMapSoy.Width, 800 - 96, bitmapPaint);
-                    canvas.DrawText(mMap.TrackStr2b, 640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20 + bMapSoy.Width, 800 - 64, bitmapPaint);
+                    canvas.DrawBitmap(bMapRow2b, 640-(bMapRow2.Width+bMapRow2b.Width)/2 + bMapRow2.Width, 800 - 96, bitmapPaint);
+                    canvas.DrawText(mMap.TrackStr2b, 640 - (bMapRow2.Width + bMapRow2b.Width) / 2 + 20 + bMapRow2.Width, 800 - 64, bitmapPaint);
 
                     // TrackStepP is drawn only under the left half of the second row.
                     if (mMap.TrackStepP > 100) mMap.TrackStepP = 100;
@@ -184,10 +184,10 @@ namespace MapFinWeb
                     paint = new Paint();
                     paint.Color = Color.Blue;
                     paint.StrokeWidth = 6;
-                    canvas.DrawLine(640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20, 800 - 60, 640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20 + bMapSoy.Width-40, 800 - 60, paint);
+                    canvas.DrawLine(640 - (bMapRow2.Width + bMapRow2b.Width) / 2 + 20, 800 - 60, 640 - (bMapRow2.Width + bMapRow2b.Width) / 2 + 20 + bMapRow2.Width-40, 800 - 60, paint);
                     paint.Color = Color.AliceBlue;
                     paint.StrokeWidth = 4;
-                    canvas.DrawLine(640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20, 800 - 60, 640 - (bMapSoy.Width + bMapSoyb.Width) / 2 + 20 + (float)((bMapSoy.Width-40) * mMap.TrackStepP / 100), 800 - 60, paint);
+                    canvas.DrawLine(640 - (bMapRow2.Width + bMapRow2b.Width) / 2 + 20, 800 - 60, 640 - (bMapRow2.Width + bMapRow2b.Width) / 2 + 20 + (float)((bMapRow2.Width-40) * mMap.TrackStepP / 100), 800 - 60, paint);
                 }
             }
             // The address banner stretches TBaseR2 rather than PanelS3 and adds 80 px to the text,
