@@ -28,8 +28,8 @@ namespace MapFinWeb
         public float bearing;
         public Bitmap bMapMain;
         public Bitmap bMapMainC;
-        public Bitmap bMapSoyM;
-        public Bitmap bMapSoyS;
+        public Bitmap bMapHeadingNeedle;
+        public Bitmap bMapSpeedNeedle;
         private Paint bitmapPaint;
         private Bitmap rotatedBmp;
         private static int NUM_OF_CUSTOM_FONTS = 5;
@@ -82,10 +82,10 @@ namespace MapFinWeb
             bMapMainC = BitmapFactory.DecodeStream(strMap);
             strMap.Close();
             strMap = context.Assets.Open("Soy2.png");
-            bMapSoyM = BitmapFactory.DecodeStream(strMap);
+            bMapHeadingNeedle = BitmapFactory.DecodeStream(strMap);
             strMap.Close();
             strMap = context.Assets.Open("SpeedSoy2.png");
-            bMapSoyS = BitmapFactory.DecodeStream(strMap);
+            bMapSpeedNeedle = BitmapFactory.DecodeStream(strMap);
             strMap.Close();
 
 
@@ -105,21 +105,21 @@ namespace MapFinWeb
 
         public void Draw(Canvas canvas)
         {
-            // sla/slat and al/alt are the pivot offsets of the heading and speed dials relative to
-            // the top of the bMapMain panel.
-            int sla = 118;
-            int slat = 81;
-            int al = 1162;
-            int alt = 85;
+            // The pivots of the heading and speed dials: X on the canvas, Y below the top of the
+            // bMapMain panel.
+            int headingX = 118;
+            int headingY = 81;
+            int speedX = 1162;
+            int speedY = 85;
 
             canvas.DrawBitmap(bMapMain, 0, 800 - bMapMain.Height, bitmapPaint);
         	canvas.Save();
 			// The needle rotates around the heading dial centre and is drawn centred on that same
 			// point.
-			canvas.Rotate((float)mMap.mapView.Heading, sla,
-                   800 - bMapMain.Height + slat);
+			canvas.Rotate((float)mMap.mapView.Heading, headingX,
+                   800 - bMapMain.Height + headingY);
     
-            canvas.DrawBitmap(bMapSoyM, sla - bMapSoyM.Width / 2, 800 - bMapMain.Height + slat - bMapSoyM.Height / 2, bitmapPaint);    
+            canvas.DrawBitmap(bMapHeadingNeedle, headingX - bMapHeadingNeedle.Width / 2, 800 - bMapMain.Height + headingY - bMapHeadingNeedle.Height / 2, bitmapPaint);    
 	        canvas.Restore();
 
             bitmapPaint.Color = Color.Black;
@@ -127,16 +127,16 @@ namespace MapFinWeb
 
             bitmapPaint.SetTypeface(getTypeface(mMap.Context, 7));
             // The speed text is drawn twice, 1 px apart, to make it look bold.
-            canvas.DrawText(String.Format("{0,2:N1} ", mMap.LOCSPEED), al - 20 + 12, 800 - alt + 25+ 25+8+15-7, bitmapPaint);
-            canvas.DrawText(String.Format("{0,2:N1} ", mMap.LOCSPEED), al - 20 + 12+1, 801 - alt + 25+ 25+8+15-7, bitmapPaint);
+            canvas.DrawText(String.Format("{0,2:N1} ", mMap.LOCSPEED), speedX - 20 + 12, 800 - speedY + 25+ 25+8+15-7, bitmapPaint);
+            canvas.DrawText(String.Format("{0,2:N1} ", mMap.LOCSPEED), speedX - 20 + 12+1, 801 - speedY + 25+ 25+8+15-7, bitmapPaint);
         	canvas.Save();
 				// The speed needle angle is speed * 180 / 80 + 3 degrees, e.g. 40 gives 93
 				// degrees, so 80 sweeps half a turn. The heading term is multiplied by 0 and has
 				// no effect.
-				canvas.Rotate((float)(mMap.LOCSPEED *180/80)+0*(float)mMap.mapView.Heading*2+3, al,
-                   800 - bMapMain.Height + alt);
+				canvas.Rotate((float)(mMap.LOCSPEED *180/80)+0*(float)mMap.mapView.Heading*2+3, speedX,
+                   800 - bMapMain.Height + speedY);
 
-			canvas.DrawBitmap(bMapSoyS, al - bMapSoyS.Width / 2, 800 - bMapMain.Height + alt - bMapSoyS.Height / 2, bitmapPaint);
+			canvas.DrawBitmap(bMapSpeedNeedle, speedX - bMapSpeedNeedle.Width / 2, 800 - bMapMain.Height + speedY - bMapSpeedNeedle.Height / 2, bitmapPaint);
 		    canvas.Restore();
 
          if (mMap.drs != null)
@@ -158,8 +158,8 @@ namespace MapFinWeb
                             // afterwards, unscaled.
                             canvas.Translate(25,0);
 
-                            float scaleX = (float)(1.1041666);
-                            float scaleY = (float)1;
+                            float scaleX = 1.1041666f;
+                            float scaleY = 1f;
                             canvas.Scale(scaleX, scaleY, 680, 690);
                             RectF rs = new RectF(440,800-bMapMain.Height +50-30+5+4, 800, 30+bMapMain.Height-30+4);
                             // TrackStr2 is laid out first 1 px down and right in black, then in
