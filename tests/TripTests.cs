@@ -45,7 +45,7 @@ namespace Tests
         protected List<GeoItemTV> Rows()
         {
             Host.Frame();
-            var g = App.tcoll.mBino.tx;
+            var g = App.tcoll.tripList.rows;
             return Enumerable.Range(0, g.ChildCount).Select(i => (GeoItemTV)g.GetChildAt(i)).ToList();
         }
 

@@ -246,7 +246,7 @@ namespace MapFinWeb
         mMap.mapView.Invalidate();
         ((POIOverlay)mMap.mapViewD.overlays[0]).remPoint(pointd);
         mMap.mapViewD.Invalidate();
-        mMap.wcoll.mBino.tx.UpdateALL();
+        mMap.wcoll.wayPtList.rows.UpdateALL();
     }
     /// <summary>
     /// Checking stores the point as visible, centres mapView on it and adds it to both maps.

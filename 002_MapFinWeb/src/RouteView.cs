@@ -120,7 +120,7 @@ namespace MapFinWeb
                 mMap.tcoll.Invalidate();
                  // The text summary is refreshed and the panel's events are wired only after both
                  // spinners are in place.
-                 mMap.tcoll.mBino.tx.UpdateALL();
+                 mMap.tcoll.tripList.rows.UpdateALL();
                 mMap.tcoll.SetEvents();
             }
 

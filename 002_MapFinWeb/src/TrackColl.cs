@@ -39,7 +39,7 @@ namespace MapFinWeb
 	public class TrackColl : AbsoluteLayout
     {
         public ALTABEX mMap;
-        public TrackSView mBino;
+        public TrackSView tripList;
         public EditText te;
         private int MyWidth;
         private int MyHeight;
@@ -320,12 +320,12 @@ namespace MapFinWeb
 
             
 
-			mBino = new TrackSView (context,mMap);
+			tripList = new TrackSView (context,mMap);
             // Only the list's size is multiplied by the scale factors. After DispatchDraw divides
             // them out, it covers 370x445 on screen, while its 30,230 offset stays in panel units
             // like its siblings.
-            AbsoluteLayout.LayoutParams ALLmBinoc = new AbsoluteLayout.LayoutParams((int)(370f * mMap.dScaleFactorX), (int)(445f * mMap.dScaleFactorY), 30, 230);
-            this.AddView (mBino, ALLmBinoc);
+            AbsoluteLayout.LayoutParams ALLtripList = new AbsoluteLayout.LayoutParams((int)(370f * mMap.dScaleFactorX), (int)(445f * mMap.dScaleFactorY), 30, 230);
+            this.AddView (tripList, ALLtripList);
 
 
 
@@ -412,11 +412,11 @@ namespace MapFinWeb
         /// </summary>
         private void tbTo_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
         private void tbFrom_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace MapFinWeb
             }
             catch { }
             // Re-runs the trip filter with the new selection.
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWFrom_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -462,7 +462,7 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWYear2_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -472,7 +472,7 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWMonth2_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -482,7 +482,7 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
 
@@ -493,7 +493,7 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWYear_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -503,7 +503,7 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWMonth_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -513,7 +513,7 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWDate_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -523,16 +523,16 @@ namespace MapFinWeb
                 ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void tb2_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
         private void tb_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
     }
@@ -548,7 +548,7 @@ namespace MapFinWeb
     /// </summary>
     public class TrackSView : ScrollView 
     {
-        public TrackGroup tx;
+        public TrackGroup rows;
 
         public ALTABEX mMap;
 
@@ -564,9 +564,9 @@ namespace MapFinWeb
 
             // The list content is laid out 1280 wide and as high as its rows. Scrolling covers
             // whatever exceeds the view size set by TrackColl.
-            tx = new TrackGroup(base.Context,mMap);
+            rows = new TrackGroup(base.Context,mMap);
             AbsoluteLayout.LayoutParams ALLa = new AbsoluteLayout.LayoutParams(1280, ViewGroup.LayoutParams.WrapContent, 0, 0);
-            this.AddView(tx, ALLa);
+            this.AddView(rows, ALLa);
 
         }
 

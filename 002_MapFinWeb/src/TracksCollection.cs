@@ -363,7 +363,7 @@ namespace MapFinWeb
                 if (files[i].Name.ToString().CompareTo(fname + ".kml") == 0)
                     files[i].Delete();
             }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
 
@@ -422,7 +422,7 @@ namespace MapFinWeb
         int MyWidth;
         int MyHeight;
         public MapFinWeb.ALTABEX mMap;
-        public MapFinWeb.WPTSView mBino;
+        public MapFinWeb.WPTSView wayPtList;
         public EditText te;
         public CheckBox tb;
 
@@ -517,9 +517,9 @@ namespace MapFinWeb
             te.SetTextColor(Color.Black);
             AbsoluteLayout.LayoutParams lpe = new AbsoluteLayout.LayoutParams(250, 40, 35 + 115, 65);
             this.AddView(te, lpe);
-            mBino = new MapFinWeb.WPTSView(context, mMap);
+            wayPtList = new MapFinWeb.WPTSView(context, mMap);
             AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams(370, 575, 30, 105);
-            this.AddView(mBino, lpc);
+            this.AddView(wayPtList, lpc);
 
             MapFinWeb.MyButton ok = new MapFinWeb.MyButton(context, mMap);
             ok.Text = "Close";
@@ -539,16 +539,16 @@ namespace MapFinWeb
         /// </summary>
         void te_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
-            mMap.wcoll.mBino.tx.UpdateALL();
+            mMap.wcoll.wayPtList.rows.UpdateALL();
         }
         void tb_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.wcoll.mBino.tx.UpdateALL();
+            mMap.wcoll.wayPtList.rows.UpdateALL();
         }
     }
     public class WPTSView : ScrollView
     {
-        public MapFinWeb.WPTGroup tx;
+        public MapFinWeb.WPTGroup rows;
         public MapFinWeb.ALTABEX mMap;
         public WPTSView(Context context, MapFinWeb.ALTABEX mMap)
             : base(context)
@@ -560,11 +560,11 @@ namespace MapFinWeb
             int height = d.Height;
 
 
-            tx = new MapFinWeb.WPTGroup(this.Context, mMap);
+            rows = new MapFinWeb.WPTGroup(this.Context, mMap);
             // The inner group is 1280 wide and as high as its rows, so the scroll view reaches
             // the last row however many are added.
             AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams(1280, ViewGroup.LayoutParams.WrapContent, 0, 0);
-            this.AddView(tx, lpc);
+            this.AddView(rows, lpc);
         }
     }
     public class WPTGroup : AbsoluteLayout

@@ -43,7 +43,7 @@ namespace MapFinWeb
             MotionEventActions action = e.Action;
             if (action == MotionEventActions.Down)
             {
-                mMap.wcoll.mBino.tx.UpdateALL();
+                mMap.wcoll.wayPtList.rows.UpdateALL();
                 mMap.Save3DViewState();
                 mMap.wcoll.Visibility = Android.Views.ViewStates.Visible;
             }
