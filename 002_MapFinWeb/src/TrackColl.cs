@@ -378,20 +378,20 @@ namespace MapFinWeb
             // as-casts yield null and the first member access throws.
             tbr.Click += delegate
             {
-                var GC = mMap.mapView.overlays[1];
-                (GC as TracksOverlay).clear();
-                (GC as TracksOverlay).myTrack=null;
-                (GC as TracksOverlay).Steps = null;
-                (GC as TracksOverlay).SubStep = null;
-                (GC as TracksOverlay).activeStep = 0;
-                (GC as TracksOverlay).setActiveTrack((GC as TracksOverlay).myTrack);
-                var GCD = mMap.mapViewD.overlays[1];
-                (GCD as TracksOverlay).clear();
-                (GCD as TracksOverlay).myTrack = null;
-                (GCD as TracksOverlay).Steps = null;
-                (GCD as TracksOverlay).SubStep = null;
-                (GCD as TracksOverlay).activeStep = 0;
-                (GCD as TracksOverlay).setActiveTrack((GCD as TracksOverlay).myTrack);
+                var overlay = mMap.mapView.overlays[1];
+                (overlay as TracksOverlay).clear();
+                (overlay as TracksOverlay).myTrack=null;
+                (overlay as TracksOverlay).Steps = null;
+                (overlay as TracksOverlay).SubStep = null;
+                (overlay as TracksOverlay).activeStep = 0;
+                (overlay as TracksOverlay).setActiveTrack((overlay as TracksOverlay).myTrack);
+                var overlayD = mMap.mapViewD.overlays[1];
+                (overlayD as TracksOverlay).clear();
+                (overlayD as TracksOverlay).myTrack = null;
+                (overlayD as TracksOverlay).Steps = null;
+                (overlayD as TracksOverlay).SubStep = null;
+                (overlayD as TracksOverlay).activeStep = 0;
+                (overlayD as TracksOverlay).setActiveTrack((overlayD as TracksOverlay).myTrack);
                 mMap.drs = null;
 
                 // Invalidate both maps so the removed track disappears without waiting for another
