@@ -39,7 +39,7 @@ namespace MapFinWeb
 	public class TrackColl : AbsoluteLayout
     {
         public ALTABEX mMap;
-        public TrackSView mBino;
+        public TrackSView tripList;
         public EditText te;
         private int MyWidth;
         private int MyHeight;
@@ -120,13 +120,13 @@ namespace MapFinWeb
                         // marks it, so renaming it here also means changing this string.
                         if (!((TextView)vChildView).Text.Equals("Trips Collection"))
                         {
-                            ((TextView)vChildView).SetTextSize(ComplexUnitType.Px, (((TextView)vChildView).TextSize * 0f + 12f) * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                            ((TextView)vChildView).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                         }
                     }
                     catch { }
                 }
             }
-            base.OnLayout(changed, (int)(l * 1f), (int)(t * 1f), (int)(r * 1f), (int)(b * 1f));
+            base.OnLayout(changed, l, t, r, b);
         }
 
         public TrackColl(Context context,ALTABEX mMap) : base(context)
@@ -143,7 +143,7 @@ namespace MapFinWeb
 
             
             Stream SRead=null;
-            Bitmap bitmapWiFiIcon=null;
+            Bitmap panelBitmap=null;
             Bitmap myBitmap=null;
             BitmapDrawable bD =null;
 
@@ -151,10 +151,10 @@ namespace MapFinWeb
 
  
             SRead = context.Assets.Open("PanelS.png");
-            bitmapWiFiIcon = BitmapFactory.DecodeStream(SRead);
+            panelBitmap = BitmapFactory.DecodeStream(SRead);
             SRead.Close();
-            myBitmap = Bitmap.CreateScaledBitmap(bitmapWiFiIcon, 450, 580, false);
-            bD = new BitmapDrawable(bitmapWiFiIcon);
+            myBitmap = Bitmap.CreateScaledBitmap(panelBitmap, 450, 580, false);
+            bD = new BitmapDrawable(panelBitmap);
 
             ImageView img = new ImageView(context);
             img.SetImageBitmap(myBitmap);
@@ -180,8 +180,7 @@ namespace MapFinWeb
             {
                 spnWWDate.Add((z + 1).ToString());
             }
-            var spnWD = spnWWDate;
-            spnWDate.Adapter = spnWD;
+            spnWDate.Adapter = spnWWDate;
             // Height grows with the X scale factor. For example, at 3 it is 45 + 5 = 50, and at
             // 1.5 it is 45 + (int)2.5 = 47.
             AbsoluteLayout.LayoutParams ALLspnWD = new AbsoluteLayout.LayoutParams(80, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 65);
@@ -203,8 +202,7 @@ namespace MapFinWeb
             spnWWMonth.Add(str_months[10]);
             spnWWMonth.Add(str_months[11]);
 
-            var spnWM = spnWWMonth;
-            spnWMonth.Adapter = spnWM;
+            spnWMonth.Adapter = spnWWMonth;
             AbsoluteLayout.LayoutParams ALLspnWM = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 230, 65);
             this.AddView(spnWMonth, ALLspnWM);
 
@@ -216,8 +214,7 @@ namespace MapFinWeb
             {
                 spnWWYear.Add((z + 1).ToString());
             }
-            var spnWY = spnWWYear;
-            spnWYear.Adapter = spnWY;
+            spnWYear.Adapter = spnWWYear;
             AbsoluteLayout.LayoutParams ALLspnWY = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 320, 65);
             this.AddView(spnWYear, ALLspnWY);
 
@@ -239,8 +236,7 @@ namespace MapFinWeb
             {
                 spnWWDate2.Add((z + 1).ToString());
             }
-            var spnWD2 = spnWWDate2;
-            spnWDate2.Adapter = spnWD2;
+            spnWDate2.Adapter = spnWWDate2;
             AbsoluteLayout.LayoutParams ALLspnWD2 = new AbsoluteLayout.LayoutParams(80, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 105);
             this.AddView(spnWDate2, ALLspnWD2);
 
@@ -259,8 +255,7 @@ namespace MapFinWeb
             spnWWMonth2.Add(str_months[10]);
             spnWWMonth2.Add(str_months[11]);
 
-            var spnWM2 = spnWWMonth2;
-            spnWMonth2.Adapter = spnWM2;
+            spnWMonth2.Adapter = spnWWMonth2;
             AbsoluteLayout.LayoutParams ALLspnWM2 = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 230, 105);
             this.AddView(spnWMonth2, ALLspnWM2);
 
@@ -270,8 +265,7 @@ namespace MapFinWeb
             {
                 spnWWYear2.Add((z + 1).ToString());
             }
-            var spnWY2 = spnWWYear2;
-            spnWYear2.Adapter = spnWY2;
+            spnWYear2.Adapter = spnWWYear2;
             AbsoluteLayout.LayoutParams ALLspnWY2 = new AbsoluteLayout.LayoutParams(90, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 320, 105);
             this.AddView(spnWYear2, ALLspnWY2);
 
@@ -298,8 +292,7 @@ namespace MapFinWeb
             {
                 spnWWFrom.Add(data[z].getName());
             }
-            var spnWFr = spnWWFrom;
-            spnWFrom.Adapter = spnWFr;
+            spnWFrom.Adapter = spnWWFrom;
             AbsoluteLayout.LayoutParams ALLspnWFr = new AbsoluteLayout.LayoutParams(260, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 145);
             this.AddView(spnWFrom, ALLspnWFr);
 
@@ -319,8 +312,7 @@ namespace MapFinWeb
             {
                 spnWWTo.Add(data[z].getName());
             }
-            var spnWTo2 = spnWWTo;
-            spnWTo.Adapter = spnWTo2;
+            spnWTo.Adapter = spnWWTo;
             AbsoluteLayout.LayoutParams ALLspnWTo2 = new AbsoluteLayout.LayoutParams(260, 45 + (int)(5.0 * (mMap.dScaleFactorX / 3.0)), 150, 185);
             this.AddView(spnWTo, ALLspnWTo2);
 
@@ -328,12 +320,12 @@ namespace MapFinWeb
 
             
 
-			mBino = new TrackSView (context,mMap);
+			tripList = new TrackSView (context,mMap);
             // Only the list's size is multiplied by the scale factors. After DispatchDraw divides
             // them out, it covers 370x445 on screen, while its 30,230 offset stays in panel units
             // like its siblings.
-            AbsoluteLayout.LayoutParams ALLmBinoc = new AbsoluteLayout.LayoutParams((int)(370f * mMap.dScaleFactorX), (int)(445f * mMap.dScaleFactorY), 30, 230);
-            this.AddView (mBino, ALLmBinoc);
+            AbsoluteLayout.LayoutParams ALLtripList = new AbsoluteLayout.LayoutParams((int)(370f * mMap.dScaleFactorX), (int)(445f * mMap.dScaleFactorY), 30, 230);
+            this.AddView (tripList, ALLtripList);
 
 
 
@@ -386,20 +378,20 @@ namespace MapFinWeb
             // as-casts yield null and the first member access throws.
             tbr.Click += delegate
             {
-                var GC = mMap.mapView.overlays[1];
-                (GC as TracksOverlay).clear();
-                (GC as TracksOverlay).myTrack=null;
-                (GC as TracksOverlay).Steps = null;
-                (GC as TracksOverlay).SubStep = null;
-                (GC as TracksOverlay).activeStep = 0;
-                (GC as TracksOverlay).setActiveTrack((GC as TracksOverlay).myTrack);
-                var GCD = mMap.mapViewD.overlays[1];
-                (GCD as TracksOverlay).clear();
-                (GCD as TracksOverlay).myTrack = null;
-                (GCD as TracksOverlay).Steps = null;
-                (GCD as TracksOverlay).SubStep = null;
-                (GCD as TracksOverlay).activeStep = 0;
-                (GCD as TracksOverlay).setActiveTrack((GCD as TracksOverlay).myTrack);
+                var overlay = mMap.mapView.overlays[1];
+                (overlay as TracksOverlay).clear();
+                (overlay as TracksOverlay).myTrack=null;
+                (overlay as TracksOverlay).Steps = null;
+                (overlay as TracksOverlay).SubStep = null;
+                (overlay as TracksOverlay).activeStep = 0;
+                (overlay as TracksOverlay).setActiveTrack((overlay as TracksOverlay).myTrack);
+                var overlayD = mMap.mapViewD.overlays[1];
+                (overlayD as TracksOverlay).clear();
+                (overlayD as TracksOverlay).myTrack = null;
+                (overlayD as TracksOverlay).Steps = null;
+                (overlayD as TracksOverlay).SubStep = null;
+                (overlayD as TracksOverlay).activeStep = 0;
+                (overlayD as TracksOverlay).setActiveTrack((overlayD as TracksOverlay).myTrack);
                 mMap.drs = null;
 
                 // Invalidate both maps so the removed track disappears without waiting for another
@@ -420,11 +412,11 @@ namespace MapFinWeb
         /// </summary>
         private void tbTo_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
         private void tbFrom_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         /// <summary>
@@ -456,41 +448,41 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
             // Re-runs the trip filter with the new selection.
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWFrom_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWYear2_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWMonth2_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
 
@@ -498,49 +490,49 @@ namespace MapFinWeb
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWYear_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWMonth_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void spnWDate_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             try
             {
-                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(1f * mMap.dScaleFactorX * 1f + 0.0f, 1f * mMap.dScaleFactorY * 1f + 0.0f));
+                ((TextView)((ViewGroup)e.Parent).GetChildAt(0)).SetTextSize(ComplexUnitType.Px, 12f * Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
             }
             catch { }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
         private void tb2_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
         private void tb_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
     }
@@ -556,7 +548,7 @@ namespace MapFinWeb
     /// </summary>
     public class TrackSView : ScrollView 
     {
-        public TrackGroup tx;
+        public TrackGroup rows;
 
         public ALTABEX mMap;
 
@@ -572,9 +564,9 @@ namespace MapFinWeb
 
             // The list content is laid out 1280 wide and as high as its rows. Scrolling covers
             // whatever exceeds the view size set by TrackColl.
-            tx = new TrackGroup(base.Context,mMap);
+            rows = new TrackGroup(base.Context,mMap);
             AbsoluteLayout.LayoutParams ALLa = new AbsoluteLayout.LayoutParams(1280, ViewGroup.LayoutParams.WrapContent, 0, 0);
-            this.AddView(tx, ALLa);
+            this.AddView(rows, ALLa);
 
         }
 

@@ -37,7 +37,7 @@ namespace MapFinWeb
         }
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            base.OnLayout(changed, (int)((float)l * 1.0f), (int)((float)t * 1.0f), (int)((float)r * 1.0f), (int)((float)b * 1.0f));
+            base.OnLayout(changed, l, t, r, b);
 
         }
         public TrackGroup(Context context, MapFinWeb.ALTABEX mMap)
@@ -242,7 +242,7 @@ namespace MapFinWeb
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            base.OnLayout(changed, (int)(l * 1f), (int)(t * 1f), (int)(r * 1f), (int)(b * 1f));
+            base.OnLayout(changed, l, t, r, b);
         }
         /// <summary>
         /// Fonts load from assets on first use and are cached in static fields for the rest of the
@@ -363,7 +363,7 @@ namespace MapFinWeb
                 if (files[i].Name.ToString().CompareTo(fname + ".kml") == 0)
                     files[i].Delete();
             }
-            mMap.tcoll.mBino.tx.UpdateALL();
+            mMap.tcoll.tripList.rows.UpdateALL();
         }
 
 
@@ -422,7 +422,7 @@ namespace MapFinWeb
         int MyWidth;
         int MyHeight;
         public MapFinWeb.ALTABEX mMap;
-        public MapFinWeb.WPTSView mBino;
+        public MapFinWeb.WPTSView wayPtList;
         public EditText te;
         public CheckBox tb;
 
@@ -457,12 +457,12 @@ namespace MapFinWeb
                     try
                     {
                         // The title keeps its 20 px size. Every other text child gets 12 px times
-                        // the smaller scale factor. The old size is multiplied by 0, so repeated
+                        // the smaller scale factor. The size is set afresh each time, so repeated
                         // layout passes do not keep shrinking the text. Children that are not
                         // TextViews throw on the cast, and the catch skips them.
                         if (((TextView)c).Text.CompareTo("WayPoint Collection") != 0)
                         {
-                            ((TextView)c).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)c).TextSize * 0f + 12f) * System.Math.Min((1 * mMap.dScaleFactorX) * 1.0f + 0, (1f * mMap.dScaleFactorY) * 1.0f + 0));
+                            ((TextView)c).SetTextSize(Android.Util.ComplexUnitType.Px, 12f * System.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY));
                         }
                     }
                     catch
@@ -471,7 +471,7 @@ namespace MapFinWeb
 
                 }
             }
-            base.OnLayout(changed, (int)((float)l * 1.0f), (int)((float)t * 1.0f), (int)((float)r * 1.0f), (int)((float)b * 1.0f));
+            base.OnLayout(changed, l, t, r, b);
             
         }
         public WayPtColl(Context context, MapFinWeb.ALTABEX mMap)
@@ -503,7 +503,7 @@ namespace MapFinWeb
             tv.Text = "WayPoint Collection";
             tv.SetTextSize(Android.Util.ComplexUnitType.Px, 20f);
             tv.SetTextColor(Color.Blue);
-            AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams((int)(450),(int)(40), 35, 25);
+            AbsoluteLayout.LayoutParams lp = new AbsoluteLayout.LayoutParams(450, 40, 35, 25);
             this.AddView(tv, lp);
 
             tb = new CheckBox(context);
@@ -517,9 +517,9 @@ namespace MapFinWeb
             te.SetTextColor(Color.Black);
             AbsoluteLayout.LayoutParams lpe = new AbsoluteLayout.LayoutParams(250, 40, 35 + 115, 65);
             this.AddView(te, lpe);
-            mBino = new MapFinWeb.WPTSView(context, mMap);
+            wayPtList = new MapFinWeb.WPTSView(context, mMap);
             AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams(370, 575, 30, 105);
-            this.AddView(mBino, lpc);
+            this.AddView(wayPtList, lpc);
 
             MapFinWeb.MyButton ok = new MapFinWeb.MyButton(context, mMap);
             ok.Text = "Close";
@@ -539,16 +539,16 @@ namespace MapFinWeb
         /// </summary>
         void te_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
-            mMap.wcoll.mBino.tx.UpdateALL();
+            mMap.wcoll.wayPtList.rows.UpdateALL();
         }
         void tb_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            mMap.wcoll.mBino.tx.UpdateALL();
+            mMap.wcoll.wayPtList.rows.UpdateALL();
         }
     }
     public class WPTSView : ScrollView
     {
-        public MapFinWeb.WPTGroup tx;
+        public MapFinWeb.WPTGroup rows;
         public MapFinWeb.ALTABEX mMap;
         public WPTSView(Context context, MapFinWeb.ALTABEX mMap)
             : base(context)
@@ -560,11 +560,11 @@ namespace MapFinWeb
             int height = d.Height;
 
 
-            tx = new MapFinWeb.WPTGroup(this.Context, mMap);
+            rows = new MapFinWeb.WPTGroup(this.Context, mMap);
             // The inner group is 1280 wide and as high as its rows, so the scroll view reaches
             // the last row however many are added.
-            AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams((int)(1280 ),ViewGroup.LayoutParams.WrapContent, (int)(0), (int)(0));
-            this.AddView(tx, lpc);
+            AbsoluteLayout.LayoutParams lpc = new AbsoluteLayout.LayoutParams(1280, ViewGroup.LayoutParams.WrapContent, 0, 0);
+            this.AddView(rows, lpc);
         }
     }
     public class WPTGroup : AbsoluteLayout
@@ -578,7 +578,7 @@ namespace MapFinWeb
         }
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            base.OnLayout(changed, (int)((float)l * 1.0f), (int)((float)t * 1.0f), (int)((float)r * 1.0f), (int)((float)b * 1.0f));
+            base.OnLayout(changed, l, t, r, b);
 
         }
         public WPTGroup(Context context, MapFinWeb.ALTABEX mMap)
