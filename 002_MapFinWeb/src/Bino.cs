@@ -85,7 +85,7 @@ namespace MapFinWeb
 		
 		/// <summary>
 		/// One place entry with labels and values in custom fonts, plus a View On Map checkbox
-		/// whose state is copied to VOM on touch.
+		/// whose state is copied to ViewOnMap on touch.
 		/// </summary>
 		public class GeoItemZ : AbsoluteLayout
 		{
@@ -103,7 +103,7 @@ namespace MapFinWeb
 			"BASKVILL.TTF"};
 
 			private bool fontsLoaded;
-			public bool VOM = false;
+			public bool ViewOnMap = false;
 			private Android.Content.Context cnt;
 			private int ItemNo;
 
@@ -185,7 +185,7 @@ namespace MapFinWeb
 				this.SetBackgroundColor(Android.Graphics.Color.BlueViolet);
 			}
 			/// <summary>
-			/// VOM takes the checkbox state seen when a touch starts on this entry, not changes
+			/// ViewOnMap takes the checkbox state seen when a touch starts on this entry, not changes
 			/// made afterwards.
 			/// </summary>
 			public override bool OnTouchEvent (MotionEvent e)
@@ -193,7 +193,7 @@ namespace MapFinWeb
 				MotionEventActions mAction = e.Action;
 				switch (mAction) {
 				case MotionEventActions.Down:
-					VOM = chv.Checked;
+					ViewOnMap = chv.Checked;
 					break;
 				default:
 					break;

@@ -39,7 +39,7 @@ namespace MapFinWeb
     };
 
 		CheckBox chv;
-		public bool VOM;
+		public bool ViewOnMap;
 		ALTABEX mMap;
 
 		protected override void  DispatchDraw (Android.Graphics.Canvas canvas)
@@ -136,9 +136,9 @@ namespace MapFinWeb
 			MotionEventActions action = e.Action;
 			switch (action) {
 			case MotionEventActions.Down:
-				// VOM is copied from the checkbox only when a touch starts, so it holds the state
+				// ViewOnMap is copied from the checkbox only when a touch starts, so it holds the state
 				// from before the tap and stays unchanged when the box is set in code.
-				VOM = chv.Checked;
+				ViewOnMap = chv.Checked;
 				break;
 			}
 

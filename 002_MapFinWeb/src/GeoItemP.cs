@@ -34,7 +34,7 @@ namespace MapFinWeb
     };
 
 		public CheckBox chv;
-		public bool VOM;
+		public bool ViewOnMap;
 		ALTABEX mMap;
 		public string Name1, Name2;
 		public double Long, Lat;
@@ -154,15 +154,15 @@ namespace MapFinWeb
 
 		void chv_CheckedChange (object sender, CompoundButton.CheckedChangeEventArgs e)
 		{
-			VOM = chv.Checked;
-			// In the free edition the check state still changes and VOM is updated, but no
+			ViewOnMap = chv.Checked;
+			// In the free edition the check state still changes and ViewOnMap is updated, but no
 			// waypoint is added or removed.
 			if ((!mMap.ProVersion)) {
 				Toast.MakeText (mMap.Context, "Related Waypoint will be Created and Displayed in Pro version Only!", ToastLength.Long).Show ();
 				return;
 			}
 			POI p2;
-			if (VOM) {
+			if (ViewOnMap) {
 				// The id is longitude times latitude, so removal only matches an earlier add when
 				// both coordinates are unchanged; different places whose products are equal share
 				// an id.

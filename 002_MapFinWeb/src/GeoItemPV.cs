@@ -16,7 +16,7 @@ namespace MapFinWeb
         /// <summary>
         /// Mirrors the check box and is set only in chv_CheckedChange.
         /// </summary>
-        public  bool VOM;
+        public  bool ViewOnMap;
         Android.Content.Context cnt;
         private int ItemNo;
         ALTABEX       mMap;
@@ -252,9 +252,9 @@ namespace MapFinWeb
     /// </summary>
     private void chv_CheckedChange(object sender, Android.Widget.CompoundButton.CheckedChangeEventArgs e)
     {
-        VOM = chv.Checked;
+        ViewOnMap = chv.Checked;
         POI point ;
-        if (VOM)
+        if (ViewOnMap)
         {
             // Uses Name2 as the label when Name1 is blank or only whitespace.
             point = new POI(

@@ -230,7 +230,7 @@ namespace MapFinWeb
         public string Name2;
         public int TripNo;
         public string fname;
-        public bool VOM;
+        public bool ViewOnMap;
         private MapFinWeb.ALTABEX mMap;
         public List<TrackPoint> pts;
         public CheckBox chv;
@@ -341,7 +341,7 @@ namespace MapFinWeb
             b.Text = "Delete";
             AbsoluteLayout.LayoutParams bp = new AbsoluteLayout.LayoutParams((int)(70 * mMap.dScaleFactorX), (int)(40 * mMap.dScaleFactorY), (int)(292 * mMap.dScaleFactorX), (int)(90 * mMap.dScaleFactorY) - 6);
             this.AddView(b, bp);
-            b.Click += tb_Click;
+            b.Click += tbd_Click;
             b.SetTextSize(Android.Util.ComplexUnitType.Px, 12);
             this.SetBackgroundColor(Color.WhiteSmoke);
             this.Background.SetAlpha(110);
@@ -351,7 +351,7 @@ namespace MapFinWeb
         /// Only the file whose name equals fname + ".kml" exactly is deleted. The track list is
         /// then rebuilt so that its row disappears.
         /// </summary>
-        private void tb_Click(object sender, EventArgs e)
+        private void tbd_Click(object sender, EventArgs e)
         {
             var dir = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/");
             var ext = new Java.IO.File("*.kml");
@@ -375,8 +375,8 @@ namespace MapFinWeb
         /// </summary>
         void chv_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            VOM = this.chv.Checked;
-            if (VOM)
+            ViewOnMap = this.chv.Checked;
+            if (ViewOnMap)
             {
                 int ptl = pts.Count();
                 Track t = new Track(1, "Track 1");
