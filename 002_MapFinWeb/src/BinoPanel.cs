@@ -705,40 +705,40 @@ namespace MapFinWeb
                                            // minimum. For example, distances 300, 100, 200 are
                                            // output as 100, 200, 300.
                                            int zT = 0;
-                                           int zTRememberIndexDistance = 0;
+                                           int nearest = 0;
                                            for (int j = 0; j < zDist.Count; j++)
                                            {
                                                // Each pass starts from 2012522, so a candidate must
                                                // be below this value to be picked.
-                                               double tempzdD = 2012522;
+                                               double nearestDist = 2012522;
                                                for (int i = 0; i < zDist.Count; i++)
                                                {
                                                    if (j == 0)
                                                    {
-                                                       if (zDist[i] < tempzdD)
+                                                       if (zDist[i] < nearestDist)
                                                        {
-                                                           zTRememberIndexDistance = i;
-                                                           tempzdD = zDist[i];
+                                                           nearest = i;
+                                                           nearestDist = zDist[i];
                                                        }
                                                    }
                                                    else
-                                                       if (zDist[i] < tempzdD && (zDist[i] > zDist[zT] || (zDist[i] == zDist[zT] && i > zT)))
+                                                       if (zDist[i] < nearestDist && (zDist[i] > zDist[zT] || (zDist[i] == zDist[zT] && i > zT)))
                                                        {
-                                                           zTRememberIndexDistance = i;
-                                                           tempzdD = zDist[i];
+                                                           nearest = i;
+                                                           nearestDist = zDist[i];
                                                        }
                                                }
                                                // The entry chosen in this pass is copied from every
                                                // z list at the same index, so the output lists stay
                                                // parallel.
-                                               zT = zTRememberIndexDistance;
-                                               Name1.Add(zName1[zTRememberIndexDistance]);
-                                               Name2.Add(zName2[zTRememberIndexDistance]);
-                                               Long.Add(zLong[zTRememberIndexDistance]);
-                                               Lat.Add(zLat[zTRememberIndexDistance]);
-                                               Dist.Add(zDist[zTRememberIndexDistance]);
-                                               Phone.Add(zPhone[zTRememberIndexDistance]);
-                                               Web.Add(zWeb[zTRememberIndexDistance]);
+                                               zT = nearest;
+                                               Name1.Add(zName1[nearest]);
+                                               Name2.Add(zName2[nearest]);
+                                               Long.Add(zLong[nearest]);
+                                               Lat.Add(zLat[nearest]);
+                                               Dist.Add(zDist[nearest]);
+                                               Phone.Add(zPhone[nearest]);
+                                               Web.Add(zWeb[nearest]);
                                            }
 
 
