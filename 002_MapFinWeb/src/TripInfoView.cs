@@ -64,7 +64,7 @@ namespace MapFinWeb
 		private static void loadFonts (Context context)
 		{
 			// All seven assets must exist; the first failure throws and leaves fontsLoaded false.
-			for (int i = 0; i < 7; ++i) {
+			for (int i = 0; i < NUM_OF_CUSTOM_FONTS; ++i) {
 				fonts [i] = Typeface.CreateFromAsset (context.Assets, fontPath [i]);
 			}
 			fontsLoaded = true;
