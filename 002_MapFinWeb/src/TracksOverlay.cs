@@ -148,23 +148,22 @@ namespace MapFinWeb
                 bool b = true;
                 for (int i = 0; i < pts.Count(); i++)
                 {
-                    PointZ ptIm1 = pts.ElementAt(i);
+                    PointZ ptI = pts.ElementAt(i);
                     if (b)
                     {
                         b = false;
-                        path.MoveTo(ptIm1.x, ptIm1.y);
+                        path.MoveTo(ptI.x, ptI.y);
                     }
                     else
                     {
-                        PointZ ptI = pts.ElementAt(i - 1);
-                        path.LineTo(ptIm1.x, ptIm1.y);
+                        path.LineTo(ptI.x, ptI.y);
                     }
                 }
             }
             else if (pts.Count() == 1)
             {
-                PointZ ptIm1 = pts.ElementAt(0);
-                canvas.DrawCircle(ptIm1.x, ptIm1.y, 2, paint);
+                PointZ pt0 = pts.ElementAt(0);
+                canvas.DrawCircle(pt0.x, pt0.y, 2, paint);
             }
 
             PathShape p = new PathShape(path, canvas.Width, canvas.Height);
