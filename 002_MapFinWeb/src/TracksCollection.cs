@@ -56,7 +56,6 @@ namespace MapFinWeb
             {
                 int i;
                 var dir = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/");
-                var ext = new Java.IO.File("*.kml");
                 var files = dir.ListFiles();
                 if (files == null) return;
                 List<string> FileNames = new List<string>();
@@ -82,7 +81,7 @@ namespace MapFinWeb
                 mon.Add("December");
 
                 MapFinWeb.GeoItemTV pv;
-                KMLIO kmlsav = new KMLIO();
+                KMLIO kmlReader = new KMLIO();
                 int ItmNo = 0;
                 for (i = 0; i < FileNames.Count(); i++)
                 {
@@ -90,7 +89,7 @@ namespace MapFinWeb
                     try
                     {
                         List<TrackPoint> listAll = new List<TrackPoint>();
-                        kmlsav.ReadKMLZ(out listAll, FileNames[i].ToString() + ".kml");
+                        kmlReader.ReadKMLZ(out listAll, FileNames[i].ToString() + ".kml");
                         TrackPoint fp = listAll[0];
                         TrackPoint tp = listAll[listAll.Count - 1];
                         // File names are expected as "<day> <Month> <year> - Trip -<n> From <origin>
@@ -354,10 +353,8 @@ namespace MapFinWeb
         private void tbd_Click(object sender, EventArgs e)
         {
             var dir = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Trips/");
-            var ext = new Java.IO.File("*.kml");
             var files = dir.ListFiles();
             if (files == null) return;
-            List<string> FileNames = new List<string>();
             for (int i = 0; i < files.Length; i++)
             {
                 if (files[i].Name.ToString().CompareTo(fname + ".kml") == 0)
@@ -412,7 +409,6 @@ namespace MapFinWeb
         }
         public override bool OnTouchEvent(MotionEvent e)
         {
-            MotionEventActions eventaction = e.Action;
             return base.OnTouchEvent(e);
         }
     }
@@ -489,8 +485,8 @@ namespace MapFinWeb
             System.IO.Stream stream = context.Assets.Open("PanelS.png");
             Android.Graphics.Bitmap imageBitmap = BitmapFactory.DecodeStream(stream);
             stream.Close();
-            // The scaled bitmap is shown through the ImageView. The unscaled bitmap becomes the
-            // panel background.
+            // The scaled bitmap goes into an ImageView that is never added, so only the unscaled
+            // bitmap, as the panel background, is shown.
             Bitmap nimageBitmap = Bitmap.CreateScaledBitmap(imageBitmap, 450,580, false);
             BitmapDrawable nimageBmpDrawable = new BitmapDrawable(imageBitmap);
 
