@@ -70,7 +70,7 @@ namespace MapFinWeb
                     PointD seekPTR = mMap.mapView.calcRatio(mMap.mapView.seekLocation.x, mMap.mapView.seekLocation.y);
                     // World size in pixels at the current zoom, 256 per tile; at zoom 3 this is
                     // 2^3 * 256 = 2048.
-                    int mapSize = (int)Math.Pow(2, mMap.mapView.tileManager.getZoom()) * 256;
+                    int mapSize = (int)Math.Pow(2, mMap.mapView.tileManager.getZoom()) * mMap.mapView.tilesSize;
                     Point CXY = new Point((int)(seekPTR.x * mapSize), (int)(seekPTR.y * mapSize));
                     // Top-left world pixel of the view, with seekLocation centred on it, so
                     // subtracting it turns world pixels into canvas pixels.

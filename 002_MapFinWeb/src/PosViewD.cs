@@ -65,7 +65,7 @@ namespace MapFinWeb
                     Point gpsMyXY = mMap.mapViewD.tileManager.lonLatToPixelXY(mMap.mapViewD.gpsLocation.Longitude, mMap.mapViewD.gpsLocation.Latitude);
                     PointD seekPTR = mMap.mapViewD.calcRatio(mMap.mapViewD.seekLocation.x, mMap.mapViewD.seekLocation.y);
                     // Full map width in pixels at this zoom, e.g. zoom 4 gives 16 * 256 = 4096.
-                    int mapSize = (int)Math.Pow(2, mMap.mapViewD.tileManager.getZoom()) * 256;
+                    int mapSize = (int)Math.Pow(2, mMap.mapViewD.tileManager.getZoom()) * mMap.mapViewD.tilesSize;
                     Point CXY = new Point((int)(seekPTR.x * mapSize), (int)(seekPTR.y * mapSize));
                     // Subtracting half the view size gives the world pixel at the view's top-left,
                     // used to move the GPS point into canvas space.
