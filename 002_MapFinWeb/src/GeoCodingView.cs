@@ -74,10 +74,6 @@ namespace MapFinWeb
 			this.mMap = mMap;
 			cnt = context;
 
-			IWindowManager windowManager = context.GetSystemService (Context.WindowService).JavaCast<IWindowManager> ();
-			Display display = windowManager.DefaultDisplay;
-			int w = display.Width;
-			int h = display.Height;
 			Stream stream = Context.Assets.Open ("TBaseR2.png");
 			Bitmap bitmap = BitmapFactory.DecodeStream (stream);
 			stream.Close ();
