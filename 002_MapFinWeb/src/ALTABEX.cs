@@ -707,10 +707,10 @@ namespace MapFinWeb
         {
             DirectionsProv cr = new DirectionsProv();
             drs = new DirectionsResponse();
-            List<GMap.NET.PointLatLng> ob = new List<GMap.NET.PointLatLng>();            
+            List<GMap.NET.PointLatLng> waypoints = new List<GMap.NET.PointLatLng>();            
             try 
             {
-              cr.GetDirectionsGM(out drs, mapView.gpsLocation.Latitude, mapView.gpsLocation.Longitude, DestLat, DestLong, ob, false);                          
+              cr.GetDirectionsGM(out drs, mapView.gpsLocation.Latitude, mapView.gpsLocation.Longitude, DestLat, DestLong, waypoints, false);                          
             }
             catch
             {
@@ -854,12 +854,7 @@ namespace MapFinWeb
             mSensorManagerD = (Android.Hardware.SensorManager)context.GetSystemService(Context.SensorService);
             Android.Hardware.Sensor s = mSensorManager.GetDefaultSensor(Android.Hardware.SensorType.Orientation);
             
-            var wm = context.GetSystemService(Android.Content.Context.WindowService).JavaCast<Android.Views.IWindowManager>();
-            var display = wm.DefaultDisplay;
-            
             MapDownloadActive = false;
-            int width = this.ScreenWidth;
-            int height = this.ScreenHeight;
             
             String sDbPath = Android.OS.Environment.ExternalStorageDirectory + "/TripEveryDay/Maps/world.sqlitedb";
             // When the SD card database cannot be opened, tilesDB stays null and the views are
