@@ -92,7 +92,7 @@ namespace MapFinWeb
                     ((TextView)v).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)v).TextSize * 0f + 12f) * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
 
                     // Only a view whose runtime type is exactly Spinner passes this check.
-                    if (((object)((View)v).GetType()).Equals(typeof(Android.Widget.Spinner)))
+                    if (v.GetType().Equals(typeof(Android.Widget.Spinner)))
                         ((TextView)((Spinner)v).SelectedView).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
                 }
                 catch { }
@@ -747,11 +747,11 @@ namespace MapFinWeb
                                            // successful search.
                                            mMap.bres = new BinoRes(mMap.Context, mMap);
                                            int x = 810;
-                                           int y = 450;
-                                           // The result view has a fixed width y = 450, and its
-                                           // right edge sits at (x + y) scaled. At mScaleFactorX =
+                                           int w = 450;
+                                           // The result view has a fixed width w = 450, and its
+                                           // right edge sits at (x + w) scaled. At mScaleFactorX =
                                            // 1 the left edge is 1260 - 450 = 810.
-                                           LayoutParams lpBinoResW = new LayoutParams(y, (int)(712 * mMap.mScaleFactorY), (int)((x + y) * mMap.mScaleFactorX - y), (int)(68 * mMap.mScaleFactorY));
+                                           LayoutParams lpBinoResW = new LayoutParams(w, (int)(712 * mMap.mScaleFactorY), (int)((x + w) * mMap.mScaleFactorX - w), (int)(68 * mMap.mScaleFactorY));
                                            mMap.bres.Visibility = Android.Views.ViewStates.Visible;
                                            mMap.AddView(mMap.bres, lpBinoResW);// for 3D AbsoluteLayout
                                            mMap.bres.Visibility = Android.Views.ViewStates.Visible;
