@@ -123,7 +123,7 @@ namespace MapFinWeb
         /// Changes only the first match and leaves position and visibility as they were; an unknown
         /// id does nothing.
         /// </summary>
-        public void renamePOI(double id, String newName, string alin, string alout, string Phone, string Web)//begin
+        public void updatePOI(double id, String newName, string alin, string alout, string Phone, string Web)//begin
         {
             for (int i = 0; i < this.poiColl.Count; i++)
             {
@@ -155,7 +155,7 @@ namespace MapFinWeb
         }//end
 
         /// <summary>
-        /// Unlike rename and delete, this sets every entry with the id, not only the first.
+        /// Unlike update and delete, this sets every entry with the id, not only the first.
         /// </summary>
         public void setPointVisible(double id, bool visible)//begin
         {
@@ -325,7 +325,7 @@ namespace MapFinWeb
             return poi;
         }//end
 
-        public void renamePOI(double id, String newName, double longitude, double latitude, string alin, string alout, string Phone, string Web)//begin
+        public void updatePOI(double id, String newName, double longitude, double latitude, string alin, string alout, string Phone, string Web)//begin
         {
             PoiDB db = new PoiDB(context);
             db.open();

@@ -141,7 +141,7 @@ namespace MapFinWeb
 			txDistV.SetTextSize(Android.Util.ComplexUnitType.Px, (16));
 			AddView (txDistV, layoutParT);
 			
-			//Near & Away
+			//Near & Phone
 			layoutParT = new AbsoluteLayout.LayoutParams(80, 40, 40, 200);
 			TextView txNear = new Android.Widget.TextView (context);
 			txNear.Text = "Near Alert";
@@ -243,7 +243,7 @@ namespace MapFinWeb
 						poi.Web = Web;
 						
 						((POIOverlay)mMap.mapView.overlays[0]).editPoint (pl[i], poi);
-						mMap.poiData.renamePOI (poi.id, poi.name, poi.longitude, poi.latitude, poi.alin, poi.alout, poi.Phone, poi.Web);
+						mMap.poiData.updatePOI (poi.id, poi.name, poi.longitude, poi.latitude, poi.alin, poi.alout, poi.Phone, poi.Web);
 						poi.id = poi.longitude * poi.latitude;
 						mMap.mapView.Invalidate ();
 						Toast.MakeText (Context, "WayPoint Information Saved.", ToastLength.Long).Show ();
