@@ -99,15 +99,15 @@ namespace MapFinWeb
 			AddView (mBino, layoutParB);
 
 			// Panel Background Image
-			Stream buttonStream = this.Context.Assets.Open ("PanelS.png");
-			Bitmap localizationButtonImage = BitmapFactory.DecodeStream (buttonStream);
-			buttonStream.Close ();
-			Bitmap scaledButtonImage = Bitmap.CreateScaledBitmap (localizationButtonImage, 480, 320, true);
-			BitmapDrawable buttonDrawable = new BitmapDrawable (scaledButtonImage);
+			Stream panelStream = this.Context.Assets.Open ("PanelS.png");
+			Bitmap panelImage = BitmapFactory.DecodeStream (panelStream);
+			panelStream.Close ();
+			Bitmap scaledPanelImage = Bitmap.CreateScaledBitmap (panelImage, 480, 320, true);
+			BitmapDrawable panelDrawable = new BitmapDrawable (scaledPanelImage);
 			SetBackgroundColor (Color.BlueViolet);
-			buttonDrawable.SetAlpha (110);
+			panelDrawable.SetAlpha (110);
 			// The bitmap drawable replaces the colored background and carries the alpha of 110.
-			SetBackgroundDrawable (buttonDrawable);
+			SetBackgroundDrawable (panelDrawable);
 		}
 
 	}
