@@ -137,43 +137,43 @@ namespace MapFinWeb
 				// with the checkbox at y=180, inside the 220 pixels the parent gives each entry.
 				AbsoluteLayout.LayoutParams _lpTv1 = new AbsoluteLayout.LayoutParams(width, 40, 20, 20);
 				tv1.Text = "Name:";
-				tv1.Typeface = getTypeface (base.Context, 1);
+				tv1.Typeface = getTypeface (base.Context, FONT_NAME_2);
 				this.AddView (tv1, _lpTv1);
 				
 				TextView tv11 = new TextView(context);
 				AbsoluteLayout.LayoutParams _mlp1 = new AbsoluteLayout.LayoutParams(width, 40, 30, 45);
 				tv11.Text = Name1;
-				tv11.Typeface = getTypeface (base.Context, 0);
+				tv11.Typeface = getTypeface (base.Context, FONT_NAME_1);
 				this.AddView (tv11, _mlp1);
 				
 				TextView tv12 = new TextView(context);
 				AbsoluteLayout.LayoutParams _lpTv12 = new AbsoluteLayout.LayoutParams(width, 40, 30, 65);
 				tv12.Text = Name2;
-				tv12.Typeface = getTypeface (base.Context, 0);
+				tv12.Typeface = getTypeface (base.Context, FONT_NAME_1);
 				this.AddView (tv12, _lpTv12);
 				
 				TextView tv13 = new TextView(context);
 				AbsoluteLayout.LayoutParams _lpTv13 = new AbsoluteLayout.LayoutParams(width, 40, 20, 90);
 				tv13.Text = "Latitude/Longitude:";
-				tv13.Typeface = getTypeface (base.Context, 1);
+				tv13.Typeface = getTypeface (base.Context, FONT_NAME_2);
 				this.AddView (tv13, _lpTv13);
 				
 				TextView tv14 = new TextView(context);
 				AbsoluteLayout.LayoutParams _mlp2 = new AbsoluteLayout.LayoutParams(width, 40, 30, 110);
 				tv14.Text = Lat.ToString()+"/"+Lon.ToString();
-				tv14.Typeface = getTypeface (base.Context, 0);
+				tv14.Typeface = getTypeface (base.Context, FONT_NAME_1);
 				this.AddView (tv14, _mlp2);
 				
 				TextView tv15 = new TextView(context);
 				AbsoluteLayout.LayoutParams _lpTv15 = new AbsoluteLayout.LayoutParams(width, 40, 20, 135);
 				tv15.Text = "Distance:";
-				tv15.Typeface = getTypeface (base.Context, 1);
+				tv15.Typeface = getTypeface (base.Context, FONT_NAME_2);
 				this.AddView (tv15, _lpTv15);
 				
 				TextView tv16 = new TextView(context);
 				AbsoluteLayout.LayoutParams _mlp3 = new AbsoluteLayout.LayoutParams(width, 40, 30, 155);
 				tv16.Text = Dist.ToString();
-				tv16.Typeface = getTypeface (base.Context, 0);
+				tv16.Typeface = getTypeface (base.Context, FONT_NAME_1);
 				this.AddView (tv16, _mlp3);
 
 				chv = new CheckBox (context);

@@ -57,15 +57,14 @@ namespace MapFinWeb
 				loadFonts(context);
 			}
 
-			// Only identifiers 0 and 1 are backed by a loaded font; 2 fits the array length but
-			// stays null, and any higher value throws.
+			// Only identifiers 0 and 1 are backed by a loaded font; any higher value throws, as
+			// the array holds two.
 			return fonts[fontIdentifier];
 		}
 
 		private static void loadFonts(Context context) {
-			// The bound must not exceed the fonts array length of 2; raising it without enlarging
-			// the array throws on the third font file.
-			for (int i = 0; i < 2; ++i) {
+			// Only the first NUM_OF_CUSTOM_FONTS paths are loaded; the third font file is not.
+			for (int i = 0; i < NUM_OF_CUSTOM_FONTS; ++i) {
 				fonts[i] = Typeface.CreateFromAsset(context.Assets, fontPath[i]);
 			}
 			fontsLoaded = true;
@@ -84,41 +83,41 @@ namespace MapFinWeb
 			TextView bt1 = new TextView (context);
 			AbsoluteLayout.LayoutParams bls = new AbsoluteLayout.LayoutParams (1280, 40, 25, 20);
 			bt1.Text = "Name:";
-			bt1.Typeface = getTypeface (Context, 1);
+			bt1.Typeface = getTypeface (Context, FONT_NAME_2);
 			this.AddView (bt1, bls);
 			TextView bt2 = new TextView (context);
 			AbsoluteLayout.LayoutParams bls1 = new AbsoluteLayout.LayoutParams (1280, 40, 53, 45);
 			bt2.Text = Name1;
-			bt2.Typeface = getTypeface (Context, 0);
+			bt2.Typeface = getTypeface (Context, FONT_NAME_1);
 			this.AddView (bt2, bls1);
 			TextView bt2a = new TextView (context);
 			AbsoluteLayout.LayoutParams bls1a = new AbsoluteLayout.LayoutParams (1280, 40, 35, 65);
 			bt2a.Text = Name2;
-			bt2a.Typeface = getTypeface (Context, 0);
+			bt2a.Typeface = getTypeface (Context, FONT_NAME_1);
 			this.AddView (bt2a, bls1a);
 
 			TextView bt3 = new TextView (context);
 			AbsoluteLayout.LayoutParams bls2 = new AbsoluteLayout.LayoutParams (1280, 40, 25, 90);
 			bt3.Text = "Latitude/Longitude:";
-			bt3.Typeface = getTypeface (Context, 1);
+			bt3.Typeface = getTypeface (Context, FONT_NAME_2);
 			this.AddView (bt3, bls2);
 			TextView bt4 = new TextView (context);
 			AbsoluteLayout.LayoutParams bls3 = new AbsoluteLayout.LayoutParams (1280, 40, 35, 110);
 			// Coordinates and distance use the current culture's default number format, so the
 			// decimal separator can vary by device language.
 			bt4.Text = Lat.ToString () + "/" + Lon.ToString ();
-			bt4.Typeface = getTypeface (Context, 0);
+			bt4.Typeface = getTypeface (Context, FONT_NAME_1);
 			this.AddView (bt4, bls3);
 
 			TextView bt5 = new TextView (context);
 			AbsoluteLayout.LayoutParams bls4 = new AbsoluteLayout.LayoutParams (1280, 40, 25, 135);
 			bt5.Text = "Distance:";
-			bt5.Typeface = getTypeface (Context, 1);
+			bt5.Typeface = getTypeface (Context, FONT_NAME_2);
 			this.AddView (bt5, bls4);
 			TextView bt6 = new TextView (context);
 			AbsoluteLayout.LayoutParams bls5 = new AbsoluteLayout.LayoutParams (1280, 40, 35, 155);
 			bt6.Text = Dist.ToString ();
-			bt6.Typeface = getTypeface (Context, 0);
+			bt6.Typeface = getTypeface (Context, FONT_NAME_1);
 			this.AddView (bt6, bls5);
 
 			chv = new CheckBox (context);

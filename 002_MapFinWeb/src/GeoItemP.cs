@@ -61,7 +61,7 @@ namespace MapFinWeb
 		}
 
 		private static void loadFonts(Context context) {
-			for (int i = 0; i < 3; ++i) {
+			for (int i = 0; i < NUM_OF_CUSTOM_FONTS; ++i) {
 				fonts[i] = Typeface.CreateFromAsset(context.Assets, fontPath[i]);
 			}
 			fontsLoaded = true;
@@ -104,7 +104,7 @@ namespace MapFinWeb
 			AbsoluteLayout.LayoutParams bls4d = new AbsoluteLayout.LayoutParams ((int) (282 * mMap.dScaleFactorX), (int)(100 * mMap.dScaleFactorY), (int) (40 * mMap.dScaleFactorX) + 5, (int) (5 * mMap.dScaleFactorY));
 			bt4a.Text = sDist + sUnit + " " + Name1 + " -- " + Name2;
 			bt4a.SetMaxLines (4);
-			bt4a.Typeface = getTypeface (Context, 2);
+			bt4a.Typeface = getTypeface (Context, FONT_NAME_3);
 			bt4a.SetTextColor (Android.Graphics.Color.Black);
 			this.AddView (bt4a, bls4d);
 
@@ -113,7 +113,7 @@ namespace MapFinWeb
 			// overdrawing its opening characters so they show in a different colour.
 			bls4d = new AbsoluteLayout.LayoutParams ((int) (242 * mMap.dScaleFactorX), (int) (100 * mMap.dScaleFactorY), (int) (40 * mMap.dScaleFactorX) - 1 + 5, (int) (5 * mMap.dScaleFactorY) - 1);
 			bt4b.Text = sDist + sUnit;
-			bt4b.Typeface = getTypeface (Context, 2);
+			bt4b.Typeface = getTypeface (Context, FONT_NAME_3);
 			bt4b.SetTextColor (Android.Graphics.Color.Blue);
 			this.AddView (bt4b, bls4d);
 
