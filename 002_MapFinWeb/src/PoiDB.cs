@@ -173,7 +173,7 @@ namespace MapFinWeb
 					string tmpv = cr.GetString(I_VISIBLE);
 					// Only the exact text "False" counts as hidden, so "True" or any other text
 					// reads as visible.
-					bool visiblep = ((tmpv.CompareTo("False")==0)?0:1)!=0;
+					bool visiblep = tmpv.CompareTo("False")!=0;
 					string alin = cr.GetString(I_ALIN);
 					string alout = cr.GetString(I_ALOUT);
 					string Phone = cr.GetString(I_PHONE);
