@@ -700,11 +700,11 @@ namespace MapFinWeb
                                                }
                                            // This is a selection sort into the output lists. Each
                                            // pass picks the smallest distance after the one picked
-                                           // in the previous pass (index zT); equal distances follow
+                                           // in the previous pass (index lastPicked); equal distances follow
                                            // in list order. The first pass takes the overall
                                            // minimum. For example, distances 300, 100, 200 are
                                            // output as 100, 200, 300.
-                                           int zT = 0;
+                                           int lastPicked = 0;
                                            int nearest = 0;
                                            for (int j = 0; j < zDist.Count; j++)
                                            {
@@ -722,7 +722,7 @@ namespace MapFinWeb
                                                        }
                                                    }
                                                    else
-                                                       if (zDist[i] < nearestDist && (zDist[i] > zDist[zT] || (zDist[i] == zDist[zT] && i > zT)))
+                                                       if (zDist[i] < nearestDist && (zDist[i] > zDist[lastPicked] || (zDist[i] == zDist[lastPicked] && i > lastPicked)))
                                                        {
                                                            nearest = i;
                                                            nearestDist = zDist[i];
@@ -731,7 +731,7 @@ namespace MapFinWeb
                                                // The entry chosen in this pass is copied from every
                                                // z list at the same index, so the output lists stay
                                                // parallel.
-                                               zT = nearest;
+                                               lastPicked = nearest;
                                                Name1.Add(zName1[nearest]);
                                                Name2.Add(zName2[nearest]);
                                                Long.Add(zLong[nearest]);
