@@ -125,9 +125,6 @@ namespace MapFinWeb
         // Three decimals with the current culture's separators, padded to width 2. For example,
         // 0.5 gives "0.500" and 1234.5 gives "1,234.500" in an English culture.
         String ds = string.Format("{0,2:N3}", Dist);
-        Paint paint = new Paint();
-        paint.SetTypeface(getTypeface(Context, FONT_NAME_3));
-         float widthx = paint.MeasureText(ds + msu);
         Android.Widget.TextView tx = new Android.Widget.TextView(context);
         // The text starts right of the check box, at 40 px scaled by dScaleFactorX plus 5.
         Android.Widget.AbsoluteLayout.LayoutParams lpx =
