@@ -92,7 +92,7 @@ namespace MapFinWeb
                     ((TextView)v).SetTextSize(Android.Util.ComplexUnitType.Px, (((TextView)v).TextSize * 0f + 12f) * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
 
                     // Only a view whose runtime type is exactly Spinner passes this check.
-                    if (((object)((View)v).GetType()).Equals(typeof(Android.Widget.Spinner)))
+                    if (v.GetType().Equals(typeof(Android.Widget.Spinner)))
                         ((TextView)((Spinner)v).SelectedView).SetTextSize(Android.Util.ComplexUnitType.Px, 12 * (Java.Lang.Math.Min(mMap.dScaleFactorX, mMap.dScaleFactorY)));
                 }
                 catch { }
@@ -700,11 +700,11 @@ namespace MapFinWeb
                                                }
                                            // This is a selection sort into the output lists. Each
                                            // pass picks the smallest distance after the one picked
-                                           // in the previous pass (index zT); equal distances follow
+                                           // in the previous pass (index lastPicked); equal distances follow
                                            // in list order. The first pass takes the overall
                                            // minimum. For example, distances 300, 100, 200 are
                                            // output as 100, 200, 300.
-                                           int zT = 0;
+                                           int lastPicked = 0;
                                            int nearest = 0;
                                            for (int j = 0; j < zDist.Count; j++)
                                            {
@@ -722,7 +722,7 @@ namespace MapFinWeb
                                                        }
                                                    }
                                                    else
-                                                       if (zDist[i] < nearestDist && (zDist[i] > zDist[zT] || (zDist[i] == zDist[zT] && i > zT)))
+                                                       if (zDist[i] < nearestDist && (zDist[i] > zDist[lastPicked] || (zDist[i] == zDist[lastPicked] && i > lastPicked)))
                                                        {
                                                            nearest = i;
                                                            nearestDist = zDist[i];
@@ -731,7 +731,7 @@ namespace MapFinWeb
                                                // The entry chosen in this pass is copied from every
                                                // z list at the same index, so the output lists stay
                                                // parallel.
-                                               zT = nearest;
+                                               lastPicked = nearest;
                                                Name1.Add(zName1[nearest]);
                                                Name2.Add(zName2[nearest]);
                                                Long.Add(zLong[nearest]);
@@ -747,11 +747,11 @@ namespace MapFinWeb
                                            // successful search.
                                            mMap.bres = new BinoRes(mMap.Context, mMap);
                                            int x = 810;
-                                           int y = 450;
-                                           // The result view has a fixed width y = 450, and its
-                                           // right edge sits at (x + y) scaled. At mScaleFactorX =
+                                           int w = 450;
+                                           // The result view has a fixed width w = 450, and its
+                                           // right edge sits at (x + w) scaled. At mScaleFactorX =
                                            // 1 the left edge is 1260 - 450 = 810.
-                                           LayoutParams lpBinoResW = new LayoutParams(y, (int)(712 * mMap.mScaleFactorY), (int)((x + y) * mMap.mScaleFactorX - y), (int)(68 * mMap.mScaleFactorY));
+                                           LayoutParams lpBinoResW = new LayoutParams(w, (int)(712 * mMap.mScaleFactorY), (int)((x + w) * mMap.mScaleFactorX - w), (int)(68 * mMap.mScaleFactorY));
                                            mMap.bres.Visibility = Android.Views.ViewStates.Visible;
                                            mMap.AddView(mMap.bres, lpBinoResW);// for 3D AbsoluteLayout
                                            mMap.bres.Visibility = Android.Views.ViewStates.Visible;
