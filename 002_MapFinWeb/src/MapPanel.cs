@@ -132,13 +132,9 @@ namespace MapFinWeb
         {
 
 
-            // The display size is read here, but the layout positions below are fixed numbers
+            // The layout positions below are fixed numbers
             // scaled later by the factors in mMap.
-            IWindowManager w = context.GetSystemService(global::Android.Content.Context.WindowService).JavaCast<IWindowManager>();
-            Display d = w.DefaultDisplay;
             this.mMap = mMap;
-            int Width = d.Width;
-            int Height = d.Height;
  
             
 
