@@ -50,9 +50,8 @@ namespace MapFinWeb
             SetOnTouchListener(this);
 
             System.IO.Stream sr = base.Context.Assets.Open("ZLevel.png");
-            Bitmap bitmap = BitmapFactory.DecodeStream(sr);
+            zLev = BitmapFactory.DecodeStream(sr);
             sr.Close();
-            zLev = bitmap;
             Zoom = 0;
         }
         protected override void OnDraw(Android.Graphics.Canvas canvas)
