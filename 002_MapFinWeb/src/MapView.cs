@@ -98,9 +98,8 @@ namespace MapFinWeb
             mActivePointerId = INVALID_POINTER_ID;
             viewWidth = viewHeight = -1;
             if (!this.IsInEditMode) {
-                int zoom = 10;
                 tileManager = new TilesManager(tilesSize, viewWidth, viewHeight, mMap);
-                tileManager.setZoom(zoom);
+                tileManager.setZoom(10);
             }
             initPaints ();
         }
@@ -376,7 +375,7 @@ namespace MapFinWeb
                 canvas.DrawARGB (0xff, 0xff, 0xff, 0xff);
                 String tmp = "MapView: Design Mode";
                 Int32 tmpX = (Int32)((canvas.Width / 2f) - (this.fontPaint.MeasureText (tmp) / 2f));
-                Int32 tmpY = (Int32)((float)(canvas.Height / 2) - ((this.fontPaint.Descent () + this.fontPaint.Ascent ()) / 2f));
+                Int32 tmpY = (Int32)((canvas.Height / 2) - ((this.fontPaint.Descent () + this.fontPaint.Ascent ()) / 2f));
                 canvas.DrawText (tmp, tmpX, tmpY, this.fontPaint);
                 return;
             }
@@ -418,7 +417,7 @@ namespace MapFinWeb
                 cam.Restore();
                 String tmpZ = "TilesProvider not set";
                 Int32 tmpXZ = (Int32)((canvas.Width / 2f) - (this.fontPaint.MeasureText(tmpZ) / 2f));
-                Int32 tmpYZ = (Int32)((float)(canvas.Height / 2) - ((this.fontPaint.Descent() + this.fontPaint.Ascent()) / 2f));
+                Int32 tmpYZ = (Int32)((canvas.Height / 2) - ((this.fontPaint.Descent() + this.fontPaint.Ascent()) / 2f));
                 canvas.DrawText(tmpZ, tmpXZ, tmpYZ, this.fontPaint);
                 canvas.Concat(matrix);
                 canvas.Restore();
@@ -476,8 +475,8 @@ namespace MapFinWeb
                             DoZOOM = 0;
                             cZoom = 1;
                             canvas.Scale(1, 1, this.mScaleDetector.FocusX, this.mScaleDetector.FocusY);
-                            canTsX = (int)((double)this.mScaleDetector.FocusX - (double)(base.Width / 2));
-                            canTsY = (int)((double)this.mScaleDetector.FocusY - (double)(base.Height / 2));
+                            canTsX = (int)((double)this.mScaleDetector.FocusX - (base.Width / 2));
+                            canTsY = (int)((double)this.mScaleDetector.FocusY - (base.Height / 2));
 
                             // The accumulated scale becomes whole zoom steps by halving it
                             // while above 1. For example, 2.5 gives two zoomIn calls and 0.3 gives
@@ -547,7 +546,7 @@ namespace MapFinWeb
                             Int64 tmpX = x - offset.X;
                             Int64 tmpY = y - offset.Y;
                             if (tile.img != null) {
-                                canvas.DrawBitmap(tile.img, (float)tmpX, (float)tmpY, this.bitmapPaint);
+                                canvas.DrawBitmap(tile.img, tmpX, tmpY, this.bitmapPaint);
                             }
                         }
                         catch {
@@ -1007,15 +1006,15 @@ namespace MapFinWeb
                 }
                 if (!haveCaught) {
                     Toast.MakeText(mMap.Context, "Creating New WayPoint", ToastLength.Long).Show();
-                    string nu = mMap.GetAddFromPoint(clickGeoPoint.x, clickGeoPoint.y);
-                    if (nu.StartsWith("Unknown")) {
-                        nu = "WayPoint " + DateTime.Now.ToShortDateString() + " - " + DateTime.Now.ToShortTimeString();
+                    string name = mMap.GetAddFromPoint(clickGeoPoint.x, clickGeoPoint.y);
+                    if (name.StartsWith("Unknown")) {
+                        name = "WayPoint " + DateTime.Now.ToShortDateString() + " - " + DateTime.Now.ToShortTimeString();
                     }
                     
                     // The ID is longitude times latitude, so different points can share an ID. Any
                     // point on the equator or the prime meridian gets 0.
-                    POI npoi = new POI(clickGeoPoint.x * clickGeoPoint.y,nu,clickGeoPoint.x,clickGeoPoint.y,true,"You are near "+nu, "", "", "");
-                    mMap.poiData.addPOI(npoi.getID(), npoi.getName(), npoi.getLongitude(), npoi.getLatitude(), npoi.visible, "You are near " + nu, "", "", "");
+                    POI npoi = new POI(clickGeoPoint.x * clickGeoPoint.y,name,clickGeoPoint.x,clickGeoPoint.y,true,"You are near "+name, "", "", "");
+                    mMap.poiData.addPOI(npoi.getID(), npoi.getName(), npoi.getLongitude(), npoi.getLatitude(), npoi.visible, "You are near " + name, "", "", "");
                     mMap.mapView.SetGPSStatus(0, 0);
                     ((POIOverlay)mMap.mapView.overlays[0]).addPoint(npoi);
                     mMap.mapView.Invalidate();
@@ -1023,7 +1022,7 @@ namespace MapFinWeb
                     mMap.mapViewD.Invalidate();
 
                     mMap.wpanel.txInfo.Text = "New WayPoint";
-                    mMap.wpanel.edPlace.Text = nu;
+                    mMap.wpanel.edPlace.Text = name;
                     mMap.wpanel.txLongV.Text = clickGeoPoint.x.ToString();
                     mMap.wpanel.txLatV.Text = clickGeoPoint.y.ToString();
                     mMap.wpanel.edNear.Text = "";
